@@ -68,6 +68,7 @@ namespace BelneLia.APED.ApedDataManager
                     }
                 }
             }
+            RootNode = myNodeDatabases;
 		}
 
         void ApedDataManagerSnapIn_VisibleChanged(object sender, EventArgs e)

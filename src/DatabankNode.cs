@@ -5,6 +5,7 @@ using System.Collections;
 using System.IO;
 using Ironring.Management.MMC;
 using BelneLia.APED.Controls;
+using BelneLia.APED.ApedDataProvider;
 using System.Collections.Generic;
 using MenuItem = Ironring.Management.MMC.MenuItem;
 

@@ -3,6 +3,8 @@ using System.Collections;
 using System.Windows.Forms;
 using Ironring.Management.MMC;
 using BelneLia.APED.Controls;
+using BelneLia.APED.ApedDataProvider;
+using MenuItem = Ironring.Management.MMC.MenuItem;
 
 
 namespace BelneLia.APED.ApedDataManager

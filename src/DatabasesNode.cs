@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using Ironring.Management.MMC;
 using BelneLia.APED.Controls;
 using BelneLia.APED.Gateway.Sql;
+using BelneLia.APED.ApedDataProvider;
 using BelneLia.APED.Controls.SaveSecurity;
 using SQLDMO;
 using System.Diagnostics;

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
+using BelneLia.APED.ApedDataProvider;
 
 namespace BelneLia.APED.ApedDataManager
 {

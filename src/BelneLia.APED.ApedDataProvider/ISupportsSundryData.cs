@@ -1,0 +1,7 @@
+namespace BelneLia.APED.ApedDataProvider
+{
+    public interface ISupportsSundryData
+    {
+        ISundryDataManager SundryDataManager { get; }
+    }
+}

@@ -1,0 +1,69 @@
+using System;
+using System.Collections;
+using System.Windows.Forms;
+
+namespace BelneLia.APED.Controls
+{
+    /// <summary>
+    /// The reactions sheet of the selected compounds (CompoundObject rows in SetWorkingCompounds).
+    /// NewCompoundsAdded passes an ArrayList of IDbankCompound.
+    /// </summary>
+    public class ApedReactionsTabCtl : System.Windows.Forms.UserControl
+    {
+        #region Constructors
+
+        public ApedReactionsTabCtl()
+        {
+            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
+        }
+
+        #endregion
+
+        #region Events
+
+        // Raised by the control's own code, which comes with its job.
+#pragma warning disable 0067
+        public event ApedSelectedCompoundsCtlEventHandler NewCompoundsAdded;
+#pragma warning restore 0067
+
+        #endregion
+
+        #region Properties
+
+        public IDatabase Database
+        {
+            get { throw new NotImplementedException("Job 22 (property sheets) is not implemented yet."); }
+        }
+
+        #endregion
+
+        #region Methods
+
+        public void SetDatabase(IDatabase database, IApedDatabase apedDatabase)
+        {
+            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
+        }
+
+        public void SetWorkingCompounds(ArrayList compounds)
+        {
+            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
+        }
+
+        public void ActivateAddCompounds()
+        {
+            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
+        }
+
+        public void RefreshAll()
+        {
+            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
+        }
+
+        public void SaveReactionChanges()
+        {
+            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,82 @@
+using System;
+
+namespace BelneLia.APED.Controls
+{
+	/// <summary>
+	/// Loads a database's data into what the data manager keeps of it.
+	/// </summary>
+	public static class ApedUtils
+	{
+		/// <summary>
+		/// Adds the properties and units of a new database, logging to logFileName.
+		/// </summary>
+		public static void CreatePropertiesAndUnits(IApedDatabase apedDatabase, string logFileName)
+		{
+			throw new NotImplementedException("Job 4 (create a new database) is not implemented yet.");
+		}
+
+		/// <summary>
+		/// Works out the MW and TB flags of a database that is not a delivered system database.
+		/// </summary>
+		public static void GetAllWithDatabase(IDatabase database, IApedDatabase apedDatabase)
+		{
+			throw new NotImplementedException("Job 11 (expanding a database node) is not implemented yet.");
+		}
+
+		/// <summary>
+		/// Loads the property values of the selected compounds.
+		/// </summary>
+		public static void GetAllPropertyValues(IDatabase database, IApedDatabase apedDatabase)
+		{
+			throw new NotImplementedException("Job 17 (selected compounds) is not implemented yet.");
+		}
+
+		/// <summary>
+		/// Loads the database's compound identifiers.
+		/// </summary>
+		public static void GetAllIdentifiers(IDatabase database, IApedDatabase apedDatabase)
+		{
+			throw new NotImplementedException("Job 20 (compound node) is not implemented yet.");
+		}
+
+		/// <summary>
+		/// Loads the database's properties and parameters and the flags of their kinds.
+		/// </summary>
+		public static void GetAllProperties(IDatabase database, IApedDatabase apedDatabase)
+		{
+			throw new NotImplementedException("Job 21 (properties and parameters) is not implemented yet.");
+		}
+
+		/// <summary>
+		/// Loads the database's databanks.
+		/// </summary>
+		public static void GetAllDatabanks(IDatabase database, IApedDatabase apedDatabase)
+		{
+			throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
+		}
+
+		/// <summary>
+		/// Loads the database's general information.
+		/// </summary>
+		public static void GetAllInformation(IDatabase database, IApedDatabase apedDatabase)
+		{
+			throw new NotImplementedException("Job 23 (databanks) is not implemented yet.");
+		}
+
+		/// <summary>
+		/// Loads a databank's compounds.
+		/// </summary>
+		public static void GetAllCompounds(IDatabank databank, IApedDatabank apedDatabank, ICompoundManager compoundManager)
+		{
+			throw new NotImplementedException("Job 24 (databank) is not implemented yet.");
+		}
+
+		/// <summary>
+		/// Loads a databank's kinds of data.
+		/// </summary>
+		public static void GetAllWithDatabank(IDatabank databank, IApedDatabank apedDatabank)
+		{
+			throw new NotImplementedException("Job 24 (databank) is not implemented yet.");
+		}
+	}
+}

@@ -1,0 +1,4 @@
+namespace BelneLia.APED.Gateway.Sql
+{
+    public delegate void DatabaseCollectionEventHandlerDelegate(IDatabase database);
+}

@@ -1,0 +1,7 @@
+namespace BelneLia.APED
+{
+    public interface ISupportsCompounds
+    {
+        ICompoundManager CompoundManager { get; }
+    }
+}

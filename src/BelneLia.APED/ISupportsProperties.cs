@@ -1,0 +1,7 @@
+namespace BelneLia.APED
+{
+    public interface ISupportsProperties
+    {
+        IPropertyManager PropertyManager { get; }
+    }
+}
