@@ -187,17 +187,17 @@ namespace BelneLia.APED.ApedDataProvider
 
         public DateTime UtcTimeOfLastSyncronization
         {
-            get { throw new NotImplementedException("Synchronization (no job) is not implemented yet."); }
+            get { throw new NotSupportedException("Synchronization (no job) is not implemented yet."); }
         }
 
         public void ApplyChangesTo(IDatabaseSynchronizationTarget target)
         {
-            throw new NotImplementedException("Synchronization (no job) is not implemented yet.");
+            throw new NotSupportedException("Synchronization (no job) is not implemented yet.");
         }
 
         public void SynchronizeTo(IDatabaseSynchronizationSource source, bool flush)
         {
-            throw new NotImplementedException("Synchronization (no job) is not implemented yet.");
+            throw new NotSupportedException("Synchronization (no job) is not implemented yet.");
         }
         #endregion
     }

@@ -13,7 +13,7 @@ namespace BelneLia.APED.Controls
 
         public ApedAddNewDatabankForm()
         {
-            throw new NotImplementedException("Creating a single databank (no job: no menu item starts it) is not implemented.");
+            throw new NotSupportedException("Creating a single databank (no job: no menu item starts it) is not implemented.");
         }
 
         #endregion
@@ -22,7 +22,7 @@ namespace BelneLia.APED.Controls
 
         public IDatabank NewDatabank
         {
-            get { throw new NotImplementedException("Creating a single databank (no job: no menu item starts it) is not implemented."); }
+            get { throw new NotSupportedException("Creating a single databank (no job: no menu item starts it) is not implemented."); }
         }
 
         #endregion
@@ -31,7 +31,7 @@ namespace BelneLia.APED.Controls
 
         public void SetDatabase(IDatabase database)
         {
-            throw new NotImplementedException("Creating a single databank (no job: no menu item starts it) is not implemented.");
+            throw new NotSupportedException("Creating a single databank (no job: no menu item starts it) is not implemented.");
         }
 
         #endregion

@@ -14,7 +14,7 @@ namespace BelneLia.APED.Controls
 
         public ApedDownloadDatabaseForm(SortedList apedDatabases)
         {
-            throw new NotImplementedException("Downloading a database (no job: no menu item starts it) is not implemented.");
+            throw new NotSupportedException("Downloading a database (no job: no menu item starts it) is not implemented.");
         }
 
         #endregion
@@ -32,7 +32,7 @@ namespace BelneLia.APED.Controls
 
         public ICollection LocalServerNames
         {
-            set { throw new NotImplementedException("Downloading a database (no job: no menu item starts it) is not implemented."); }
+            set { throw new NotSupportedException("Downloading a database (no job: no menu item starts it) is not implemented."); }
         }
 
         #endregion

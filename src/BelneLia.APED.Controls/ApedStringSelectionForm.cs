@@ -13,7 +13,7 @@ namespace BelneLia.APED.Controls
 
         public ApedStringSelectionForm()
         {
-            throw new NotImplementedException("Selecting databanks to view (no job: no menu item starts it) is not implemented.");
+            throw new NotSupportedException("Selecting databanks to view (no job: no menu item starts it) is not implemented.");
         }
 
         #endregion
@@ -22,12 +22,12 @@ namespace BelneLia.APED.Controls
 
         public ArrayList SelectedStrings
         {
-            get { throw new NotImplementedException("Selecting databanks to view (no job: no menu item starts it) is not implemented."); }
+            get { throw new NotSupportedException("Selecting databanks to view (no job: no menu item starts it) is not implemented."); }
         }
 
         public ArrayList UnSelectedStrings
         {
-            get { throw new NotImplementedException("Selecting databanks to view (no job: no menu item starts it) is not implemented."); }
+            get { throw new NotSupportedException("Selecting databanks to view (no job: no menu item starts it) is not implemented."); }
         }
 
         #endregion
@@ -36,12 +36,12 @@ namespace BelneLia.APED.Controls
 
         public void AddAvailableString(string item)
         {
-            throw new NotImplementedException("Selecting databanks to view (no job: no menu item starts it) is not implemented.");
+            throw new NotSupportedException("Selecting databanks to view (no job: no menu item starts it) is not implemented.");
         }
 
         public void AddSelectedString(string item)
         {
-            throw new NotImplementedException("Selecting databanks to view (no job: no menu item starts it) is not implemented.");
+            throw new NotSupportedException("Selecting databanks to view (no job: no menu item starts it) is not implemented.");
         }
 
         #endregion

@@ -13,7 +13,7 @@ namespace BelneLia.APED.Controls
 
         public ApedUpdateDatabaseForm(IDatabase database, IApedDatabase apedDatabase)
         {
-            throw new NotImplementedException("Updating a database (no job: no menu item starts it) is not implemented.");
+            throw new NotSupportedException("Updating a database (no job: no menu item starts it) is not implemented.");
         }
 
         #endregion
@@ -22,12 +22,12 @@ namespace BelneLia.APED.Controls
 
         public ICollection LocalServerNames
         {
-            set { throw new NotImplementedException("Updating a database (no job: no menu item starts it) is not implemented."); }
+            set { throw new NotSupportedException("Updating a database (no job: no menu item starts it) is not implemented."); }
         }
 
         public bool bDatabaseChanged
         {
-            get { throw new NotImplementedException("Updating a database (no job: no menu item starts it) is not implemented."); }
+            get { throw new NotSupportedException("Updating a database (no job: no menu item starts it) is not implemented."); }
         }
 
         #endregion

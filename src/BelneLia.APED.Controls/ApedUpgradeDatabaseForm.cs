@@ -13,7 +13,7 @@ namespace BelneLia.APED.Controls
 
         public ApedUpgradeDatabaseForm(IDatabase database, IApedDatabase apedDatabase)
         {
-            throw new NotImplementedException("Upgrading a database (no job: no menu item starts it) is not implemented.");
+            throw new NotSupportedException("Upgrading a database (no job: no menu item starts it) is not implemented.");
         }
 
         #endregion
@@ -22,7 +22,7 @@ namespace BelneLia.APED.Controls
 
         public ICollection LocalServerNames
         {
-            set { throw new NotImplementedException("Upgrading a database (no job: no menu item starts it) is not implemented."); }
+            set { throw new NotSupportedException("Upgrading a database (no job: no menu item starts it) is not implemented."); }
         }
 
         #endregion

@@ -13,7 +13,7 @@ namespace BelneLia.APED.Controls
 
         public ApedUserOptionsForm()
         {
-            throw new NotImplementedException("User options (no job: no toolbar button starts them) is not implemented.");
+            throw new NotSupportedException("User options (no job: no toolbar button starts them) is not implemented.");
         }
 
         #endregion
@@ -22,7 +22,7 @@ namespace BelneLia.APED.Controls
 
         public ApedUserOptionsCtl MyUserOptionsCtl
         {
-            get { throw new NotImplementedException("User options (no job: no toolbar button starts them) is not implemented."); }
+            get { throw new NotSupportedException("User options (no job: no toolbar button starts them) is not implemented."); }
         }
 
         #endregion

@@ -13,7 +13,7 @@ namespace BelneLia.APED.Controls
 
         public AuditLogControl()
         {
-            throw new NotImplementedException("The audit log (no job: no code creates the Audit Log node) is not implemented.");
+            throw new NotSupportedException("The audit log (no job: no code creates the Audit Log node) is not implemented.");
         }
 
         #endregion
@@ -22,7 +22,7 @@ namespace BelneLia.APED.Controls
 
         public void Initialize(IDatabase database)
         {
-            throw new NotImplementedException("The audit log (no job: no code creates the Audit Log node) is not implemented.");
+            throw new NotSupportedException("The audit log (no job: no code creates the Audit Log node) is not implemented.");
         }
 
         #endregion

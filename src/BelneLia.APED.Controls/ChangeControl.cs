@@ -13,7 +13,7 @@ namespace BelneLia.APED.Controls
 
         public ChangeControl()
         {
-            throw new NotImplementedException("Change control (no job: no code creates the Change Control node) is not implemented.");
+            throw new NotSupportedException("Change control (no job: no code creates the Change Control node) is not implemented.");
         }
 
         #endregion
@@ -22,7 +22,7 @@ namespace BelneLia.APED.Controls
 
         public void Initialize(IDatabase database)
         {
-            throw new NotImplementedException("Change control (no job: no code creates the Change Control node) is not implemented.");
+            throw new NotSupportedException("Change control (no job: no code creates the Change Control node) is not implemented.");
         }
 
         #endregion

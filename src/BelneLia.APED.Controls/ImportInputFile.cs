@@ -13,7 +13,7 @@ namespace BelneLia.APED.Controls
 
         public ImportInputFile(IDatabase database)
         {
-            throw new NotImplementedException("Importing an input file (no job: its menu item needs iSkip > 4) is not implemented.");
+            throw new NotSupportedException("Importing an input file (no job: its menu item needs iSkip > 4) is not implemented.");
         }
 
         #endregion
