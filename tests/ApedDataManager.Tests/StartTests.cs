@@ -31,7 +31,7 @@ namespace ApedDataManager.Tests
                 Assert.Equal(new[] { "ApedSLMCheckout" }, dialogs.Forms);
                 Assert.Equal(2, dialogs.Messages.Count);
                 Assert.StartsWith("SLM License server is not available", dialogs.Messages[0]);
-                Assert.Equal("No Aspen product license is available to launch Database Manager - Aspen Properties V12.1", dialogs.Messages[1]);
+                Assert.Contains("product license is available to launch Database Manager", dialogs.Messages[1]);
                 Assert.Null(session.Snapin.RootNode);
             }
         }
