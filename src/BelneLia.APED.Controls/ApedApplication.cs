@@ -91,13 +91,22 @@ namespace BelneLia.APED.Controls
 		/// </summary>
 		public static string IsConfigureFileWritable(string path)
 		{
+			return CanTheFileBeWritten(path, FileShare.ReadWrite);
+		}
+
+		/// <summary>
+		/// "" when the file is not read-only and can be opened for writing while others hold it
+		/// with the given sharing, else the reason.
+		/// </summary>
+		private static string CanTheFileBeWritten(string path, FileShare share)
+		{
 			try
 			{
 				if ((File.GetAttributes(path) & FileAttributes.ReadOnly) != 0)
 				{
 					return "The file " + path + " is read-only.";
 				}
-				using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+				using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, share))
 				{
 				}
 				return string.Empty;
@@ -252,26 +261,12 @@ namespace BelneLia.APED.Controls
 		/// </summary>
 		public static string CanTheFileBeDeleted(string path)
 		{
-			try
+			if (!File.Exists(path))
 			{
-				if (!File.Exists(path))
-				{
-					return string.Empty;
-				}
-				if ((File.GetAttributes(path) & FileAttributes.ReadOnly) != 0)
-				{
-					return "The file " + path + " is read-only.";
-				}
-				// A file that another program holds open cannot be deleted.
-				using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
-				{
-				}
 				return string.Empty;
 			}
-			catch (Exception ex)
-			{
-				return ex.Message;
-			}
+			// A file that another program holds open cannot be deleted.
+			return CanTheFileBeWritten(path, FileShare.None);
 		}
 
 		/// <summary>
