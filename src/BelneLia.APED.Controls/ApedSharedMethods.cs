@@ -50,7 +50,44 @@ namespace BelneLia.APED.Controls
 		/// </summary>
 		public static void GetAllDatabanks(IApedDatabase apedDatabase)
 		{
-			throw new NotImplementedException("Job 23 (databanks) is not implemented yet.");
+			IDatabankCollection databanks = null;
+			apedDatabase.Database.EnumerateDatabanks(ref databanks);
+
+			// One entry for each of the database's own nodes, then one for each databank; an
+			// entry already loaded keeps its flags.
+			ArrayList names = new ArrayList(SystemNodeNames);
+			foreach (IDatabank databank in databanks)
+				names.Add(databank.Name);
+			ArrayList apedDatabanks = new ArrayList();
+			foreach (string name in names)
+			{
+				IApedDatabank apedDatabank = null;
+				if (apedDatabase.ApedDatabanks != null)
+				{
+					foreach (IApedDatabank oldDatabank in apedDatabase.ApedDatabanks)
+					{
+						if (oldDatabank.Name == name)
+							apedDatabank = oldDatabank;
+					}
+				}
+				if (apedDatabank == null)
+				{
+					apedDatabank = new ApedDatabank();
+					apedDatabank.Name = name;
+				}
+				apedDatabanks.Add(apedDatabank);
+			}
+			apedDatabase.Databanks = databanks;
+			apedDatabase.ApedDatabanks = apedDatabanks;
+			apedDatabase.bDatabanks = false;
 		}
+
+		/// <summary>
+		/// The names under which the nodes of a database keep their entry in ApedDatabanks (the
+		/// system nodes of DatabaseNode).
+		/// </summary>
+		private static readonly string[] SystemNodeNames = { "APEDGLOBALCompounds", "APEDGLOBALPropertiesAndParameters",
+			"APEDGLOBALPure", "APEDGLOBALBinary", "APEDGLOBALTernary", "APEDGLOBALPair", "APEDGLOBALDatabanks",
+			"APEDGLOBALAuditLog", "APEDGLOBALChangeControl" };
 	}
 }

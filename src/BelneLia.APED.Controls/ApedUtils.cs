@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 
 namespace BelneLia.APED.Controls
 {
@@ -20,7 +21,20 @@ namespace BelneLia.APED.Controls
 		/// </summary>
 		public static void GetAllWithDatabase(IDatabase database, IApedDatabase apedDatabase)
 		{
-			throw new NotImplementedException("Job 11 (expanding a database node) is not implemented yet.");
+			ICollection properties = null;
+			((ISupportsProperties)database).PropertyManager.GetAllProperties(null, false, ref properties);
+			apedDatabase.bMW = false;
+			apedDatabase.bTB = false;
+			foreach (IProperty property in properties)
+			{
+				if (property.Kind != "GLOBAL")
+					continue;
+				if (property.Name.ToUpperInvariant() == "MW")
+					apedDatabase.bMW = true;
+				else if (property.Name.ToUpperInvariant() == "TB")
+					apedDatabase.bTB = true;
+			}
+			ApedSharedMethods.GetAllDatabanks(apedDatabase);
 		}
 
 		/// <summary>
@@ -52,7 +66,7 @@ namespace BelneLia.APED.Controls
 		/// </summary>
 		public static void GetAllDatabanks(IDatabase database, IApedDatabase apedDatabase)
 		{
-			throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
+			ApedSharedMethods.GetAllDatabanks(apedDatabase);
 		}
 
 		/// <summary>
