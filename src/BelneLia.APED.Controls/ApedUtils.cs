@@ -54,11 +54,39 @@ namespace BelneLia.APED.Controls
 		}
 
 		/// <summary>
-		/// Loads the database's properties and parameters and the flags of their kinds.
+		/// Loads the database's properties and parameters (GlobalProperties, PropertiesAndParameters:
+		/// name to IProperty) and the flags of their kinds.
 		/// </summary>
 		public static void GetAllProperties(IDatabase database, IApedDatabase apedDatabase)
 		{
-			throw new NotImplementedException("Job 21 (properties and parameters) is not implemented yet.");
+			ICollection properties = null;
+			((ISupportsProperties)database).PropertyManager.GetAllProperties(null, false, ref properties);
+			SortedList globalProperties = new SortedList();
+			SortedList propertiesAndParameters = new SortedList();
+			foreach (IProperty property in properties)
+			{
+				if (property.Kind == "GLOBAL")
+					globalProperties[property.Name] = property;
+				else
+					propertiesAndParameters[property.Name] = property;
+			}
+			apedDatabase.GlobalProperties = globalProperties;
+			apedDatabase.PropertiesAndParameters = propertiesAndParameters;
+			apedDatabase.bUnaryProperties = HasKind(propertiesAndParameters, "PURE");
+			apedDatabase.bBinaryParameters = HasKind(propertiesAndParameters, "BINARY");
+			apedDatabase.bTernaryParameters = HasKind(propertiesAndParameters, "TERNARY");
+			apedDatabase.bPairParameters = HasKind(propertiesAndParameters, "PAIR");
+			apedDatabase.bProperties = false;
+		}
+
+		private static bool HasKind(SortedList properties, string kind)
+		{
+			foreach (IProperty property in properties.Values)
+			{
+				if (property.Kind == kind)
+					return true;
+			}
+			return false;
 		}
 
 		/// <summary>
