@@ -133,6 +133,24 @@ namespace BelneLia.APED.ApedDataProvider
         }
 
         /// <summary>
+        /// The database's description, read from the database.
+        /// </summary>
+        public string GetDescription()
+        {
+            using (DbConnection connection = OpenConnection())
+            using (DbCommand command = CreateCommand(connection, "SELECT description FROM database_properties"))
+            using (DbDataReader reader = ExecuteReader(command))
+            {
+                return reader.Read() ? reader.GetString(0) : "";
+            }
+        }
+
+        public void UpdateDescription(string description)
+        {
+            Execute("UPDATE database_properties SET description = @description", "description", description ?? "");
+        }
+
+        /// <summary>
         /// The application presents its password. A database that holds none yet takes it; the
         /// Data Manager has access when it is the database's application password.
         /// </summary>
