@@ -50,6 +50,121 @@ namespace BelneLia.APED.ApedDataProvider
             }
         }
 
+        public void FindCompounds(IIdentifier identifier, string pattern, ref ICollection compounds)
+        {
+            string like = string.IsNullOrEmpty(pattern) ? "%" : pattern.Replace('*', '%').Replace('?', '_');
+            ArrayList list = new ArrayList();
+            using (DbConnection connection = myDatabase.OpenConnection())
+            {
+                ArrayList ids = new ArrayList();
+                using (DbCommand command = Database.CreateCommand(connection,
+                    "SELECT ci.compound_id FROM compound_identifiers ci LEFT JOIN compound_identifiers n ON n.compound_id = ci.compound_id AND n.identifier_id = 1 " +
+                    "WHERE ci.identifier_id = @identifier AND upper(ci.value) LIKE upper(@pattern) ORDER BY n.value",
+                    "identifier", identifier.Id, "pattern", like))
+                using (DbDataReader reader = Database.ExecuteReader(command))
+                {
+                    while (reader.Read())
+                        ids.Add(reader.GetInt32(0));
+                }
+                foreach (int id in ids)
+                    list.Add(ReadCompound(connection, id, identifier));
+            }
+            compounds = list;
+        }
+
+        public void GetIdentifierValues(ICompound compound, ref SortedList values)
+        {
+            values = new SortedList();
+            using (DbConnection connection = myDatabase.OpenConnection())
+            using (DbCommand command = Database.CreateCommand(connection,
+                "SELECT i.name, ci.value FROM compound_identifiers ci JOIN identifiers i ON i.identifier_id = ci.identifier_id WHERE ci.compound_id = @id",
+                "id", compound.Id))
+            using (DbDataReader reader = Database.ExecuteReader(command))
+            {
+                while (reader.Read())
+                    values[reader.GetString(0)] = reader.GetString(1);
+            }
+        }
+
+        public void AddCompound(SortedList identifierValues, ref ICompound compound)
+        {
+            using (DbConnection connection = myDatabase.OpenConnection())
+            using (DbTransaction transaction = connection.BeginTransaction())
+            {
+                int id;
+                try
+                {
+                    using (DbCommand command = Database.CreateCommand(connection, "INSERT INTO compounds DEFAULT VALUES RETURNING compound_id"))
+                    {
+                        command.Transaction = transaction;
+                        id = Convert.ToInt32(command.ExecuteScalar());
+                    }
+                    foreach (DictionaryEntry entry in identifierValues)
+                    {
+                        if (string.IsNullOrEmpty((string)entry.Value))
+                            continue;
+                        using (DbCommand command = Database.CreateCommand(connection,
+                            "INSERT INTO compound_identifiers (compound_id, identifier_id, value) SELECT @id, identifier_id, @value FROM identifiers WHERE name = @name",
+                            "id", id, "value", entry.Value, "name", entry.Key))
+                        {
+                            command.Transaction = transaction;
+                            command.ExecuteNonQuery();
+                        }
+                    }
+                    transaction.Commit();
+                }
+                catch (DbException ex)
+                {
+                    throw new GatewayException(ex.Message, ex);
+                }
+                compound = ReadCompound(connection, id, null);
+            }
+        }
+
+        public void GetAllIdentifiers(ref ICollection identifiers)
+        {
+            ArrayList list = new ArrayList();
+            using (DbConnection connection = myDatabase.OpenConnection())
+            using (DbCommand command = Database.CreateCommand(connection, "SELECT identifier_id, name FROM identifiers ORDER BY identifier_id"))
+            using (DbDataReader reader = Database.ExecuteReader(command))
+            {
+                while (reader.Read())
+                    list.Add(new IdentifierObject(reader.GetInt32(0), reader.GetString(1)));
+            }
+            identifiers = list;
+        }
+
+        public void AddIdentifier(string name)
+        {
+            myDatabase.Execute("INSERT INTO identifiers (identifier_id, name) SELECT coalesce(max(identifier_id), 0) + 1, @name FROM identifiers", "name", name);
+        }
+
+        public void RenameIdentifier(IIdentifier identifier, string name)
+        {
+            myDatabase.Execute("UPDATE identifiers SET name = @name WHERE identifier_id = @id", "name", name, "id", identifier.Id);
+        }
+
+        public void RemoveIdentifier(IIdentifier identifier)
+        {
+            myDatabase.Execute("DELETE FROM identifiers WHERE identifier_id = @id", "id", identifier.Id);
+        }
+
+        public void AddGlobalProperty(string name, string description)
+        {
+            myDatabase.Execute("INSERT INTO properties (name, description, kind) VALUES (@name, @description, 'GLOBAL')", "name", name, "description", description);
+        }
+
+        public void ChangeGlobalProperty(IProperty property, string name, string description)
+        {
+            myDatabase.Execute("UPDATE properties SET name = @name, description = @description WHERE property_id = @id",
+                "name", name, "description", description, "id", property.Id);
+        }
+
+        public void RemoveGlobalProperty(IProperty property)
+        {
+            myDatabase.Execute("DELETE FROM properties WHERE property_id = @id", "id", property.Id);
+        }
+
         public void GetAllCompounds(IDatabank databank, ref ICollection compounds)
         {
             ArrayList list = new ArrayList();

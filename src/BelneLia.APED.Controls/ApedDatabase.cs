@@ -32,6 +32,7 @@ namespace BelneLia.APED.Controls
 		private SortedList myApedNodes = new SortedList();
 		private SortedList myGlobalProperties = null;
 		private SortedList myPropertiesAndParameters = null;
+		private SortedList myIdentifiers = null;
 
 		private bool mybSetup = false;
 		private bool mybNewCompounds = false;
@@ -199,6 +200,15 @@ namespace BelneLia.APED.Controls
 		{
 			get { return myPropertiesAndParameters; }
 			set { myPropertiesAndParameters = value; }
+		}
+
+		/// <summary>
+		/// The database's compound identifiers: name to IIdentifier.
+		/// </summary>
+		public SortedList Identifiers
+		{
+			get { return myIdentifiers; }
+			set { myIdentifiers = value; }
 		}
 		#endregion
 

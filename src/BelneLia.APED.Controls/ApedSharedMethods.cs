@@ -34,15 +34,27 @@ namespace BelneLia.APED.Controls
 		/// </summary>
 		public static void ConvertToDbankCompounds(SortedList compounds, out ArrayList dbankCompounds)
 		{
-			throw new NotImplementedException("Job 17 (selected compounds) is not implemented yet.");
+			dbankCompounds = new ArrayList();
+			foreach (object compound in compounds.Values)
+			{
+				if (compound is IDbankCompound)
+					dbankCompounds.Add(compound);
+				else
+					dbankCompounds.Add(new DbankCompound((ICompound)compound));
+			}
 		}
 
 		/// <summary>
-		/// Clears the compound nodes' sheets before the view is filled again.
+		/// Clears the compound nodes' sheets before the view is filled again: no entry of
+		/// ApedNodes keeps a sheet until its node shows it again.
 		/// </summary>
 		public static void CleanCompoundNode(IApedDatabase apedDatabase)
 		{
-			throw new NotImplementedException("Job 20 (compound node) is not implemented yet.");
+			foreach (global::ApedGateway.IApedNode apedNode in apedDatabase.ApedNodes.Values)
+			{
+				apedNode.bGlobalCompound = false;
+				apedNode.CompoundTabCtl = null;
+			}
 		}
 
 		/// <summary>

@@ -38,19 +38,51 @@ namespace BelneLia.APED.Controls
 		}
 
 		/// <summary>
-		/// Loads the property values of the selected compounds.
+		/// The MW and TB values loaded by GetAllPropertyValues: database alias to (property name
+		/// to (compound id to value)).
+		/// </summary>
+		private static Hashtable myPropertyValues = new Hashtable();
+
+		/// <summary>
+		/// Loads the MW and TB values of the database's compounds, which the find dialog lists
+		/// beside the compounds it finds.
 		/// </summary>
 		public static void GetAllPropertyValues(IDatabase database, IApedDatabase apedDatabase)
 		{
-			throw new NotImplementedException("Job 17 (selected compounds) is not implemented yet.");
+			CompoundPropertyGateway gateway = new CompoundPropertyGateway();
+			SortedList values = new SortedList();
+			foreach (string name in new string[] { "MW", "TB" })
+			{
+				SortedList propertyValues;
+				gateway.GetGlobalPropertyValues(database, name, out propertyValues);
+				values[name] = propertyValues;
+			}
+			myPropertyValues[database.Alias] = values;
+			apedDatabase.bPropertyValues = false;
 		}
 
 		/// <summary>
-		/// Loads the database's compound identifiers.
+		/// The compound's value of MW or TB as GetAllPropertyValues loaded it; "" when there is none.
+		/// </summary>
+		public static string GetPropertyValue(IDatabase database, string propertyName, int compoundId)
+		{
+			SortedList values = (SortedList)myPropertyValues[database.Alias];
+			if (values == null || !values.Contains(propertyName))
+				return "";
+			return (string)((SortedList)values[propertyName])[compoundId] ?? "";
+		}
+
+		/// <summary>
+		/// Loads the database's compound identifiers (Identifiers: name to IIdentifier).
 		/// </summary>
 		public static void GetAllIdentifiers(IDatabase database, IApedDatabase apedDatabase)
 		{
-			throw new NotImplementedException("Job 20 (compound node) is not implemented yet.");
+			ICollection identifiers = null;
+			((ISupportsCompounds)database).CompoundManager.GetAllIdentifiers(ref identifiers);
+			SortedList list = new SortedList();
+			foreach (IIdentifier identifier in identifiers)
+				list[identifier.Name] = identifier;
+			apedDatabase.Identifiers = list;
 		}
 
 		/// <summary>

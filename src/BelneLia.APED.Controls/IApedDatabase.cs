@@ -36,6 +36,7 @@ namespace BelneLia.APED.Controls
 		SortedList ApedNodes { get; set; }
 		SortedList GlobalProperties { get; set; }
 		SortedList PropertiesAndParameters { get; set; }
+		SortedList Identifiers { get; set; }
 		#endregion
 
 		#region Flags
