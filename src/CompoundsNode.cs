@@ -768,7 +768,7 @@ namespace BelneLia.APED.ApedDataManager
             LaunchSubmitChangesForm();
         }
         /// <summary>
-        /// Does nothing when the tab control is absent, and does not redraw when the list is empty.
+        /// Does nothing when the tab control is absent; an empty list empties the grid.
         /// Each call adds the two event handlers again, so repeated calls attach them more than
         /// once.
         /// </summary>
@@ -801,7 +801,7 @@ namespace BelneLia.APED.ApedDataManager
 
                     }
                 }
-                if (compoundList != null  && compoundList.Count > 0)
+                if (compoundList != null)
                 {
                     selectedcompoundtabctl.ShowCompounds(compoundList);
                     selectedcompoundtabctl.Refresh();

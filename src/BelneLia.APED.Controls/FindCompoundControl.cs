@@ -54,8 +54,8 @@ namespace BelneLia.APED.Controls
 
 			this.lblSearch.Location = new Point(208, 12);
 			this.lblSearch.Name = "lblSearch";
-			this.lblSearch.Size = new Size(56, 20);
-			this.lblSearch.Text = "&Contains:";
+			this.lblSearch.Size = new Size(60, 20);
+			this.lblSearch.Text = "S&earch for:";
 
 			this.txtSearch.Location = new Point(268, 8);
 			this.txtSearch.Name = "txtSearch";
