@@ -116,6 +116,9 @@ namespace BelneLia.APED.Controls
 				((CompoundPropertyGateway)myGateway).GetGlobalPropertyValues(myDatabase, compound, out values);
 			}
 
+			// The properties may have been loaded by another node, without the identifiers.
+			if (myApedDatabase.Identifiers == null)
+				ApedUtils.GetAllIdentifiers(myDatabase, myApedDatabase);
 			lvIdentifiers.BeginUpdate();
 			lvIdentifiers.Items.Clear();
 			foreach (IIdentifier identifier in myApedDatabase.Identifiers.Values)
