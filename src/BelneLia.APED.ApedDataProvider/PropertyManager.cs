@@ -38,5 +38,78 @@ namespace BelneLia.APED.ApedDataProvider
             }
             properties = list;
         }
+
+        public void AddProperty(string name, string description, string kind, string unit, int elementCount)
+        {
+            myDatabase.Execute("INSERT INTO properties (name, description, kind, unit_id, element_count) VALUES (@name, @description, @kind, @unit, @count)",
+                "name", name, "description", description, "kind", kind, "unit", UnitId(unit), "count", elementCount);
+        }
+
+        public void ChangeProperty(int id, string name, string description, string kind, string unit, int elementCount)
+        {
+            myDatabase.Execute("UPDATE properties SET name = @name, description = @description, kind = @kind, unit_id = @unit, element_count = @count WHERE property_id = @id",
+                "name", name, "description", description, "kind", kind, "unit", UnitId(unit), "count", elementCount, "id", id);
+        }
+
+        public void DeleteProperty(int id)
+        {
+            myDatabase.Execute("DELETE FROM properties WHERE property_id = @id", "id", id);
+        }
+
+        /// <summary>
+        /// The id of the unit of the given name; null for no unit.
+        /// </summary>
+        private object UnitId(string unit)
+        {
+            if (String.IsNullOrEmpty(unit))
+                return null;
+            foreach (UnitObject unitObject in AllUnits())
+            {
+                if (unitObject.Name == unit)
+                    return unitObject.Id;
+            }
+            throw new GatewayException("The database has no unit " + unit + ".");
+        }
+
+        public void GetAllUnits(ref ICollection units)
+        {
+            units = AllUnits();
+        }
+
+        private ArrayList AllUnits()
+        {
+            ArrayList list = new ArrayList();
+            using (DbConnection connection = myDatabase.OpenConnection())
+            using (DbCommand command = Database.CreateCommand(connection, "SELECT unit_id, name, quantity, factor, \"offset\" FROM units ORDER BY name"))
+            using (DbDataReader reader = Database.ExecuteReader(command))
+            {
+                while (reader.Read())
+                {
+                    list.Add(new UnitObject(reader.GetInt32(0), reader.GetString(1), reader.GetString(2), reader.GetDouble(3), reader.GetDouble(4)));
+                }
+            }
+            return list;
+        }
+
+        public void AddUnit(string name, string quantity, double factor, double offset)
+        {
+            myDatabase.Execute("INSERT INTO units (name, quantity, factor, \"offset\") VALUES (@name, @quantity, @factor, @offset)",
+                "name", name, "quantity", quantity, "factor", factor, "offset", offset);
+        }
+
+        public void ChangeUnit(int id, string name, string quantity, double factor, double offset)
+        {
+            myDatabase.Execute("UPDATE units SET name = @name, quantity = @quantity, factor = @factor, \"offset\" = @offset WHERE unit_id = @id",
+                "name", name, "quantity", quantity, "factor", factor, "offset", offset, "id", id);
+        }
+
+        /// <summary>
+        /// Deletes a unit; the properties in it are left without a unit.
+        /// </summary>
+        public void DeleteUnit(int id)
+        {
+            myDatabase.Execute("UPDATE properties SET unit_id = NULL WHERE unit_id = @id", "id", id);
+            myDatabase.Execute("DELETE FROM units WHERE unit_id = @id", "id", id);
+        }
     }
 }

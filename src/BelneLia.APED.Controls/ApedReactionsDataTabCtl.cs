@@ -5,34 +5,15 @@ using System.Windows.Forms;
 namespace BelneLia.APED.Controls
 {
     /// <summary>
-    /// The reactions data of the selected compounds in one databank.
-    /// NewCompoundsAdded passes an ArrayList of IDbankCompound.
+    /// The reactions of the selected compounds (CompoundObject items in SetWorkingCompounds) in one
+    /// databank.
     /// </summary>
-    public class ApedReactionsDataTabCtl : System.Windows.Forms.UserControl
+    public class ApedReactionsDataTabCtl : ApedPropertySheetCtl
     {
         #region Constructors
 
-        public ApedReactionsDataTabCtl()
+        public ApedReactionsDataTabCtl() : base("REACTION", false)
         {
-            throw new NotImplementedException("Job 25 (databank data sheets) is not implemented yet.");
-        }
-
-        #endregion
-
-        #region Events
-
-        // Raised by the control's own code, which comes with its job.
-#pragma warning disable 0067
-        public event ApedSelectedCompoundsCtlEventHandler NewCompoundsAdded;
-#pragma warning restore 0067
-
-        #endregion
-
-        #region Properties
-
-        public IDatabase Database
-        {
-            get { throw new NotImplementedException("Job 25 (databank data sheets) is not implemented yet."); }
         }
 
         #endregion
@@ -41,27 +22,11 @@ namespace BelneLia.APED.Controls
 
         public void SetDatabase(IDatabase database, IApedDatabase apedDatabase, IDatabank databank)
         {
-            throw new NotImplementedException("Job 25 (databank data sheets) is not implemented yet.");
-        }
-
-        public void SetWorkingCompounds(ArrayList compounds)
-        {
-            throw new NotImplementedException("Job 25 (databank data sheets) is not implemented yet.");
-        }
-
-        public void ActivateAddCompounds()
-        {
-            throw new NotImplementedException("Job 25 (databank data sheets) is not implemented yet.");
-        }
-
-        public void RefreshAll()
-        {
-            throw new NotImplementedException("Job 25 (databank data sheets) is not implemented yet.");
-        }
-
-        public void SaveReactionChanges()
-        {
-            throw new NotImplementedException("Job 25 (databank data sheets) is not implemented yet.");
+            SetDatabase(database, apedDatabase);
+            SetDatabank(databank);
+            ICompoundPropertyGateway gateway = new CompoundPropertyGateway();
+            gateway.Databanks = new DatabankCollection(databank);
+            SetGateway(gateway);
         }
 
         #endregion

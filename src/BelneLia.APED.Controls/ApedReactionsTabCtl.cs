@@ -5,63 +5,15 @@ using System.Windows.Forms;
 namespace BelneLia.APED.Controls
 {
     /// <summary>
-    /// The reactions sheet of the selected compounds (CompoundObject rows in SetWorkingCompounds).
-    /// NewCompoundsAdded passes an ArrayList of IDbankCompound.
+    /// The reactions sheet of the selected compounds (CompoundObject items in SetWorkingCompounds),
+    /// over the database's databanks.
     /// </summary>
-    public class ApedReactionsTabCtl : System.Windows.Forms.UserControl
+    public class ApedReactionsTabCtl : ApedPropertySheetCtl
     {
         #region Constructors
 
-        public ApedReactionsTabCtl()
+        public ApedReactionsTabCtl() : base("REACTION", false)
         {
-            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
-        }
-
-        #endregion
-
-        #region Events
-
-        // Raised by the control's own code, which comes with its job.
-#pragma warning disable 0067
-        public event ApedSelectedCompoundsCtlEventHandler NewCompoundsAdded;
-#pragma warning restore 0067
-
-        #endregion
-
-        #region Properties
-
-        public IDatabase Database
-        {
-            get { throw new NotImplementedException("Job 22 (property sheets) is not implemented yet."); }
-        }
-
-        #endregion
-
-        #region Methods
-
-        public void SetDatabase(IDatabase database, IApedDatabase apedDatabase)
-        {
-            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
-        }
-
-        public void SetWorkingCompounds(ArrayList compounds)
-        {
-            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
-        }
-
-        public void ActivateAddCompounds()
-        {
-            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
-        }
-
-        public void RefreshAll()
-        {
-            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
-        }
-
-        public void SaveReactionChanges()
-        {
-            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
         }
 
         #endregion

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace BelneLia.APED.Controls
 {
     /// <summary>
-    /// The ternary parameters sheet.
+    /// The ternary parameters sheet: its node loads nothing into it.
     /// </summary>
     public class ApedTernaryTabCtl : System.Windows.Forms.UserControl
     {
@@ -13,7 +13,6 @@ namespace BelneLia.APED.Controls
 
         public ApedTernaryTabCtl()
         {
-            throw new NotImplementedException("Job 22 (property sheets) is not implemented yet.");
         }
 
         #endregion
