@@ -161,7 +161,11 @@ namespace BelneLia.APED.Controls
                     string[] headers = myKind == "REACTION" ? new string[] { "Reaction", "Equation" } :
                         myKind == "PURE" ? new string[] { "Compound" } : new string[] { "Compound 1", "Compound 2" };
                     foreach (string header in headers)
-                        grid.Columns[grid.Columns.Add(header, header)].ReadOnly = true;
+                    {
+                        DataGridViewColumn column = grid.Columns[grid.Columns.Add(header, header)];
+                        column.ReadOnly = true;
+                        column.AutoSizeMode = DataGridViewAutoSizeColumnMode.AllCells;
+                    }
                     foreach (IProperty property in properties)
                     {
                         for (int element = 1; element <= property.ElementCount; element++)

@@ -132,5 +132,96 @@ namespace ApedDataManager.Tests
                 Assert.Equal(new[] { "TC" }, list.Items.Cast<ListViewItem>().Select(item => item.Text));
             }
         }
+
+        [Fact]
+        public void Job22_SheetsShowTheSelectedCompoundsValuesAndAnEditBecomesPendingWhenTheNodeIsLeft()
+        {
+            using (TestDatabase database = new TestDatabase())
+            using (Session session = new Session(true))
+            {
+                DatabaseNode databaseNode = Open(session, database, Data);
+                Select(databaseNode, "WATER", "ETHANOL");
+                PropertiesAndParametersNode node = Child<PropertiesAndParametersNode>(databaseNode);
+                node.OnExpand();
+                PureNode pure = Child<PureNode>(node);
+                Assert.True(pure.InitOcx(new OcxHost()));
+                Assert.Equal(new[] { "WATER=647.1", "ETHANOL=" }, Column(pure.UserControl, "BANK1", "TC/1"));
+                Assert.Equal(new[] { "WATER=650", "ETHANOL=" }, Column(pure.UserControl, "BANK2", "TC/1"));
+
+                // Leaving the sheet without an edit records nothing; an edit is pending once left.
+                IApedDatabase apedDatabase = ApedDatabase(database.Name);
+                pure.OnDeselectScope();
+                Assert.Empty(apedDatabase.AllChangedProperties);
+                Assert.True(pure.InitOcx(new OcxHost()));
+                ((DataGridView)Dialogs.Find(pure.UserControl, "gridBANK1")).Rows[1].Cells["TC/1"].Value = "514";
+                pure.OnDeselectScope();
+                ApedChangedProperty change = (ApedChangedProperty)Assert.Single(apedDatabase.AllChangedProperties.Values);
+                Assert.Equal("BANK1 TC ETHANOL  514", change.Databank.Name + " " + change.Property.Name + " " + change.Compounds[0].Compound1Name + " " + change.OldValue + " " + change.NewValue);
+
+                BinaryNode binary = Child<BinaryNode>(node);
+                Assert.True(binary.InitOcx(new OcxHost()));
+                Assert.Equal(new[] { "WATER=0.3", "ETHANOL=" }, Column(binary.UserControl, "BANK1", "NRTL/1"));
+            }
+        }
+
+        [Fact]
+        public void Job15_PendingChangeOfASheetIsListedByViewAndWrittenBySubmit()
+        {
+            using (TestDatabase database = new TestDatabase())
+            using (Session session = new Session(true))
+            {
+                DatabaseNode databaseNode = Open(session, database, Data);
+                Select(databaseNode, "WATER");
+                PropertiesAndParametersNode node = Child<PropertiesAndParametersNode>(databaseNode);
+                node.OnExpand();
+                PureNode pure = Child<PureNode>(node);
+                Assert.True(pure.InitOcx(new OcxHost()));
+                ((DataGridView)Dialogs.Find(pure.UserControl, "gridBANK1")).Rows[0].Cells["TC/1"].Value = "647.3";
+                pure.OnDeselectScope();
+
+                string[] listed = null;
+                using (Dialogs dialogs = new Dialogs(form =>
+                {
+                    if (!(form is ApedViewChangesForm))
+                        return false;
+                    listed = ((ListView)Dialogs.Find(form, "lvChanges")).Items.Cast<ListViewItem>()
+                        .Select(item => string.Join(" ", item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(sub => sub.Text))).ToArray();
+                    return Dialogs.Click(form, form is ApedSubmitForm ? "btnSubmit" : "btnClose");
+                }))
+                {
+                    Session.Menu(databaseNode, "&View Pending Changes...");
+                    Assert.Equal(new[] { "BANK1 WATER TC 647.1 647.3" }, listed);
+                    Assert.Equal(647.1, Sql(database, "SELECT value FROM property_values WHERE databank_id = 1 AND property_id = 1"));
+
+                    Session.Menu(node, "&Submit Pending Changes...");
+                    Assert.Equal(new[] { "ApedViewChangesForm", "ApedSubmitForm" }, dialogs.Forms);
+                    Assert.Equal(647.3, Sql(database, "SELECT value FROM property_values WHERE databank_id = 1 AND property_id = 1"));
+
+                    // With none pending, the code's message.
+                    Session.Menu(Child<CompoundsNode>(databaseNode), "&View Pending Changes...");
+                    Assert.Equal(new[] { "Currently there are no pending changes" }, dialogs.Messages);
+                }
+            }
+        }
+
+        [Fact]
+        public void Job25_PureDataSheetShowsTheValueOfItsDatabankOnly()
+        {
+            using (TestDatabase database = new TestDatabase())
+            using (Session session = new Session(true))
+            {
+                DatabaseNode databaseNode = Open(session, database, Data);
+                Select(databaseNode, "WATER");
+                DatabanksNode databanks = Child<DatabanksNode>(databaseNode);
+                databanks.OnExpand();
+                DatabankNode databank = databanks.Children.Cast<DatabankNode>().Single(child => child.DisplayName == "BANK1");
+                databank.OnExpand();
+                PureDataNode pure = Child<PureDataNode>(databank);
+                Assert.True(pure.InitOcx(new OcxHost()));
+
+                Assert.Equal(new[] { "WATER=647.1" }, Column(pure.UserControl, "BANK1", "TC/1"));
+                Assert.Null(Dialogs.Find(pure.UserControl, "gridBANK2"));
+            }
+        }
     }
 }
