@@ -7,7 +7,7 @@ namespace BelneLia.APED.Controls
     /// <summary>
     /// The sheet of the values of one kind of properties (PURE, BINARY, PAIR or REACTION) for the
     /// working compounds: one page per databank (the gateway's, else the database's), one row per
-    /// compound, ordered pair of compounds or reaction that takes part of them, one column per
+    /// compound, ordered pair of compounds or reaction in which any of them takes part, one column per
     /// element of each property of the kind. A value edited in the sheet becomes a pending change
     /// of the database (AllChangedProperties, AllChangedReactions) when the edits are kept.
     /// </summary>
@@ -244,7 +244,7 @@ namespace BelneLia.APED.Controls
             return change is ApedChangedReaction ? ((ApedChangedReaction)change).ReactionKey : change.Key;
         }
 
-        private System.Collections.SortedList Pending(ApedChangedProperty change)
+        private SortedList Pending(ApedChangedProperty change)
         {
             return change is ApedChangedReaction ? myApedDatabase.AllChangedReactions : myApedDatabase.AllChangedProperties;
         }

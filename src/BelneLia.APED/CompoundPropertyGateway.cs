@@ -23,7 +23,7 @@ namespace BelneLia.APED
         /// <summary>
         /// The stored values of the kind (PURE, BINARY, PAIR, TERNARY or REACTION) in the databank
         /// whose compounds are all among the compounds (for REACTION: the values of the reactions
-        /// that take part of them), as text by key: databank id.property id.element index.compound
+        /// in which any of them takes part), as text by key: databank id.property id.element index.compound
         /// ids for a compound's value (the key of its pending change), "R" reaction id.property
         /// id.element index for a reaction's.
         /// </summary>
@@ -54,7 +54,7 @@ namespace BelneLia.APED
         }
 
         /// <summary>
-        /// The reactions of the databank that take part of the compounds, by name: object[] { id,
+        /// The reactions of the databank in which any of the compounds takes part, by name: object[] { id,
         /// name, equation (reactants = products, by the compounds' NAME) }.
         /// </summary>
         public ArrayList GetReactions(IDatabank databank, ICollection compounds)
