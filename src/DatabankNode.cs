@@ -364,11 +364,9 @@ namespace BelneLia.APED.ApedDataManager
                     MessageBox.Show("Databank was not set correctly. Pleae try again.", "Aped", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     return;
                 }
-                // The path is cut just after the last backslash, leaving only the directory. For
-                // example, "C:\cfg\aped.ini" becomes "C:\cfg\". If there is no backslash, i is -1
-                // and the result is an empty string, so the script is written relative to the
-                // working directory.
-                int i = configDirPath.LastIndexOf('\\');
+                // The path is cut just after the last directory separator, leaving only the
+                // directory. For example, "C:\cfg\aped.ini" becomes "C:\cfg\".
+                int i = configDirPath.LastIndexOf(Path.DirectorySeparatorChar);
                 configDirPath = configDirPath.Substring(0, i + 1);
                 // The file is named Alias-Name.aprdts. For database alias "DB1" and bank "PURE",
                 // this gives "DB1-PURE.aprdts".

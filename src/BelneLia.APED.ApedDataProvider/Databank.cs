@@ -40,6 +40,7 @@ namespace BelneLia.APED.ApedDataProvider
         public string Description
         {
             get { return myDescription; }
+            internal set { myDescription = value; }
         }
 
         public IDatabase Database

@@ -221,6 +221,160 @@ namespace BelneLia.APED.ApedDataProvider
             Execute("DELETE FROM sundry_data WHERE name = @name OR name = @pureName", "name", databank.Name, "pureName", PureDatabankInfoObject.GetSundryDataTableEntryName(databank.Name));
             Execute("DELETE FROM databanks WHERE name = @name", "name", databank.Name);
         }
+
+        /// <summary>
+        /// Creates a databank. pure and binary record in the sundry data that it holds pure data
+        /// or interaction parameters.
+        /// </summary>
+        public IDatabank CreateDatabank(string name, string description, bool pure, bool binary)
+        {
+            Execute("INSERT INTO databanks (name, description) VALUES (@name, @description)", "name", name, "description", description);
+            if (pure)
+                Execute("INSERT INTO sundry_data (name, item_type) VALUES (@name, @type)", "name", PureDatabankInfoObject.GetSundryDataTableEntryName(name), "type", PureDatabankInfoObject.ItemType);
+            if (binary)
+                Execute("INSERT INTO sundry_data (name, item_type) VALUES (@name, @type)", "name", name, "type", InteractionParameterDatabankInformationObject.ItemType);
+            using (DbConnection connection = OpenConnection())
+            using (DbCommand command = CreateCommand(connection, "SELECT databank_id FROM databanks WHERE name = @name", "name", name))
+            {
+                return new Databank(this, Convert.ToInt32(command.ExecuteScalar()), name, description);
+            }
+        }
+
+        public void ChangeDatabankDescription(IDatabank databank, string description)
+        {
+            Execute("UPDATE databanks SET description = @description WHERE databank_id = @id", "description", description, "id", databank.Id);
+            if (databank is Databank)
+                ((Databank)databank).Description = description;
+        }
+
+        /// <summary>
+        /// Copies into the target databank of this database the values that the source databank
+        /// (of this or another database) holds for the named properties of the named compounds
+        /// (named by the values of the given identifier). overwrite false keeps a value that the
+        /// target already holds. A compound missing in this database is added with its
+        /// identifiers; returns true when compounds were added.
+        /// </summary>
+        public bool CopyDatabankValues(IDatabank source, IDatabank target, ICollection propertyNames, string identifier, ICollection compoundNames, bool overwrite)
+        {
+            Database sourceDatabase = (Database)source.Database;
+            bool compoundsAdded = false;
+            Hashtable compoundIds = new Hashtable();
+            Hashtable propertyIds = new Hashtable();
+            ArrayList rows = new ArrayList();
+            using (DbConnection sourceConnection = sourceDatabase.OpenConnection())
+            using (DbConnection connection = OpenConnection())
+            {
+                foreach (string compoundName in compoundNames)
+                {
+                    int sourceId = FindCompound(sourceConnection, identifier, compoundName);
+                    if (sourceId == 0)
+                        continue;
+                    int targetId = sourceDatabase == this ? sourceId : FindCompound(connection, identifier, compoundName);
+                    if (targetId == 0)
+                    {
+                        targetId = CopyCompound(sourceConnection, connection, sourceId);
+                        compoundsAdded = true;
+                    }
+                    compoundIds[sourceId] = targetId;
+                }
+                compoundIds[0] = 0;
+
+                foreach (string propertyName in propertyNames)
+                {
+                    using (DbCommand command = CreateCommand(connection, "SELECT property_id FROM properties WHERE upper(name) = upper(@name)", "name", propertyName))
+                    {
+                        object id = command.ExecuteScalar();
+                        if (id != null)
+                            propertyIds[propertyName.ToUpperInvariant()] = Convert.ToInt32(id);
+                    }
+                }
+
+                using (DbCommand command = CreateCommand(sourceConnection,
+                    "SELECT upper(p.name), v.compound1_id, v.compound2_id, v.compound3_id, v.element_index, v.value FROM property_values v " +
+                    "JOIN properties p ON p.property_id = v.property_id WHERE v.databank_id = @id", "id", source.Id))
+                using (DbDataReader reader = ExecuteReader(command))
+                {
+                    while (reader.Read())
+                    {
+                        object[] row = new object[6];
+                        reader.GetValues(row);
+                        rows.Add(row);
+                    }
+                }
+
+                foreach (object[] row in rows)
+                {
+                    if (!propertyIds.Contains(row[0]) || !compoundIds.Contains(row[1]) || !compoundIds.Contains(row[2]) || !compoundIds.Contains(row[3]))
+                        continue;
+                    object[] key = new object[] { "databank", target.Id, "property", propertyIds[row[0]], "c1", compoundIds[row[1]],
+                        "c2", compoundIds[row[2]], "c3", compoundIds[row[3]], "element", row[4] };
+                    const string where = " WHERE databank_id = @databank AND property_id = @property AND compound1_id = @c1 AND compound2_id = @c2 AND compound3_id = @c3 AND element_index = @element";
+                    using (DbCommand command = CreateCommand(connection, (overwrite ? "DELETE FROM property_values" : "SELECT count(*) FROM property_values") + where, key))
+                    {
+                        if (overwrite)
+                            command.ExecuteNonQuery();
+                        else if (Convert.ToInt32(command.ExecuteScalar()) > 0)
+                            continue;
+                    }
+                    ArrayList parameters = new ArrayList(key);
+                    parameters.Add("value");
+                    parameters.Add(row[5]);
+                    using (DbCommand command = CreateCommand(connection, "INSERT INTO property_values (databank_id, property_id, compound1_id, compound2_id, compound3_id, element_index, value) " +
+                        "VALUES (@databank, @property, @c1, @c2, @c3, @element, @value)", parameters.ToArray()))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+            return compoundsAdded;
+        }
+
+        /// <summary>
+        /// The id of the compound whose identifier (by name) has the value; 0 when there is none.
+        /// </summary>
+        private static int FindCompound(DbConnection connection, string identifier, string value)
+        {
+            using (DbCommand command = CreateCommand(connection, "SELECT ci.compound_id FROM compound_identifiers ci JOIN identifiers i ON i.identifier_id = ci.identifier_id " +
+                "WHERE upper(i.name) = upper(@identifier) AND upper(ci.value) = upper(@value)", "identifier", identifier, "value", value))
+            {
+                object id = command.ExecuteScalar();
+                return id == null ? 0 : Convert.ToInt32(id);
+            }
+        }
+
+        /// <summary>
+        /// Adds the compound of the source database to this one, with its type and identifiers;
+        /// returns its id here.
+        /// </summary>
+        private static int CopyCompound(DbConnection sourceConnection, DbConnection connection, int sourceId)
+        {
+            int id;
+            using (DbCommand command = CreateCommand(sourceConnection, "SELECT compound_type FROM compounds WHERE compound_id = @id", "id", sourceId))
+            using (DbCommand insert = CreateCommand(connection, "INSERT INTO compounds (compound_type) VALUES (@type)", "type", Convert.ToString(command.ExecuteScalar())))
+            {
+                insert.ExecuteNonQuery();
+            }
+            using (DbCommand command = CreateCommand(connection, "SELECT max(compound_id) FROM compounds"))
+            {
+                id = Convert.ToInt32(command.ExecuteScalar());
+            }
+            ArrayList identifiers = new ArrayList();
+            using (DbCommand command = CreateCommand(sourceConnection, "SELECT i.name, ci.value FROM compound_identifiers ci JOIN identifiers i ON i.identifier_id = ci.identifier_id WHERE ci.compound_id = @id", "id", sourceId))
+            using (DbDataReader reader = ExecuteReader(command))
+            {
+                while (reader.Read())
+                    identifiers.Add(new string[] { reader.GetString(0), reader.GetString(1) });
+            }
+            foreach (string[] identifier in identifiers)
+            {
+                using (DbCommand command = CreateCommand(connection, "INSERT INTO compound_identifiers (compound_id, identifier_id, value) " +
+                    "SELECT @id, identifier_id, @value FROM identifiers WHERE name = @name", "id", id, "value", identifier[1], "name", identifier[0]))
+                {
+                    command.ExecuteNonQuery();
+                }
+            }
+            return id;
+        }
         #endregion
 
         #region Managers

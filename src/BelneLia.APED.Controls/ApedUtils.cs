@@ -102,23 +102,43 @@ namespace BelneLia.APED.Controls
 		/// </summary>
 		public static void GetAllInformation(IDatabase database, IApedDatabase apedDatabase)
 		{
-			throw new NotImplementedException("Job 23 (databanks) is not implemented yet.");
+			GetAllProperties(database, apedDatabase);
+			GetAllDatabanks(database, apedDatabase);
+			apedDatabase.bSetup = true;
 		}
 
 		/// <summary>
-		/// Loads a databank's compounds.
+		/// Loads a databank's compounds (name to DbankCompound).
 		/// </summary>
 		public static void GetAllCompounds(IDatabank databank, IApedDatabank apedDatabank, ICompoundManager compoundManager)
 		{
-			throw new NotImplementedException("Job 24 (databank) is not implemented yet.");
+			ICollection compounds = null;
+			compoundManager.GetAllCompounds(databank, ref compounds);
+			SortedList dbankCompounds = new SortedList();
+			foreach (ICompound compound in compounds)
+			{
+				DbankCompound dbankCompound = new DbankCompound(compound);
+				dbankCompounds[dbankCompound.AspenName] = dbankCompound;
+			}
+			apedDatabank.Compounds = dbankCompounds;
 		}
 
 		/// <summary>
-		/// Loads a databank's kinds of data.
+		/// Loads a databank's kinds of data and its compounds.
 		/// </summary>
 		public static void GetAllWithDatabank(IDatabank databank, IApedDatabank apedDatabank)
 		{
-			throw new NotImplementedException("Job 24 (databank) is not implemented yet.");
+			ICollection types = null;
+			databank.GetContentDataTypes(ref types);
+			ArrayList contentTypes = new ArrayList(types);
+			apedDatabank.bUnary = contentTypes.Contains(ContentDataType.PURE);
+			apedDatabank.bBinary = contentTypes.Contains(ContentDataType.BINARY);
+			apedDatabank.bTernary = contentTypes.Contains(ContentDataType.TERNARY);
+			apedDatabank.bPair = contentTypes.Contains(ContentDataType.PAIR);
+			apedDatabank.bReaction = contentTypes.Contains(ContentDataType.REACTION);
+			GetAllCompounds(databank, apedDatabank, ((ISupportsCompounds)databank.Database).CompoundManager);
+			apedDatabank.bSetup = true;
+			apedDatabank.bChange = false;
 		}
 	}
 }
