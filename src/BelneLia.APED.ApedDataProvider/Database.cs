@@ -240,6 +240,9 @@ namespace BelneLia.APED.ApedDataProvider
             }
         }
 
+        /// <summary>
+        /// Changes the databank's description in the database (and in the databank object).
+        /// </summary>
         public void ChangeDatabankDescription(IDatabank databank, string description)
         {
             Execute("UPDATE databanks SET description = @description WHERE databank_id = @id", "description", description, "id", databank.Id);
