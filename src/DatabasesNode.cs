@@ -1308,6 +1308,11 @@ namespace BelneLia.APED.ApedDataManager
                     GlobalControl.sharedFilePath = System.IO.Path.GetDirectoryName(GlobalControl.defaultConfigurationFilePath);
 
                     myDatabases = configFileInstaller.GetDatabaseCollection();
+                    // The moved databases are confirmed as at start; their old entries are dropped.
+                    foreach (IDatabase db in myDatabases)
+                        if (db.Version > 0)
+                            db.ConfirmApplicationPwd(ApplicationPassword);
+                    myApedDatabases.Clear();
 
                     updateChildNodes();
                     ApedGlobal.DataManager.Update(BelneLia.APED.Controls.ApedUpdateType.DatabaseUpdate, "");

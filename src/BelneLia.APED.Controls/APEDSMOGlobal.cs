@@ -124,6 +124,57 @@ namespace BelneLia.APED.Controls
 		}
 
 		/// <summary>
+		/// The logins of the server, looked up with Windows authentication.
+		/// </summary>
+		public static string[] GetLogins(string serverName)
+		{
+			return SqlServer.ListLogins(serverName, "", "");
+		}
+
+		/// <summary>
+		/// The role (1 Admin, 2 Writer, 3 Viewer) of a login in a database, or -1 when it may not
+		/// connect to it, looked up with Windows authentication.
+		/// </summary>
+		public static int GetLoginDatabaseRole(string serverName, string login, string databaseName)
+		{
+			return SqlServer.GetDatabaseRole(serverName, "", "", databaseName, login);
+		}
+
+		/// <summary>
+		/// Gives a login a server role (0 Admin to 3 Viewer) with Windows authentication. Returns
+		/// "" on success, else the reason.
+		/// </summary>
+		public static string SetServerRole(string serverName, string login, int serverRole)
+		{
+			try
+			{
+				SqlServer.SetServerRole(serverName, "", "", login, serverRole);
+				return string.Empty;
+			}
+			catch (Exception ex)
+			{
+				return ex.Message;
+			}
+		}
+
+		/// <summary>
+		/// Gives a login a role (db_owner, db_datareader or db_datawriter) in a database with
+		/// Windows authentication. Returns "" on success, else the reason.
+		/// </summary>
+		public static string AddLogintoDatabase(string serverName, string login, string databaseName, string role)
+		{
+			try
+			{
+				SqlServer.AddDatabaseRole(serverName, "", "", databaseName, login, role);
+				return string.Empty;
+			}
+			catch (Exception ex)
+			{
+				return ex.Message;
+			}
+		}
+
+		/// <summary>
 		/// True when the login may drop databases on the server (sysadmin or dbcreator).
 		/// </summary>
 		public static bool CanTheCurrentUserDropDatabase(string serverName, string userName, string userPassword)
@@ -182,6 +233,47 @@ namespace BelneLia.APED.Controls
 		#endregion
 
 		#region Databases
+		/// <summary>
+		/// The databases of the server that the login may connect to.
+		/// </summary>
+		public static string[] GetDatabases(string serverName, string userName, string userPassword)
+		{
+			return SqlServer.ListDatabases(serverName, userName, userPassword);
+		}
+
+		/// <summary>
+		/// Backs a database up to a file. Returns "" on success, else the reason.
+		/// </summary>
+		public static string BackupDatabase(string serverName, string userName, string userPassword, string databaseName, string fileName)
+		{
+			try
+			{
+				SqlServer.BackupDatabase(serverName, userName, userPassword, databaseName, fileName);
+				return string.Empty;
+			}
+			catch (Exception ex)
+			{
+				return ex.Message;
+			}
+		}
+
+		/// <summary>
+		/// Restores a backup file into an existing database with the restore program (its path).
+		/// Returns "" on success, else the reason.
+		/// </summary>
+		public static string RestoreDatabase(string serverName, string userName, string userPassword, string databaseName, string fileName, string restoreProgram)
+		{
+			try
+			{
+				SqlServer.RestoreDatabase(serverName, userName, userPassword, databaseName, fileName, restoreProgram);
+				return string.Empty;
+			}
+			catch (Exception ex)
+			{
+				return ex.Message;
+			}
+		}
+
 		/// <summary>
 		/// Drops a database from the server, ending the sessions that use it. Returns "" on
 		/// success, else the reason.

@@ -145,6 +145,27 @@ namespace BelneLia.APED.Controls
 		}
 
 		/// <summary>
+		/// The registered databases of a configuration file, each as { Alias, DataSource,
+		/// InitialCatalog, UserName, Password }.
+		/// </summary>
+		internal static ArrayList GetRegisteredDatabases(string path)
+		{
+			ArrayList databases = new ArrayList();
+			if (!File.Exists(path))
+			{
+				return databases;
+			}
+			XmlDocument document = new XmlDocument();
+			document.Load(path);
+			foreach (XmlElement database in document.SelectNodes("/RegisteredDatabases/Database"))
+			{
+				databases.Add(new string[] { database.GetAttribute("Alias"), database.GetAttribute("DataSource"),
+					database.GetAttribute("InitialCatalog"), database.GetAttribute("UserName"), database.GetAttribute("Password") });
+			}
+			return databases;
+		}
+
+		/// <summary>
 		/// Checks that the configuration file does not show the passwords it keeps to other users
 		/// of this computer. Returns "" when it is safe, else a warning.
 		/// </summary>
@@ -510,15 +531,35 @@ namespace BelneLia.APED.Controls
 		/// </summary>
 		public static void RestoreSystemDatabases()
 		{
-			throw new NotImplementedException("Job 8 (switch from SQLLocalDB to SQL Server) is not implemented yet.");
+			throw new NotSupportedException("Updating the system databases (no job) is not implemented.");
 		}
 
 		/// <summary>
-		/// Collects the backup files of the databases that can be restored.
+		/// The backup files that GetAllBackupFiles made, each as { Alias, InitialCatalog,
+		/// UserName, Password, backup file }.
+		/// </summary>
+		internal static ArrayList BackupFiles = new ArrayList();
+
+		/// <summary>
+		/// Collects the backup files of the databases that can be restored: each registered
+		/// database that can be reached is backed up to Backuplias.bak beside the configuration
+		/// file.
 		/// </summary>
 		public static void GetAllBackupFiles()
 		{
-			throw new NotImplementedException("Job 8 (switch from SQLLocalDB to SQL Server) is not implemented yet.");
+			string path = string.Empty;
+			GetConfigurationFilePath(ref path);
+			string folder = Path.Combine(Path.GetDirectoryName(path), "Backup");
+			BackupFiles = new ArrayList();
+			foreach (string[] database in GetRegisteredDatabases(path))
+			{
+				Directory.CreateDirectory(folder);
+				string file = Path.Combine(folder, database[0] + ".bak");
+				if (APEDSMOGlobal.BackupDatabase(database[1], database[3], database[4], database[2], file).Length == 0)
+				{
+					BackupFiles.Add(new string[] { database[0], database[2], database[3], database[4], file });
+				}
+			}
 		}
 		#endregion
 	}

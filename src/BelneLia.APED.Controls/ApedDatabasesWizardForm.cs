@@ -1,43 +1,230 @@
 using System;
 using System.Collections;
+using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 
 namespace BelneLia.APED.Controls
 {
     /// <summary>
     /// Wizard that creates a new database on a server; FinishClicked is raised with the
-    /// IApedDatabaseObject describing it before the wizard closes.
+    /// IApedDatabaseObject describing it before the wizard closes. The new database may take the
+    /// properties and units of a registered database; what is added is written to the log file.
     /// </summary>
-    public class ApedDatabasesWizardForm : System.Windows.Forms.Form
+    public class ApedDatabasesWizardForm : System.Windows.Forms.Form, IApedDatabaseObject
     {
+        #region Private members
+        private const string NoDatabase = "(none)";
+
+        private SortedList myApedDatabases;
+        private IApedDatabase myApedDatabase = null;
+        private IDatabase myDatabase = null;
+
+        private TextBox txtDatabaseName;
+        private TextBox txtServer;
+        private TextBox txtUser;
+        private TextBox txtPassword;
+        private TextBox txtCreatorPassword;
+        private ComboBox cboProperties;
+        private TextBox txtLogFile;
+        private Button btnFinish;
+        private Button btnCancel;
+        #endregion
+
         #region Constructors
 
         public ApedDatabasesWizardForm(SortedList apedDatabases)
         {
-            throw new NotImplementedException("Job 4 (create a new database) is not implemented yet.");
+            myApedDatabases = apedDatabases;
+            InitializeComponent();
+            txtServer.Text = GlobalControl.serverName;
+            cboProperties.Items.Add(NoDatabase);
+            foreach (string name in apedDatabases.Keys)
+            {
+                cboProperties.Items.Add(name);
+            }
+            cboProperties.SelectedIndex = 0;
+            string configurationFile = string.Empty;
+            ApedApplication.GetConfigurationFilePath(ref configurationFile);
+            txtLogFile.Text = Path.Combine(Path.Combine(Path.GetDirectoryName(configurationFile), "Logs"), "CreateDatabase.log");
+        }
+
+        private TextBox AddField(string label, string name, int row)
+        {
+            Label lbl = new Label();
+            lbl.Location = new Point(12, 15 + row * 30);
+            lbl.Size = new Size(150, 20);
+            lbl.Text = label;
+            TextBox txt = new TextBox();
+            txt.Location = new Point(170, 12 + row * 30);
+            txt.Name = name;
+            txt.Size = new Size(260, 20);
+            txt.TabIndex = row;
+            this.Controls.Add(lbl);
+            this.Controls.Add(txt);
+            return txt;
+        }
+
+        private void InitializeComponent()
+        {
+            this.SuspendLayout();
+            this.txtDatabaseName = AddField("&Database name:", "txtDatabaseName", 0);
+            this.txtServer = AddField("&Server:", "txtServer", 1);
+            this.txtUser = AddField("&User name (empty: Windows):", "txtUser", 2);
+            this.txtPassword = AddField("&Password:", "txtPassword", 3);
+            this.txtPassword.PasswordChar = '*';
+            this.txtCreatorPassword = AddField("&Creator password:", "txtCreatorPassword", 4);
+            this.txtCreatorPassword.PasswordChar = '*';
+
+            Label lblProperties = new Label();
+            lblProperties.Location = new Point(12, 165);
+            lblProperties.Size = new Size(150, 20);
+            lblProperties.Text = "P&roperties and units of:";
+            this.cboProperties = new ComboBox();
+            this.cboProperties.DropDownStyle = ComboBoxStyle.DropDownList;
+            this.cboProperties.Location = new Point(170, 162);
+            this.cboProperties.Name = "cboProperties";
+            this.cboProperties.Size = new Size(260, 21);
+            this.cboProperties.TabIndex = 5;
+            this.Controls.Add(lblProperties);
+            this.Controls.Add(this.cboProperties);
+            this.txtLogFile = AddField("&Log file:", "txtLogFile", 6);
+
+            this.btnFinish = new Button();
+            this.btnFinish.Location = new Point(274, 230);
+            this.btnFinish.Name = "btnFinish";
+            this.btnFinish.Size = new Size(75, 24);
+            this.btnFinish.Text = "&Finish";
+            this.btnFinish.TabIndex = 7;
+            this.btnFinish.Click += new EventHandler(this.btnFinish_Click);
+
+            this.btnCancel = new Button();
+            this.btnCancel.Location = new Point(355, 230);
+            this.btnCancel.Name = "btnCancel";
+            this.btnCancel.Size = new Size(75, 24);
+            this.btnCancel.Text = "Cancel";
+            this.btnCancel.TabIndex = 8;
+            this.btnCancel.DialogResult = DialogResult.Cancel;
+
+            this.AcceptButton = this.btnFinish;
+            this.CancelButton = this.btnCancel;
+            this.ClientSize = new Size(442, 266);
+            this.Controls.Add(this.btnFinish);
+            this.Controls.Add(this.btnCancel);
+            this.FormBorderStyle = FormBorderStyle.FixedDialog;
+            this.MaximizeBox = false;
+            this.MinimizeBox = false;
+            this.Name = "ApedDatabasesWizardForm";
+            this.StartPosition = FormStartPosition.CenterScreen;
+            this.Text = "Create a New Database";
+            Stream icon = typeof(ApedDatabasesWizardForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
+            if (icon != null)
+            {
+                this.Icon = new Icon(icon);
+            }
+            this.ResumeLayout(false);
         }
 
         #endregion
 
         #region Events
 
-        // Raised by the control's own code, which comes with its job.
-#pragma warning disable 0067
         public event ApedClickEventHandler FinishClicked;
-#pragma warning restore 0067
+
+        /// <summary>
+        /// Checks the fields, takes the properties of the database picked, and raises
+        /// FinishClicked; the wizard closes once the node has created the database.
+        /// </summary>
+        private void btnFinish_Click(object sender, EventArgs e)
+        {
+            if (txtDatabaseName.Text.Trim().Length == 0)
+            {
+                MessageBox.Show("The database name is required.", "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+            if (txtServer.Text.Trim().Length == 0)
+            {
+                MessageBox.Show("The server name is required.", "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+
+            if (cboProperties.SelectedIndex > 0 && txtLogFile.Text.Trim().Length == 0)
+            {
+                MessageBox.Show("The log file name is required.", "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                return;
+            }
+
+            ApedDatabase apedDatabase = new ApedDatabase();
+            apedDatabase.Name = txtDatabaseName.Text.Trim();
+            apedDatabase.ServerName = txtServer.Text.Trim();
+            apedDatabase.UserName = txtUser.Text;
+            apedDatabase.Password = txtPassword.Text;
+            apedDatabase.CreatorPwd = txtCreatorPassword.Text;
+            apedDatabase.bProperty = cboProperties.SelectedIndex == 0;
+            if (!apedDatabase.bProperty)
+            {
+                try
+                {
+                    ApedUtils.GetAllProperties(((IApedDatabase)myApedDatabases[cboProperties.Text]).Database, apedDatabase);
+                }
+                catch (GatewayException ex)
+                {
+                    MessageBox.Show(ex.Message, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    return;
+                }
+            }
+
+            myApedDatabase = apedDatabase;
+            myDatabase = null;
+            if (FinishClicked != null)
+            {
+                FinishClicked(this, null);
+            }
+            if (myDatabase != null)
+            {
+                this.DialogResult = DialogResult.OK;
+                this.Close();
+            }
+        }
+
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            if (this.DialogResult != DialogResult.OK)
+            {
+                ApedGlobal.bAbort = true;
+            }
+            base.OnFormClosing(e);
+        }
 
         #endregion
 
         #region Properties
 
-        public string LogFileName
+        public IApedDatabase ApedDatabase
         {
-            get { throw new NotImplementedException("Job 4 (create a new database) is not implemented yet."); }
+            get { return myApedDatabase; }
         }
 
+        public IDatabase Database
+        {
+            get { return myDatabase; }
+            set { myDatabase = value; }
+        }
+
+        /// <summary>
+        /// The log of the properties and units added, when a database to take them from was picked.
+        /// </summary>
+        public string LogFileName
+        {
+            get { return cboProperties.SelectedIndex > 0 ? txtLogFile.Text : string.Empty; }
+        }
+
+        /// <summary>
+        /// The wizard adds no compounds.
+        /// </summary>
         public bool bCompoundsChanged
         {
-            get { throw new NotImplementedException("Job 4 (create a new database) is not implemented yet."); }
+            get { return false; }
         }
 
         #endregion

@@ -9,11 +9,34 @@ namespace BelneLia.APED.Controls
 	public static class ApedUtils
 	{
 		/// <summary>
-		/// Adds the properties and units of a new database, logging to logFileName.
+		/// Adds the properties and units of a new database, logging to logFileName: the
+		/// properties that the wizard took into GlobalProperties and PropertiesAndParameters, each
+		/// with its unit, are added where the database lacks them; the lists are then read back
+		/// from the new database.
 		/// </summary>
 		public static void CreatePropertiesAndUnits(IApedDatabase apedDatabase, string logFileName)
 		{
-			throw new NotImplementedException("Job 4 (create a new database) is not implemented yet.");
+			BelneLia.APED.ApedDataProvider.Database database = (BelneLia.APED.ApedDataProvider.Database)apedDatabase.Database;
+			ArrayList properties = new ArrayList();
+			if (apedDatabase.GlobalProperties != null)
+				properties.AddRange(apedDatabase.GlobalProperties.Values);
+			if (apedDatabase.PropertiesAndParameters != null)
+				properties.AddRange(apedDatabase.PropertiesAndParameters.Values);
+
+			using (System.IO.StreamWriter log = new System.IO.StreamWriter(logFileName, true))
+			{
+				log.WriteLine("Properties and units of the database " + apedDatabase.Name + ", " + DateTime.Now);
+				foreach (IProperty property in properties)
+				{
+					if (property.Unit.Length > 0 && database.Execute("INSERT INTO units (name) SELECT @unit WHERE NOT EXISTS (SELECT 1 FROM units WHERE name = @unit)", "unit", property.Unit) > 0)
+						log.WriteLine("Unit " + property.Unit + " added.");
+					if (database.Execute("INSERT INTO properties (name, description, kind, unit_id, element_count) SELECT @name, @description, @kind, " +
+						"(SELECT unit_id FROM units WHERE name = @unit), @count WHERE NOT EXISTS (SELECT 1 FROM properties WHERE name = @name)",
+						"name", property.Name, "description", property.Description, "kind", property.Kind, "unit", property.Unit, "count", property.ElementCount) > 0)
+						log.WriteLine("Property " + property.Name + " (" + property.Kind + (property.Unit.Length > 0 ? ", " + property.Unit : "") + ") added.");
+				}
+			}
+			GetAllProperties(apedDatabase.Database, apedDatabase);
 		}
 
 		/// <summary>

@@ -356,7 +356,30 @@ namespace SqlServerStandIn
         /// </summary>
         public static void RestoreDatabase(string serverName, string userName, string password, string databaseName, string fileName)
         {
-            RunClientTool("pg_restore", serverName, userName, password, "--clean --if-exists --no-owner --exit-on-error --dbname=" + QuoteArgument(databaseName) + " " + QuoteArgument(fileName));
+            RestoreDatabase(serverName, userName, password, databaseName, fileName, null);
+        }
+
+        /// <summary>
+        /// Restores a backup file with the given restore program (the path of pg_restore; null
+        /// for the one on the PATH).
+        /// </summary>
+        public static void RestoreDatabase(string serverName, string userName, string password, string databaseName, string fileName, string tool)
+        {
+            RunClientTool(String.IsNullOrEmpty(tool) ? "pg_restore" : tool, serverName, userName, password, "--clean --if-exists --no-owner --exit-on-error --dbname=" + QuoteArgument(databaseName) + " " + QuoteArgument(fileName));
+        }
+
+        /// <summary>
+        /// The path of the restore program (pg_restore) on the PATH, or "" when there is none:
+        /// the command-line tool that restores databases, as SQL Server's sqlcmd does.
+        /// </summary>
+        public static string GetRestoreProgramPath()
+        {
+            foreach (string folder in (Environment.GetEnvironmentVariable("PATH") ?? "").Split(Path.PathSeparator))
+            {
+                if (folder.Length > 0 && File.Exists(Path.Combine(folder, "pg_restore")))
+                    return Path.Combine(folder, "pg_restore");
+            }
+            return "";
         }
 
         private static void RunClientTool(string tool, string serverName, string userName, string password, string arguments)

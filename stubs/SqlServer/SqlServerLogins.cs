@@ -66,19 +66,60 @@ namespace SqlServerStandIn
 		}
 
 		/// <summary>
+		/// The logins of the server (the roles that may log in), by name.
+		/// </summary>
+		public static string[] ListLogins(string serverName, string userName, string password)
+		{
+			System.Collections.ArrayList names = new System.Collections.ArrayList();
+			using (DbConnection connection = OpenConnection(serverName, userName, password, null))
+			using (DbCommand command = connection.CreateCommand())
+			{
+				command.CommandText = "SELECT rolname FROM pg_roles WHERE rolcanlogin ORDER BY rolname";
+				using (DbDataReader reader = command.ExecuteReader())
+				{
+					while (reader.Read())
+						names.Add(reader.GetString(0));
+				}
+			}
+			return (string[])names.ToArray(typeof(string));
+		}
+
+		/// <summary>
+		/// Gives a login a server role (0 sysadmin, 1 dbcreator, 2 securityadmin, 3 none).
+		/// </summary>
+		public static void SetServerRole(string serverName, string userName, string password, string login, int serverRole)
+		{
+			string[] attributes = { "SUPERUSER", "NOSUPERUSER CREATEDB NOCREATEROLE", "NOSUPERUSER NOCREATEDB CREATEROLE", "NOSUPERUSER NOCREATEDB NOCREATEROLE" };
+			using (DbConnection connection = OpenConnection(serverName, userName, password, null))
+			{
+				ExecuteFormatted(connection, "ALTER ROLE %I " + attributes[serverRole], login, null);
+			}
+		}
+
+		/// <summary>
 		/// The database role (1 to 3) of the login that connects, or -1 when it may not connect
 		/// to the database (or the database does not exist).
 		/// </summary>
 		public static int GetDatabaseRole(string serverName, string userName, string password, string databaseName)
 		{
+			return GetDatabaseRole(serverName, userName, password, databaseName, null);
+		}
+
+		/// <summary>
+		/// The database role (1 to 3) of a login (null: the login that connects), or -1 when it
+		/// may not connect to the database (or the database does not exist).
+		/// </summary>
+		public static int GetDatabaseRole(string serverName, string userName, string password, string databaseName, string login)
+		{
 			using (DbConnection connection = OpenConnection(serverName, userName, password, null))
 			using (DbCommand command = connection.CreateCommand())
 			{
-				command.CommandText = "SELECT r.rolsuper OR pg_has_role(current_user, d.datdba, 'MEMBER'), " +
-					"pg_has_role(current_user, 'pg_write_all_data', 'MEMBER'), " +
-					"has_database_privilege(d.datname, 'CONNECT') " +
-					"FROM pg_database d, pg_roles r WHERE d.datname = @name AND r.rolname = current_user";
+				command.CommandText = "SELECT r.rolsuper OR pg_has_role(r.rolname, d.datdba, 'MEMBER'), " +
+					"pg_has_role(r.rolname, 'pg_write_all_data', 'MEMBER'), " +
+					"has_database_privilege(r.rolname, d.datname, 'CONNECT') " +
+					"FROM pg_database d, pg_roles r WHERE d.datname = @name AND r.rolname = COALESCE(@login, current_user)";
 				AddParameter(command, "name", databaseName);
+				AddParameter(command, "login", login);
 				using (DbDataReader reader = command.ExecuteReader())
 				{
 					if (!reader.Read() || !reader.GetBoolean(2))
@@ -95,9 +136,10 @@ namespace SqlServerStandIn
 			using (DbCommand command = connection.CreateCommand())
 			{
 				command.CommandText = "SELECT EXISTS (SELECT 1 FROM pg_tables t WHERE t.schemaname = 'public' AND " +
-					"(has_table_privilege(format('%I.%I', t.schemaname, t.tablename), 'INSERT') OR " +
-					"has_table_privilege(format('%I.%I', t.schemaname, t.tablename), 'UPDATE') OR " +
-					"has_table_privilege(format('%I.%I', t.schemaname, t.tablename), 'DELETE')))";
+					"(has_table_privilege(COALESCE(@login, current_user), format('%I.%I', t.schemaname, t.tablename), 'INSERT') OR " +
+					"has_table_privilege(COALESCE(@login, current_user), format('%I.%I', t.schemaname, t.tablename), 'UPDATE') OR " +
+					"has_table_privilege(COALESCE(@login, current_user), format('%I.%I', t.schemaname, t.tablename), 'DELETE')))";
+				AddParameter(command, "login", login);
 				return Convert.ToBoolean(command.ExecuteScalar()) ? 2 : 3;
 			}
 		}
