@@ -133,11 +133,18 @@ namespace BelneLia.APED.Controls
 
 		/// <summary>
 		/// The role (1 Admin, 2 Writer, 3 Viewer) of a login in a database, or -1 when it may not
-		/// connect to it, looked up with Windows authentication.
+		/// connect to it (or it is gone), looked up with Windows authentication.
 		/// </summary>
 		public static int GetLoginDatabaseRole(string serverName, string login, string databaseName)
 		{
-			return SqlServer.GetDatabaseRole(serverName, "", "", databaseName, login);
+			try
+			{
+				return SqlServer.GetDatabaseRole(serverName, "", "", databaseName, login);
+			}
+			catch (Exception)
+			{
+				return -1;
+			}
 		}
 
 		/// <summary>

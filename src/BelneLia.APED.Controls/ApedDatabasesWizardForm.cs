@@ -70,7 +70,7 @@ namespace BelneLia.APED.Controls
             this.SuspendLayout();
             this.txtDatabaseName = AddField("&Database name:", "txtDatabaseName", 0);
             this.txtServer = AddField("&Server:", "txtServer", 1);
-            this.txtUser = AddField("&User name (empty: Windows):", "txtUser", 2);
+            this.txtUser = AddField("&User name:", "txtUser", 2);
             this.txtPassword = AddField("&Password:", "txtPassword", 3);
             this.txtPassword.PasswordChar = '*';
             this.txtCreatorPassword = AddField("&Creator password:", "txtCreatorPassword", 4);
@@ -205,10 +205,17 @@ namespace BelneLia.APED.Controls
             get { return myApedDatabase; }
         }
 
+        /// <summary>
+        /// The database the node created, which is also the wizard's ApedDatabase's.
+        /// </summary>
         public IDatabase Database
         {
             get { return myDatabase; }
-            set { myDatabase = value; }
+            set
+            {
+                myDatabase = value;
+                myApedDatabase.Database = value;
+            }
         }
 
         /// <summary>

@@ -65,7 +65,7 @@ namespace BelneLia.APED.Controls
             this.Controls.Add(this.btnBrowse);
             this.txtDatabaseName = AddField("New &database name:", "txtDatabaseName", 1);
             this.txtServer = AddField("&Server:", "txtServer", 2);
-            this.txtUser = AddField("&User name (empty: Windows):", "txtUser", 3);
+            this.txtUser = AddField("&User name:", "txtUser", 3);
             this.txtPassword = AddField("&Password:", "txtPassword", 4);
             this.txtPassword.PasswordChar = '*';
 
