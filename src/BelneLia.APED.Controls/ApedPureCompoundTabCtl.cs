@@ -13,7 +13,7 @@ namespace BelneLia.APED.Controls
 
         public ApedPureCompoundTabCtl()
         {
-            throw new NotImplementedException("Job 20 (compound node) is not implemented yet.");
+            throw new NotSupportedException("Pure and interaction compound nodes (no job) are not implemented yet.");
         }
 
         #endregion

@@ -107,10 +107,16 @@ namespace ApedDataManager.Tests
             return true;
         }
 
+        /// <summary>
+        /// Disposes the forms answered, as they are closed by now: Mono gives a dialog the active
+        /// form as owner, and an owned form left to the finalizer fails at the end of the run.
+        /// </summary>
         public void Dispose()
         {
             myTimer.Stop();
             myTimer.Dispose();
+            foreach (Form form in myAnswered)
+                form.Dispose();
         }
     }
 }
