@@ -143,129 +143,105 @@ namespace ApedDataManager.Tests
         [Fact]
         public void Job18_CreateNewCompoundsAddsTheCompoundToTheDatabaseAndTheSelection()
         {
-            bool runAdmin = GlobalControl.runAdmin;
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                try
+                GlobalControl.runAdmin = true;
+                CompoundsNode compounds = Open(session, database);
+                using (Dialogs dialogs = new Dialogs(form =>
                 {
-                    GlobalControl.runAdmin = true;
-                    CompoundsNode compounds = Open(session, database);
-                    using (Dialogs dialogs = new Dialogs(form =>
-                    {
-                        if (!(form is ApedCompoundsWizardForm))
-                            return false;
-                        ((DataGridView)Dialogs.Find(form, "dgvCompounds")).Rows.Add("PROPANE", "C3H8", "C3H8", "74-98-6");
-                        return Dialogs.Click(form, "btnFinish");
-                    }))
-                    {
-                        Session.Menu(compounds, "&Create New Compounds...");
-                        Assert.Empty(dialogs.Messages);
-                    }
+                    if (!(form is ApedCompoundsWizardForm))
+                        return false;
+                    ((DataGridView)Dialogs.Find(form, "dgvCompounds")).Rows.Add("PROPANE", "C3H8", "C3H8", "74-98-6");
+                    return Dialogs.Click(form, "btnFinish");
+                }))
+                {
+                    Session.Menu(compounds, "&Create New Compounds...");
+                    Assert.Empty(dialogs.Messages);
+                }
 
-                    ICompound compound = FindByName(database, "PROPANE");
-                    Assert.NotNull(compound);
-                    Assert.Equal("C3H8", compound.Compound2Name);
-                    Assert.Equal("74-98-6", compound.Compound4Name);
-                    Assert.Equal(new[] { "PROPANE" }, Tree(compounds));
-                }
-                finally
-                {
-                    GlobalControl.runAdmin = runAdmin;
-                }
+                ICompound compound = FindByName(database, "PROPANE");
+                Assert.NotNull(compound);
+                Assert.Equal("C3H8", compound.Compound2Name);
+                Assert.Equal("74-98-6", compound.Compound4Name);
+                Assert.Equal(new[] { "PROPANE" }, Tree(compounds));
             }
         }
 
         [Fact]
         public void Job19_IdentifierAndGlobalPropertyAddedInTheManagerAreInTheDatabase()
         {
-            bool runAdmin = GlobalControl.runAdmin;
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                try
+                GlobalControl.runAdmin = true;
+                CompoundsNode compounds = Open(session, database);
+                using (Dialogs dialogs = new Dialogs(form =>
                 {
-                    GlobalControl.runAdmin = true;
-                    CompoundsNode compounds = Open(session, database);
-                    using (Dialogs dialogs = new Dialogs(form =>
-                    {
-                        if (!(form is ApedIdentifiersAndGlobalPropertiesManagerForm))
-                            return false;
-                        Dialogs.Find(form, "txtIdentifier").Text = "SMILES";
-                        ((Button)Dialogs.Find(form, "btnAddIdentifier")).PerformClick();
-                        ((TabControl)Dialogs.Find(form, "tcManager")).SelectedIndex = 1;
-                        Dialogs.Find(form, "txtPropertyName").Text = "DHFORM";
-                        Dialogs.Find(form, "txtPropertyDescription").Text = "Heat of formation";
-                        ((Button)Dialogs.Find(form, "btnAddProperty")).PerformClick();
-                        return Dialogs.Click(form, "btnClose");
-                    }))
-                    {
-                        Session.Menu(compounds, "&Compound Identifiers and Global Properties...");
-                        Assert.Empty(dialogs.Messages);
-                    }
+                    if (!(form is ApedIdentifiersAndGlobalPropertiesManagerForm))
+                        return false;
+                    Dialogs.Find(form, "txtIdentifier").Text = "SMILES";
+                    ((Button)Dialogs.Find(form, "btnAddIdentifier")).PerformClick();
+                    ((TabControl)Dialogs.Find(form, "tcManager")).SelectedIndex = 1;
+                    Dialogs.Find(form, "txtPropertyName").Text = "DHFORM";
+                    Dialogs.Find(form, "txtPropertyDescription").Text = "Heat of formation";
+                    ((Button)Dialogs.Find(form, "btnAddProperty")).PerformClick();
+                    return Dialogs.Click(form, "btnClose");
+                }))
+                {
+                    Session.Menu(compounds, "&Compound Identifiers and Global Properties...");
+                    Assert.Empty(dialogs.Messages);
+                }
 
-                    SqlServerDatabase connection = Connect(database);
-                    ICollection identifiers = null;
-                    connection.CompoundManager.GetAllIdentifiers(ref identifiers);
-                    Assert.Contains("SMILES", identifiers.Cast<IIdentifier>().Select(identifier => identifier.Name));
-                    ICollection properties = null;
-                    connection.PropertyManager.GetAllProperties(null, false, ref properties);
-                    IProperty property = Assert.Single(properties.Cast<IProperty>());
-                    Assert.Equal(new[] { "DHFORM", "Heat of formation", "GLOBAL" }, new[] { property.Name, property.Description, property.Kind });
-                }
-                finally
-                {
-                    GlobalControl.runAdmin = runAdmin;
-                }
+                SqlServerDatabase connection = Connect(database);
+                ICollection identifiers = null;
+                connection.CompoundManager.GetAllIdentifiers(ref identifiers);
+                Assert.Contains("SMILES", identifiers.Cast<IIdentifier>().Select(identifier => identifier.Name));
+                ICollection properties = null;
+                connection.PropertyManager.GetAllProperties(null, false, ref properties);
+                IProperty property = Assert.Single(properties.Cast<IProperty>());
+                Assert.Equal(new[] { "DHFORM", "Heat of formation", "GLOBAL" }, new[] { property.Name, property.Description, property.Kind });
             }
         }
 
         [Fact]
         public void Job20_CompoundPaneShowsItsGlobalPropertyValueAndDeleteRemovesTheCompound()
         {
-            bool runAdmin = GlobalControl.runAdmin;
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                try
+                GlobalControl.runAdmin = true;
+                ICompound water = AddCompound(database, "WATER", "H2O");
+                SqlServerDatabase connection = Connect(database);
+                connection.CompoundManager.AddGlobalProperty("MW", "Molecular weight");
+                ICollection properties = null;
+                connection.PropertyManager.GetAllProperties(null, false, ref properties);
+                new CompoundPropertyGateway().SetGlobalPropertyValue(connection, water, properties.Cast<IProperty>().Single(), 1, "18.015");
+                CompoundsNode compounds = Open(session, database);
+                compounds.CompoundsAdded(new ArrayList { new DbankCompound(water) });
+                CompoundNode node = (CompoundNode)Assert.Single(compounds.Children);
+
+                Assert.True(node.InitOcx(new OcxHost()));
+                DataGridViewRow row = ((DataGridView)Dialogs.Find(node.UserControl, "dgvGlobalProperties")).Rows[0];
+                Assert.Equal(new object[] { "MW", 1, "18.015" }, new[] { row.Cells[0].Value, row.Cells[1].Value, row.Cells[2].Value });
+
+                // An edited value becomes a pending change when the node is left.
+                row.Cells[2].Value = "18.02";
+                node.OnDeselectScope();
+                SortedList apedDatabases = (SortedList)typeof(ApedDataManagerSnapIn).GetField("myApedDatabases", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                ApedChangedProperty change = (ApedChangedProperty)Assert.Single(((IApedDatabase)apedDatabases[database.Name]).AllChangedProperties.Values);
+                Assert.Equal(new[] { "MW", "18.015", "18.02" }, new[] { change.Property.Name, change.OldValue, change.NewValue });
+
+                using (Dialogs dialogs = new Dialogs(null))
                 {
-                    GlobalControl.runAdmin = true;
-                    ICompound water = AddCompound(database, "WATER", "H2O");
-                    SqlServerDatabase connection = Connect(database);
-                    connection.CompoundManager.AddGlobalProperty("MW", "Molecular weight");
-                    ICollection properties = null;
-                    connection.PropertyManager.GetAllProperties(null, false, ref properties);
-                    new CompoundPropertyGateway().SetGlobalPropertyValue(connection, water, properties.Cast<IProperty>().Single(), 1, "18.015");
-                    CompoundsNode compounds = Open(session, database);
-                    compounds.CompoundsAdded(new ArrayList { new DbankCompound(water) });
-                    CompoundNode node = (CompoundNode)Assert.Single(compounds.Children);
-
-                    Assert.True(node.InitOcx(new OcxHost()));
-                    DataGridViewRow row = ((DataGridView)Dialogs.Find(node.UserControl, "dgvGlobalProperties")).Rows[0];
-                    Assert.Equal(new object[] { "MW", 1, "18.015" }, new[] { row.Cells[0].Value, row.Cells[1].Value, row.Cells[2].Value });
-
-                    // An edited value becomes a pending change when the node is left.
-                    row.Cells[2].Value = "18.02";
-                    node.OnDeselectScope();
-                    SortedList apedDatabases = (SortedList)typeof(ApedDataManagerSnapIn).GetField("myApedDatabases", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                    ApedChangedProperty change = (ApedChangedProperty)Assert.Single(((IApedDatabase)apedDatabases[database.Name]).AllChangedProperties.Values);
-                    Assert.Equal(new[] { "MW", "18.015", "18.02" }, new[] { change.Property.Name, change.OldValue, change.NewValue });
-
-                    using (Dialogs dialogs = new Dialogs(null))
-                    {
-                        dialogs.MessageAnswer = DialogResult.Yes;
-                        Session.Menu(node, "&Delete...");
-                        Assert.StartsWith("Are you sure you want to permamnently delete Compound WATER", Assert.Single(dialogs.Messages));
-                    }
-                    Assert.Null(FindByName(database, "WATER"));
-                    Assert.Empty(compounds.Children);
-                    Assert.True(compounds.InitOcx(new OcxHost()));
-                    Assert.Empty(Pane(compounds));
+                    dialogs.MessageAnswer = DialogResult.Yes;
+                    Session.Menu(node, "&Delete...");
+                    Assert.StartsWith("Are you sure you want to permamnently delete Compound WATER", Assert.Single(dialogs.Messages));
                 }
-                finally
-                {
-                    GlobalControl.runAdmin = runAdmin;
-                }
+                Assert.Null(FindByName(database, "WATER"));
+                Assert.Empty(compounds.Children);
+                Assert.True(compounds.InitOcx(new OcxHost()));
+                Assert.Empty(Pane(compounds));
             }
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -11,7 +10,6 @@ using BelneLia.APED.ApedDataProvider;
 using BelneLia.APED.Controls;
 using Ironring.Management.MMC;
 using Ironring.Management.UI;
-using SqlServerStandIn;
 using Xunit;
 
 namespace ApedDataManager.Tests
@@ -32,15 +30,6 @@ namespace ApedDataManager.Tests
             "INSERT INTO properties (name, kind) VALUES ('TC', 'PURE'), ('PC', 'PURE');" +
             "INSERT INTO property_values (databank_id, property_id, compound1_id, value) VALUES (1, 1, 1, 647.1), (1, 2, 1, 220.6), (2, 2, 1, 999);";
 
-        private static object Sql(TestDatabase database, string sql)
-        {
-            using (DbConnection connection = SqlServer.OpenConnection(Session.Server, null, null, database.Name))
-            using (DbCommand command = connection.CreateCommand())
-            {
-                command.CommandText = sql;
-                return command.ExecuteScalar();
-            }
-        }
 
         /// <summary>
         /// The databanks as a fresh connection reads them: name to description.
@@ -79,134 +68,110 @@ namespace ApedDataManager.Tests
         [Fact]
         public void Job23_CreateNewDatabanksAddsTheDatabankToPaneTreeAndDatabase()
         {
-            bool runAdmin = GlobalControl.runAdmin;
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                try
-                {
-                    Sql(database, Seed);
-                    DatabanksNode databanks = Open(session, database);
-                    Assert.True(databanks.InitOcx(new OcxHost()));
+                database.Sql(Seed);
+                DatabanksNode databanks = Open(session, database);
+                Assert.True(databanks.InitOcx(new OcxHost()));
 
-                    bool create = false;
-                    using (Dialogs dialogs = new Dialogs(form =>
-                    {
-                        if (!(form is ApedDatabanksWizardForm))
-                            return false;
-                        create = ((RadioButton)Dialogs.Find(form, "rbCreateDBStructure")).Checked;
-                        Dialogs.Find(form, "txtName").Text = "NEWBANK";
-                        Dialogs.Find(form, "txtDescription").Text = "A new bank";
-                        ((CheckBox)Dialogs.Find(form, "chkPure")).Checked = true;
-                        return Dialogs.Click(form, "btnFinish");
-                    }))
-                    {
-                        Session.Menu(databanks, "&Create New Databanks...");
-                        Assert.True(create);
-                        Assert.Equal(new[] { "ApedDatabanksWizardForm" }, dialogs.Forms);
-                        Assert.Empty(dialogs.Messages);
-                    }
-
-                    ListView list = (ListView)Dialogs.Find(databanks.UserControl, "lvDatabanks");
-                    Assert.Equal(new[] { "NEWBANK", "SOURCE", "TARGET" }, list.Items.Cast<ListViewItem>().Select(item => item.Text));
-                    Assert.Equal("A new bank", list.Items[0].SubItems[1].Text);
-                    Assert.Equal("PURE", list.Items[1].SubItems[2].Text);
-                    Assert.Equal(new[] { "NEWBANK", "SOURCE", "TARGET" }, databanks.Children.Cast<BaseNode>().Select(node => node.DisplayName));
-                    Assert.Equal("A new bank", Databanks(database)["NEWBANK"]);
-                    Assert.Equal(1L, Sql(database, "SELECT count(*) FROM sundry_data WHERE name = 'PURE_NEWBANK'"));
-                }
-                finally
+                bool create = false;
+                using (Dialogs dialogs = new Dialogs(form =>
                 {
-                    GlobalControl.runAdmin = runAdmin;
+                    if (!(form is ApedDatabanksWizardForm))
+                        return false;
+                    create = ((RadioButton)Dialogs.Find(form, "rbCreateDBStructure")).Checked;
+                    Dialogs.Find(form, "txtName").Text = "NEWBANK";
+                    Dialogs.Find(form, "txtDescription").Text = "A new bank";
+                    ((CheckBox)Dialogs.Find(form, "chkPure")).Checked = true;
+                    return Dialogs.Click(form, "btnFinish");
+                }))
+                {
+                    Session.Menu(databanks, "&Create New Databanks...");
+                    Assert.True(create);
+                    Assert.Equal(new[] { "ApedDatabanksWizardForm" }, dialogs.Forms);
+                    Assert.Empty(dialogs.Messages);
                 }
+
+                ListView list = (ListView)Dialogs.Find(databanks.UserControl, "lvDatabanks");
+                Assert.Equal(new[] { "NEWBANK", "SOURCE", "TARGET" }, list.Items.Cast<ListViewItem>().Select(item => item.Text));
+                Assert.Equal("A new bank", list.Items[0].SubItems[1].Text);
+                Assert.Equal("PURE", list.Items[1].SubItems[2].Text);
+                Assert.Equal(new[] { "NEWBANK", "SOURCE", "TARGET" }, databanks.Children.Cast<BaseNode>().Select(node => node.DisplayName));
+                Assert.Equal("A new bank", Databanks(database)["NEWBANK"]);
+                Assert.Equal(1L, database.Sql("SELECT count(*) FROM sundry_data WHERE name = 'PURE_NEWBANK'"));
             }
         }
 
         [Fact]
         public void Job24_ScriptOfOneDatabankAddsItsValuesToAnotherKeepingValuesThere()
         {
-            bool runAdmin = GlobalControl.runAdmin;
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                try
+                database.Sql(Seed);
+                DatabanksNode databanks = Open(session, database);
+                string script = Path.Combine(session.Folder, database.Name + "-SOURCE.aprdts");
+
+                bool merge = false;
+                using (Dialogs dialogs = new Dialogs(form =>
                 {
-                    Sql(database, Seed);
-                    DatabanksNode databanks = Open(session, database);
-                    string script = Path.Combine(session.Folder, database.Name + "-SOURCE.aprdts");
-
-                    bool merge = false;
-                    using (Dialogs dialogs = new Dialogs(form =>
-                    {
-                        if (!(form is ApedDatabanksWizardForm))
-                            return false;
-                        merge = ((RadioButton)Dialogs.Find(form, "rbAddAndChangeDatabanks")).Checked && !Dialogs.Find(form, "cboDatabank").Enabled;
-                        Dialogs.Find(form, "txtScriptFile").Text = script;
-                        return Dialogs.Click(form, "btnFinish");
-                    }))
-                    {
-                        Session.Menu(Child(databanks, "SOURCE"), "&Create Databank Script File...");
-                        Assert.True(File.Exists(script));
-                        Assert.Contains("successfully created", Assert.Single(dialogs.Messages));
-
-                        Session.Menu(Child(databanks, "TARGET"), "&Add Data Using Script File...");
-                        Assert.True(merge);
-                        Assert.Equal(new[] { "ApedDatabanksWizardForm" }, dialogs.Forms);
-                        Assert.Single(dialogs.Messages);
-                    }
-
-                    // TC is copied; PC, already in TARGET, is kept (overwrite-data=no).
-                    Assert.Equal(647.1, Sql(database, "SELECT value FROM property_values WHERE databank_id = 2 AND property_id = 1"));
-                    Assert.Equal(999.0, Sql(database, "SELECT value FROM property_values WHERE databank_id = 2 AND property_id = 2"));
-                    Assert.Equal(4L, Sql(database, "SELECT count(*) FROM property_values"));
-                }
-                finally
+                    if (!(form is ApedDatabanksWizardForm))
+                        return false;
+                    merge = ((RadioButton)Dialogs.Find(form, "rbAddAndChangeDatabanks")).Checked && !Dialogs.Find(form, "cboDatabank").Enabled;
+                    Dialogs.Find(form, "txtScriptFile").Text = script;
+                    return Dialogs.Click(form, "btnFinish");
+                }))
                 {
-                    GlobalControl.runAdmin = runAdmin;
+                    Session.Menu(Child(databanks, "SOURCE"), "&Create Databank Script File...");
+                    Assert.True(File.Exists(script));
+                    Assert.Contains("successfully created", Assert.Single(dialogs.Messages));
+
+                    Session.Menu(Child(databanks, "TARGET"), "&Add Data Using Script File...");
+                    Assert.True(merge);
+                    Assert.Equal(new[] { "ApedDatabanksWizardForm" }, dialogs.Forms);
+                    Assert.Single(dialogs.Messages);
                 }
+
+                // TC is copied; PC, already in TARGET, is kept (overwrite-data=no).
+                Assert.Equal(647.1, database.Sql("SELECT value FROM property_values WHERE databank_id = 2 AND property_id = 1"));
+                Assert.Equal(999.0, database.Sql("SELECT value FROM property_values WHERE databank_id = 2 AND property_id = 2"));
+                Assert.Equal(4L, database.Sql("SELECT count(*) FROM property_values"));
             }
         }
 
         [Fact]
         public void Job24_ChangedDescriptionIsSavedAndDeleteRemovesTheDatabankUnlessAnsweredNo()
         {
-            bool runAdmin = GlobalControl.runAdmin;
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                try
+                database.Sql(Seed);
+                DatabanksNode databanks = Open(session, database);
+                DatabankNode target = Child(databanks, "TARGET");
+                Assert.True(target.InitOcx(new OcxHost()));
+                ListView pure = (ListView)Dialogs.Find(target.UserControl, "lvPure");
+                Assert.Equal(new[] { "PC" }, pure.Items.Cast<ListViewItem>().Select(item => item.Text));
+
+                Session.Menu(target, "&Change Databank Description...");
+                Dialogs.Find(target.UserControl, "txtDescription").Text = "Changed";
+                ((Button)Dialogs.Find(target.UserControl, "btnSaveDescription")).PerformClick();
+                Assert.Equal("Changed", Databanks(database)["TARGET"]);
+
+                using (Dialogs dialogs = new Dialogs(null))
                 {
-                    Sql(database, Seed);
-                    DatabanksNode databanks = Open(session, database);
-                    DatabankNode target = Child(databanks, "TARGET");
-                    Assert.True(target.InitOcx(new OcxHost()));
-                    ListView pure = (ListView)Dialogs.Find(target.UserControl, "lvPure");
-                    Assert.Equal(new[] { "PC" }, pure.Items.Cast<ListViewItem>().Select(item => item.Text));
+                    dialogs.MessageAnswer = DialogResult.No;
+                    Session.Menu(target, "&Delete...");
+                    Assert.StartsWith("Are you sure you want to permamnently delete Databank TARGET", Assert.Single(dialogs.Messages));
+                    Assert.Contains(target, databanks.Children.Cast<BaseNode>());
+                    Assert.Equal(new[] { "SOURCE", "TARGET" }, Databanks(database).Keys.OrderBy(name => name));
 
-                    Session.Menu(target, "&Change Databank Description...");
-                    Dialogs.Find(target.UserControl, "txtDescription").Text = "Changed";
-                    ((Button)Dialogs.Find(target.UserControl, "btnSaveDescription")).PerformClick();
-                    Assert.Equal("Changed", Databanks(database)["TARGET"]);
-
-                    using (Dialogs dialogs = new Dialogs(null))
-                    {
-                        dialogs.MessageAnswer = DialogResult.No;
-                        Session.Menu(target, "&Delete...");
-                        Assert.StartsWith("Are you sure you want to permamnently delete Databank TARGET", Assert.Single(dialogs.Messages));
-                        Assert.Contains(target, databanks.Children.Cast<BaseNode>());
-                        Assert.Equal(new[] { "SOURCE", "TARGET" }, Databanks(database).Keys.OrderBy(name => name));
-
-                        dialogs.MessageAnswer = DialogResult.Yes;
-                        Session.Menu(target, "&Delete...");
-                        Assert.Equal(2, dialogs.Messages.Count);
-                        Assert.Equal(new[] { "SOURCE" }, databanks.Children.Cast<BaseNode>().Select(node => node.DisplayName));
-                        Assert.Equal(new[] { "SOURCE" }, Databanks(database).Keys);
-                        Assert.Equal(2L, Sql(database, "SELECT count(*) FROM property_values"));
-                    }
-                }
-                finally
-                {
-                    GlobalControl.runAdmin = runAdmin;
+                    dialogs.MessageAnswer = DialogResult.Yes;
+                    Session.Menu(target, "&Delete...");
+                    Assert.Equal(2, dialogs.Messages.Count);
+                    Assert.Equal(new[] { "SOURCE" }, databanks.Children.Cast<BaseNode>().Select(node => node.DisplayName));
+                    Assert.Equal(new[] { "SOURCE" }, Databanks(database).Keys);
+                    Assert.Equal(2L, database.Sql("SELECT count(*) FROM property_values"));
                 }
             }
         }

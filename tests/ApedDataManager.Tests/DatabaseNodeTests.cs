@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Data.Common;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -59,15 +58,6 @@ namespace ApedDataManager.Tests
             return list.Items.Cast<ListViewItem>().Single(item => item.Text == name).SubItems[1].Text;
         }
 
-        private static void Execute(TestDatabase database, string sql)
-        {
-            using (DbConnection connection = SqlServer.OpenConnection(Session.Server, null, null, database.Name))
-            using (DbCommand command = connection.CreateCommand())
-            {
-                command.CommandText = sql;
-                command.ExecuteNonQuery();
-            }
-        }
 
         [Fact]
         public void Job11_ExpandingGivesTheThreeChildrenAndThePaneShowsTheDatabase()
@@ -75,7 +65,7 @@ namespace ApedDataManager.Tests
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                Execute(database, "INSERT INTO databanks (name) VALUES ('DB1'), ('DB2'); INSERT INTO properties (name, kind) VALUES ('MW', 'GLOBAL'), ('PL', 'PURE');" +
+                database.Sql("INSERT INTO databanks (name) VALUES ('DB1'), ('DB2'); INSERT INTO properties (name, kind) VALUES ('MW', 'GLOBAL'), ('PL', 'PURE');" +
                     " UPDATE database_properties SET description = 'Plant data', data_version = '7.1'");
                 DatabaseNode node = Open(session, database, "", "");
 

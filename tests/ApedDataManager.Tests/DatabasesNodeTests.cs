@@ -173,38 +173,28 @@ namespace ApedDataManager.Tests
         [Fact]
         public void Rules_DatabaseNodeRolesFollowTheRegisteredLogin()
         {
-            bool runAdmin = GlobalControl.runAdmin;
-            string currentLogin = GlobalControl.currentLogin;
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                try
-                {
-                    SqlServer.AddDatabaseRole(Session.Server, "", "", database.Name, "aped_user", "db_datareader");
-                    session.Register("admin_" + database.Name, database.Name, "aped_admin", "aped_admin_pwd");
-                    session.Register("user_" + database.Name, database.Name, "aped_user", "aped_user_pwd");
-                    // An administrator's console, whose Windows login is a plain one: the
-                    // registered logins decide.
-                    GlobalControl.runAdmin = true;
-                    GlobalControl.currentLogin = "aped_user";
-                    session.Start();
+                SqlServer.AddDatabaseRole(Session.Server, "", "", database.Name, "aped_user", "db_datareader");
+                session.Register("admin_" + database.Name, database.Name, "aped_admin", "aped_admin_pwd");
+                session.Register("user_" + database.Name, database.Name, "aped_user", "aped_user_pwd");
+                // An administrator's console, whose Windows login is a plain one: the
+                // registered logins decide.
+                GlobalControl.runAdmin = true;
+                GlobalControl.currentLogin = "aped_user";
+                session.Start();
 
-                    session.Root.OnExpand();
+                session.Root.OnExpand();
 
-                    DatabaseNode[] nodes = session.Root.Children.Cast<DatabaseNode>().OrderBy(node => node.DisplayName).ToArray();
-                    Assert.Equal(new[] { "admin_" + database.Name, "user_" + database.Name }, nodes.Select(node => node.DisplayName));
-                    // An administrator's node offers the edit and delete commands; a reader's does not.
-                    Func<DatabaseNode, string[]> tasks = node => node.m_MenuItems.Cast<MenuItem>()
-                        .Where(item => item.Name == "&Delete..." || item.Name == "&Change Database Description...")
-                        .Select(item => item.Name).ToArray();
-                    Assert.Equal(new[] { "&Delete...", "&Change Database Description..." }, tasks(nodes[0]));
-                    Assert.Empty(tasks(nodes[1]));
-                }
-                finally
-                {
-                    GlobalControl.runAdmin = runAdmin;
-                    GlobalControl.currentLogin = currentLogin;
-                }
+                DatabaseNode[] nodes = session.Root.Children.Cast<DatabaseNode>().OrderBy(node => node.DisplayName).ToArray();
+                Assert.Equal(new[] { "admin_" + database.Name, "user_" + database.Name }, nodes.Select(node => node.DisplayName));
+                // An administrator's node offers the edit and delete commands; a reader's does not.
+                Func<DatabaseNode, string[]> tasks = node => node.m_MenuItems.Cast<MenuItem>()
+                    .Where(item => item.Name == "&Delete..." || item.Name == "&Change Database Description...")
+                    .Select(item => item.Name).ToArray();
+                Assert.Equal(new[] { "&Delete...", "&Change Database Description..." }, tasks(nodes[0]));
+                Assert.Empty(tasks(nodes[1]));
             }
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Data.Common;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -9,7 +8,6 @@ using BelneLia.APED.ApedDataManager;
 using BelneLia.APED.Controls;
 using Ironring.Management.MMC;
 using Ironring.Management.UI;
-using SqlServerStandIn;
 using Xunit;
 
 namespace ApedDataManager.Tests
@@ -30,15 +28,6 @@ namespace ApedDataManager.Tests
             "INSERT INTO properties (property_id, name, kind, unit_id) VALUES (1, 'TC', 'PURE', 1), (2, 'NRTL', 'BINARY', NULL);" +
             "INSERT INTO property_values (databank_id, property_id, compound1_id, compound2_id, value) VALUES (1, 1, 1, 0, 647.1), (2, 1, 1, 0, 650), (1, 2, 1, 2, 0.3);";
 
-        private static object Sql(TestDatabase database, string sql)
-        {
-            using (DbConnection connection = SqlServer.OpenConnection(Session.Server, null, null, database.Name))
-            using (DbCommand command = connection.CreateCommand())
-            {
-                command.CommandText = sql;
-                return command.ExecuteScalar();
-            }
-        }
 
         /// <summary>
         /// The database registered and expanded, its data filled in first when given.
@@ -46,7 +35,7 @@ namespace ApedDataManager.Tests
         private static DatabaseNode Open(Session session, TestDatabase database, string data)
         {
             if (data != null)
-                Sql(database, data);
+                database.Sql(data);
             session.Register(database.Name, database.Name, "", "");
             session.Start();
             session.Root.OnExpand();
@@ -100,7 +89,7 @@ namespace ApedDataManager.Tests
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                Sql(database, "INSERT INTO units (name) VALUES ('K')");
+                database.Sql("INSERT INTO units (name) VALUES ('K')");
                 DatabaseNode databaseNode = Open(session, database, null);
                 PropertiesAndParametersNode node = Child<PropertiesAndParametersNode>(databaseNode);
                 Assert.True(node.InitOcx(new OcxHost()));
@@ -122,7 +111,7 @@ namespace ApedDataManager.Tests
                         Assert.Empty(dialogs.Messages);
                     }
                     // Cancel changes nothing; OK adds the property.
-                    Assert.Equal(button == "btnOK" ? "TC PURE K" : null, Sql(database, "SELECT p.name || ' ' || p.kind || ' ' || u.name FROM properties p JOIN units u ON u.unit_id = p.unit_id"));
+                    Assert.Equal(button == "btnOK" ? "TC PURE K" : null, database.Sql("SELECT p.name || ' ' || p.kind || ' ' || u.name FROM properties p JOIN units u ON u.unit_id = p.unit_id"));
                 }
 
                 ICollection properties = null;
@@ -191,11 +180,11 @@ namespace ApedDataManager.Tests
                 {
                     Session.Menu(databaseNode, "&View Pending Changes...");
                     Assert.Equal(new[] { "BANK1 WATER TC 647.1 647.3" }, listed);
-                    Assert.Equal(647.1, Sql(database, "SELECT value FROM property_values WHERE databank_id = 1 AND property_id = 1"));
+                    Assert.Equal(647.1, database.Sql("SELECT value FROM property_values WHERE databank_id = 1 AND property_id = 1"));
 
                     Session.Menu(node, "&Submit Pending Changes...");
                     Assert.Equal(new[] { "ApedViewChangesForm", "ApedSubmitForm" }, dialogs.Forms);
-                    Assert.Equal(647.3, Sql(database, "SELECT value FROM property_values WHERE databank_id = 1 AND property_id = 1"));
+                    Assert.Equal(647.3, database.Sql("SELECT value FROM property_values WHERE databank_id = 1 AND property_id = 1"));
 
                     // With none pending, the code's message.
                     Session.Menu(Child<CompoundsNode>(databaseNode), "&View Pending Changes...");

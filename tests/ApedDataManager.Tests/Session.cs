@@ -27,6 +27,8 @@ namespace ApedDataManager.Tests
 
         private readonly string myFolder = Path.Combine(Path.GetTempPath(), "h5test_" + Guid.NewGuid().ToString("N"));
         private readonly string myOldConfigPath = GlobalControl.defaultConfigurationFilePath;
+        private readonly bool myOldRunAdmin = GlobalControl.runAdmin;
+        private readonly string myOldCurrentLogin = GlobalControl.currentLogin;
         private readonly Dictionary<string, object> myOldSettings = new Dictionary<string, object>();
         private readonly List<string> myRegistrations = new List<string>();
 
@@ -138,6 +140,8 @@ namespace ApedDataManager.Tests
             ClearSnapinState();
             GlobalControl.iSkip = 0;
             GlobalControl.defaultConfigurationFilePath = myOldConfigPath;
+            GlobalControl.runAdmin = myOldRunAdmin;
+            GlobalControl.currentLogin = myOldCurrentLogin;
             foreach (KeyValuePair<string, object> setting in myOldSettings)
                 Setting(setting.Key, setting.Value);
             Directory.Delete(myFolder, true);
@@ -175,6 +179,19 @@ namespace ApedDataManager.Tests
                 parameter.Value = version;
                 command.Parameters.Add(parameter);
                 command.ExecuteNonQuery();
+            }
+        }
+
+        /// <summary>
+        /// Runs SQL on the database as the OS login; the first value of its result.
+        /// </summary>
+        public object Sql(string sql)
+        {
+            using (DbConnection connection = SqlServer.OpenConnection(Session.Server, null, null, Name))
+            using (DbCommand command = connection.CreateCommand())
+            {
+                command.CommandText = sql;
+                return command.ExecuteScalar();
             }
         }
 
