@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 using SqlServerStandIn;
 
@@ -96,11 +95,7 @@ namespace BelneLia.APED.AspenProperties
 			this.Name = "ApRestoreDB";
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "Restore Databases";
-			Stream icon = typeof(ApRestoreDB).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-			if (icon != null)
-			{
-				this.Icon = new Icon(icon);
-			}
+			BelneLia.APED.Controls.ApedApplication.SetApplicationIcon(this);
 			this.ResumeLayout(false);
 		}
 		#endregion

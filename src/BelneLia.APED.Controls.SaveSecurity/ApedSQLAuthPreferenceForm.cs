@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace BelneLia.APED.Controls.SaveSecurity
@@ -84,11 +83,7 @@ namespace BelneLia.APED.Controls.SaveSecurity
 			this.Name = "ApedSQLAuthPreferenceForm";
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "Select User Authentication Method";
-			Stream icon = typeof(ApedSQLAuthPreferenceForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-			if (icon != null)
-			{
-				this.Icon = new Icon(icon);
-			}
+			ApedApplication.SetApplicationIcon(this);
 			this.ResumeLayout(false);
 		}
 		#endregion

@@ -47,6 +47,18 @@ namespace BelneLia.APED.Controls
 		}
 
 		/// <summary>
+		/// Gives a form the application's icon (the embedded Application.ico).
+		/// </summary>
+		public static void SetApplicationIcon(Form form)
+		{
+			Stream icon = typeof(ApedApplication).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
+			if (icon != null)
+			{
+				form.Icon = new System.Drawing.Icon(icon);
+			}
+		}
+
+		/// <summary>
 		/// Closes the help viewers that APEDHtmlHelpDisplay started and that are still open.
 		/// </summary>
 		public static void APEDHtmlHelpClose()

@@ -108,11 +108,7 @@ namespace BelneLia.APED.Controls
             this.Name = "ApedBackupDatabaseForm";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Backup Database";
-            Stream icon = typeof(ApedBackupDatabaseForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-            if (icon != null)
-            {
-                this.Icon = new Icon(icon);
-            }
+            ApedApplication.SetApplicationIcon(this);
             this.ResumeLayout(false);
         }
 

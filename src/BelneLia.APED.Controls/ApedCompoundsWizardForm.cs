@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace BelneLia.APED.Controls
@@ -92,11 +91,7 @@ namespace BelneLia.APED.Controls
 			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "Create New Compounds";
-			Stream icon = typeof(ApedCompoundsWizardForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-			if (icon != null)
-			{
-				this.Icon = new Icon(icon);
-			}
+			ApedApplication.SetApplicationIcon(this);
 			this.ResumeLayout(false);
 		}
 

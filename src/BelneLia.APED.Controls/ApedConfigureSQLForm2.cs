@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace BelneLia.APED.Controls
@@ -117,11 +116,7 @@ namespace BelneLia.APED.Controls
             this.Name = "ApedConfigureSQLForm2";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Configure SQL Server";
-            Stream icon = typeof(ApedConfigureSQLForm2).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-            if (icon != null)
-            {
-                this.Icon = new Icon(icon);
-            }
+            ApedApplication.SetApplicationIcon(this);
             this.ResumeLayout(false);
         }
 

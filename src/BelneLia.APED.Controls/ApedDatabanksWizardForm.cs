@@ -204,11 +204,7 @@ namespace BelneLia.APED.Controls
             this.Name = "ApedDatabanksWizardForm";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Manage Databanks";
-            Stream icon = typeof(ApedDatabanksWizardForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-            if (icon != null)
-            {
-                this.Icon = new Icon(icon);
-            }
+            ApedApplication.SetApplicationIcon(this);
             this.ResumeLayout(false);
         }
 

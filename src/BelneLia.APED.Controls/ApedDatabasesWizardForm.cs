@@ -49,7 +49,10 @@ namespace BelneLia.APED.Controls
             txtLogFile.Text = Path.Combine(Path.Combine(Path.GetDirectoryName(configurationFile), "Logs"), "CreateDatabase.log");
         }
 
-        private TextBox AddField(string label, string name, int row)
+        /// <summary>
+        /// Adds a labelled text box in the given row of a form's fields (the restore form's too).
+        /// </summary>
+        internal static TextBox AddField(Control form, string label, string name, int row)
         {
             Label lbl = new Label();
             lbl.Location = new Point(12, 15 + row * 30);
@@ -60,20 +63,20 @@ namespace BelneLia.APED.Controls
             txt.Name = name;
             txt.Size = new Size(260, 20);
             txt.TabIndex = row;
-            this.Controls.Add(lbl);
-            this.Controls.Add(txt);
+            form.Controls.Add(lbl);
+            form.Controls.Add(txt);
             return txt;
         }
 
         private void InitializeComponent()
         {
             this.SuspendLayout();
-            this.txtDatabaseName = AddField("&Database name:", "txtDatabaseName", 0);
-            this.txtServer = AddField("&Server:", "txtServer", 1);
-            this.txtUser = AddField("&User name:", "txtUser", 2);
-            this.txtPassword = AddField("&Password:", "txtPassword", 3);
+            this.txtDatabaseName = AddField(this, "&Database name:", "txtDatabaseName", 0);
+            this.txtServer = AddField(this, "&Server:", "txtServer", 1);
+            this.txtUser = AddField(this, "&User name:", "txtUser", 2);
+            this.txtPassword = AddField(this, "&Password:", "txtPassword", 3);
             this.txtPassword.PasswordChar = '*';
-            this.txtCreatorPassword = AddField("&Creator password:", "txtCreatorPassword", 4);
+            this.txtCreatorPassword = AddField(this, "&Creator password:", "txtCreatorPassword", 4);
             this.txtCreatorPassword.PasswordChar = '*';
 
             Label lblProperties = new Label();
@@ -88,7 +91,7 @@ namespace BelneLia.APED.Controls
             this.cboProperties.TabIndex = 5;
             this.Controls.Add(lblProperties);
             this.Controls.Add(this.cboProperties);
-            this.txtLogFile = AddField("&Log file:", "txtLogFile", 6);
+            this.txtLogFile = AddField(this, "&Log file:", "txtLogFile", 6);
 
             this.btnFinish = new Button();
             this.btnFinish.Location = new Point(274, 230);
@@ -117,11 +120,7 @@ namespace BelneLia.APED.Controls
             this.Name = "ApedDatabasesWizardForm";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Create a New Database";
-            Stream icon = typeof(ApedDatabasesWizardForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-            if (icon != null)
-            {
-                this.Icon = new Icon(icon);
-            }
+            ApedApplication.SetApplicationIcon(this);
             this.ResumeLayout(false);
         }
 

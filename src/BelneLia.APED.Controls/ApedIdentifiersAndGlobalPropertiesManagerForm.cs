@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace BelneLia.APED.Controls
@@ -48,11 +47,7 @@ namespace BelneLia.APED.Controls
 			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "Compound Identifiers and Global Properties";
-			Stream icon = typeof(ApedIdentifiersAndGlobalPropertiesManagerForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-			if (icon != null)
-			{
-				this.Icon = new Icon(icon);
-			}
+			ApedApplication.SetApplicationIcon(this);
 			this.ResumeLayout(false);
 		}
 

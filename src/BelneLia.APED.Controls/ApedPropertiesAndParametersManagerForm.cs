@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace BelneLia.APED.Controls
@@ -54,11 +53,7 @@ namespace BelneLia.APED.Controls
             this.Name = "ApedPropertiesAndParametersManagerForm";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Properties and Parameters";
-            Stream icon = typeof(ApedPropertiesAndParametersManagerForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-            if (icon != null)
-            {
-                this.Icon = new Icon(icon);
-            }
+            ApedApplication.SetApplicationIcon(this);
             this.ResumeLayout(false);
         }
 

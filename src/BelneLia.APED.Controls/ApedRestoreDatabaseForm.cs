@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace BelneLia.APED.Controls
@@ -35,26 +34,10 @@ namespace BelneLia.APED.Controls
             txtServer.Text = GlobalControl.serverName;
         }
 
-        private TextBox AddField(string label, string name, int row)
-        {
-            Label lbl = new Label();
-            lbl.Location = new Point(12, 15 + row * 30);
-            lbl.Size = new Size(150, 20);
-            lbl.Text = label;
-            TextBox txt = new TextBox();
-            txt.Location = new Point(170, 12 + row * 30);
-            txt.Name = name;
-            txt.Size = new Size(260, 20);
-            txt.TabIndex = row;
-            this.Controls.Add(lbl);
-            this.Controls.Add(txt);
-            return txt;
-        }
-
         private void InitializeComponent()
         {
             this.SuspendLayout();
-            this.txtFile = AddField("Backup &file:", "txtFile", 0);
+            this.txtFile = ApedDatabasesWizardForm.AddField(this, "Backup &file:", "txtFile", 0);
             this.btnBrowse = new Button();
             this.btnBrowse.Location = new Point(436, 10);
             this.btnBrowse.Name = "btnBrowse";
@@ -63,10 +46,10 @@ namespace BelneLia.APED.Controls
             this.btnBrowse.TabIndex = 5;
             this.btnBrowse.Click += new EventHandler(this.btnBrowse_Click);
             this.Controls.Add(this.btnBrowse);
-            this.txtDatabaseName = AddField("New &database name:", "txtDatabaseName", 1);
-            this.txtServer = AddField("&Server:", "txtServer", 2);
-            this.txtUser = AddField("&User name:", "txtUser", 3);
-            this.txtPassword = AddField("&Password:", "txtPassword", 4);
+            this.txtDatabaseName = ApedDatabasesWizardForm.AddField(this, "New &database name:", "txtDatabaseName", 1);
+            this.txtServer = ApedDatabasesWizardForm.AddField(this, "&Server:", "txtServer", 2);
+            this.txtUser = ApedDatabasesWizardForm.AddField(this, "&User name:", "txtUser", 3);
+            this.txtPassword = ApedDatabasesWizardForm.AddField(this, "&Password:", "txtPassword", 4);
             this.txtPassword.PasswordChar = '*';
 
             this.btnFinish = new Button();
@@ -96,11 +79,7 @@ namespace BelneLia.APED.Controls
             this.Name = "ApedRestoreDatabaseForm";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Restore Database";
-            Stream icon = typeof(ApedRestoreDatabaseForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-            if (icon != null)
-            {
-                this.Icon = new Icon(icon);
-            }
+            ApedApplication.SetApplicationIcon(this);
             this.ResumeLayout(false);
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace BelneLia.APED.Controls
@@ -80,11 +79,7 @@ namespace BelneLia.APED.Controls
 			this.ShowInTaskbar = false;
 			this.StartPosition = FormStartPosition.CenterScreen;
 			this.Text = "Licence Checkout";
-			Stream icon = typeof(ApedSLMCheckout).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-			if (icon != null)
-			{
-				this.Icon = new Icon(icon);
-			}
+			ApedApplication.SetApplicationIcon(this);
 			this.ResumeLayout(false);
 		}
 		#endregion

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace BelneLia.APED.Controls
@@ -65,11 +64,7 @@ namespace BelneLia.APED.Controls
             this.Name = "ApedViewChangesForm";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Pending Changes - " + myApedDatabase.Name;
-            Stream icon = typeof(ApedViewChangesForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-            if (icon != null)
-            {
-                this.Icon = new Icon(icon);
-            }
+            ApedApplication.SetApplicationIcon(this);
             this.ResumeLayout(false);
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 
 namespace BelneLia.APED.Controls
@@ -82,11 +81,7 @@ namespace BelneLia.APED.Controls
             this.Name = "DatabasePropertiesForm";
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Database Registration Properties";
-            Stream icon = typeof(DatabasePropertiesForm).Assembly.GetManifestResourceStream("ApedDataManager.Resources.Application.ico");
-            if (icon != null)
-            {
-                this.Icon = new Icon(icon);
-            }
+            ApedApplication.SetApplicationIcon(this);
             this.ResumeLayout(false);
         }
 
