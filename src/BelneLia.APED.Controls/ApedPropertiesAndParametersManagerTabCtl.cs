@@ -70,8 +70,60 @@ namespace BelneLia.APED.Controls
 
             foreach (DataTable table in new DataTable[] { myProperties, myUnits })
                 table.AcceptChanges();
-            gridProperties.DataSource = myProperties;
-            gridUnits.DataSource = myUnits;
+            Fill(gridProperties, myProperties);
+            Fill(gridUnits, myUnits);
+        }
+
+        /// <summary>
+        /// Fills an unbound grid (Mono's grid takes no typed new row when bound to a table) with
+        /// the table's shown columns and its rows, each grid row's Tag its table row.
+        /// </summary>
+        private static void Fill(DataGridView grid, DataTable table)
+        {
+            foreach (DataColumn column in table.Columns)
+                if (column.ColumnMapping != MappingType.Hidden)
+                    grid.Columns.Add(column.ColumnName, column.ColumnName);
+            foreach (DataRow row in table.Rows)
+            {
+                object[] values = new object[grid.Columns.Count];
+                foreach (DataGridViewColumn column in grid.Columns)
+                    values[column.Index] = row[column.Name];
+                grid.Rows[grid.Rows.Add(values)].Tag = row;
+            }
+        }
+
+        /// <summary>
+        /// Reads an unbound grid back into its table: a grid row without a table row is added, a
+        /// changed value is set (a blank cell takes its column's default), a table row that no
+        /// grid row holds any more is deleted.
+        /// </summary>
+        private static void ReadBack(DataGridView grid, DataTable table)
+        {
+            grid.EndEdit();
+            ArrayList kept = new ArrayList();
+            foreach (DataGridViewRow gridRow in grid.Rows)
+            {
+                if (gridRow.IsNewRow)
+                    continue;
+                DataRow row = (DataRow)gridRow.Tag ?? table.NewRow();
+                foreach (DataGridViewColumn column in grid.Columns)
+                {
+                    object value = gridRow.Cells[column.Index].Value;
+                    if (Convert.ToString(value) == "")
+                        value = table.Columns[column.Name].DefaultValue;
+                    if (Convert.ToString(row[column.Name]) != Convert.ToString(value))
+                        row[column.Name] = value;
+                }
+                if (row.RowState == DataRowState.Detached)
+                {
+                    table.Rows.Add(row);
+                    gridRow.Tag = row;
+                }
+                kept.Add(row);
+            }
+            foreach (DataRow row in table.Select())
+                if (!kept.Contains(row))
+                    row.Delete();
         }
 
         /// <summary>
@@ -92,10 +144,8 @@ namespace BelneLia.APED.Controls
         /// </summary>
         public void SaveChanges()
         {
-            gridProperties.EndEdit();
-            gridUnits.EndEdit();
-            BindingContext[myProperties].EndCurrentEdit();
-            BindingContext[myUnits].EndCurrentEdit();
+            ReadBack(gridProperties, myProperties);
+            ReadBack(gridUnits, myUnits);
             IPropertyManager manager = ((ISupportsProperties)myDatabase).PropertyManager;
 
             foreach (DataRow row in myUnits.Select("Name <> ''", "", DataViewRowState.Added | DataViewRowState.ModifiedCurrent))

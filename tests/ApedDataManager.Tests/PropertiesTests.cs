@@ -89,7 +89,6 @@ namespace ApedDataManager.Tests
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                database.Sql("INSERT INTO units (name) VALUES ('K')");
                 DatabaseNode databaseNode = Open(session, database, null);
                 PropertiesAndParametersNode node = Child<PropertiesAndParametersNode>(databaseNode);
                 Assert.True(node.InitOcx(new OcxHost()));
@@ -101,8 +100,9 @@ namespace ApedDataManager.Tests
                     {
                         if (!(form is ApedPropertiesAndParametersManagerForm))
                             return false;
-                        DataGridView grid = (DataGridView)Dialogs.Find(form, "gridProperties");
-                        ((System.Data.DataTable)grid.DataSource).Rows.Add(null, "TC", "Critical temperature", "PURE", "K", 1);
+                        // New rows of the grids, as typed: a unit, and a property in it (its kind left blank).
+                        ((DataGridView)Dialogs.Find(form, "gridUnits")).Rows.Add("K", "TEMPERATURE");
+                        ((DataGridView)Dialogs.Find(form, "gridProperties")).Rows.Add("TC", "Critical temperature", null, "K");
                         return Dialogs.Click(form, button);
                     }))
                     {
@@ -110,7 +110,7 @@ namespace ApedDataManager.Tests
                         Assert.Equal(new[] { "ApedPropertiesAndParametersManagerForm" }, dialogs.Forms);
                         Assert.Empty(dialogs.Messages);
                     }
-                    // Cancel changes nothing; OK adds the property.
+                    // Cancel changes nothing; OK adds the unit and the property.
                     Assert.Equal(button == "btnOK" ? "TC PURE K" : null, database.Sql("SELECT p.name || ' ' || p.kind || ' ' || u.name FROM properties p JOIN units u ON u.unit_id = p.unit_id"));
                 }
 
