@@ -388,9 +388,7 @@ namespace BelneLia.APED.ApedDataManager
 				MessageBox.Show(en.Message, "APED", MessageBoxButtons.OK,MessageBoxIcon.Warning);
 				BaseNode node = new BaseNode(Snapin);
 				node.DisplayName = "(Error)";
-				// On failure the node reinserts itself, and the "(Error)" node built above is
-				// never inserted.
-				Insert(this);
+				node.Insert(this);
 			} 
 			catch (Exception e) 
 			{
@@ -398,7 +396,7 @@ namespace BelneLia.APED.ApedDataManager
 					"APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				BaseNode node = new BaseNode(Snapin);
 				node.DisplayName = "(Error)";
-				Insert(this);
+				node.Insert(this);
 			} 
 			finally 
 			{

@@ -273,9 +273,10 @@ namespace BelneLia.APED.ApedDataProvider
         /// (of this or another database) holds for the named properties of the named compounds
         /// (named by the values of the given identifier). overwrite false keeps a value that the
         /// target already holds. A compound missing in this database is added with its
-        /// identifiers; returns true when compounds were added.
+        /// identifiers; returns true when compounds were added. reactions true copies the
+        /// source's reactions too (CopyReactions).
         /// </summary>
-        public bool CopyDatabankValues(IDatabank source, IDatabank target, ICollection propertyNames, string identifier, ICollection compoundNames, bool overwrite)
+        public bool CopyDatabankValues(IDatabank source, IDatabank target, ICollection propertyNames, string identifier, ICollection compoundNames, bool overwrite, bool reactions)
         {
             Database sourceDatabase = (Database)source.Database;
             bool compoundsAdded = false;
@@ -346,8 +347,100 @@ namespace BelneLia.APED.ApedDataProvider
                         command.ExecuteNonQuery();
                     }
                 }
+                if (reactions)
+                    CopyReactions(sourceConnection, connection, source, target, propertyIds, compoundIds, overwrite);
             }
             return compoundsAdded;
+        }
+
+        /// <summary>
+        /// Copies into the target databank the source databank's reactions whose compounds are all
+        /// among compoundIds (source id to id here), with their coefficients, description and
+        /// values of the properties in propertyIds (upper-case name to id here). A reaction is
+        /// matched by name; overwrite false keeps the compounds and values of a reaction that the
+        /// target already holds.
+        /// </summary>
+        private static void CopyReactions(DbConnection sourceConnection, DbConnection connection, IDatabank source, IDatabank target, Hashtable propertyIds, Hashtable compoundIds, bool overwrite)
+        {
+            foreach (object[] reaction in ReadRows(sourceConnection, "SELECT reaction_id, name, description FROM reactions WHERE databank_id = @id", "id", source.Id))
+            {
+                ArrayList members = ReadRows(sourceConnection, "SELECT compound_id, coefficient FROM reaction_compounds WHERE reaction_id = @id", "id", reaction[0]);
+                ArrayList values = ReadRows(sourceConnection, "SELECT upper(p.name), v.element_index, v.value FROM reaction_values v " +
+                    "JOIN properties p ON p.property_id = v.property_id WHERE v.reaction_id = @id", "id", reaction[0]);
+                bool known = true;
+                foreach (object[] member in members)
+                    known &= compoundIds.Contains(member[0]);
+                if (!known)
+                    continue;
+
+                object[] key = new object[] { "databank", target.Id, "name", reaction[1] };
+                const string find = "SELECT reaction_id FROM reactions WHERE databank_id = @databank AND name = @name";
+                ArrayList found = ReadRows(connection, find, key);
+                bool added = found.Count == 0;
+                if (added)
+                {
+                    using (DbCommand command = CreateCommand(connection, "INSERT INTO reactions (databank_id, name, description) VALUES (@databank, @name, @description)",
+                        "databank", target.Id, "name", reaction[1], "description", reaction[2]))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                    found = ReadRows(connection, find, key);
+                }
+                object id = ((object[])found[0])[0];
+                if (added || overwrite)
+                {
+                    using (DbCommand command = CreateCommand(connection, "DELETE FROM reaction_compounds WHERE reaction_id = @reaction", "reaction", id))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                    foreach (object[] member in members)
+                    {
+                        using (DbCommand command = CreateCommand(connection, "INSERT INTO reaction_compounds (reaction_id, compound_id, coefficient) VALUES (@reaction, @compound, @coefficient)",
+                            "reaction", id, "compound", compoundIds[member[0]], "coefficient", member[1]))
+                        {
+                            command.ExecuteNonQuery();
+                        }
+                    }
+                }
+                foreach (object[] value in values)
+                {
+                    if (!propertyIds.Contains(value[0]))
+                        continue;
+                    object[] valueKey = new object[] { "reaction", id, "property", propertyIds[value[0]], "element", value[1] };
+                    const string where = " WHERE reaction_id = @reaction AND property_id = @property AND element_index = @element";
+                    using (DbCommand command = CreateCommand(connection, (overwrite ? "DELETE FROM reaction_values" : "SELECT count(*) FROM reaction_values") + where, valueKey))
+                    {
+                        if (overwrite)
+                            command.ExecuteNonQuery();
+                        else if (Convert.ToInt32(command.ExecuteScalar()) > 0)
+                            continue;
+                    }
+                    using (DbCommand command = CreateCommand(connection, "INSERT INTO reaction_values (reaction_id, property_id, element_index, value) VALUES (@reaction, @property, @element, @value)",
+                        "reaction", id, "property", propertyIds[value[0]], "element", value[1], "value", value[2]))
+                    {
+                        command.ExecuteNonQuery();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// The rows that the query returns, each as object[].
+        /// </summary>
+        private static ArrayList ReadRows(DbConnection connection, string sql, params object[] parameters)
+        {
+            ArrayList rows = new ArrayList();
+            using (DbCommand command = CreateCommand(connection, sql, parameters))
+            using (DbDataReader reader = ExecuteReader(command))
+            {
+                while (reader.Read())
+                {
+                    object[] row = new object[reader.FieldCount];
+                    reader.GetValues(row);
+                    rows.Add(row);
+                }
+            }
+            return rows;
         }
 
         /// <summary>

@@ -331,11 +331,14 @@ namespace BelneLia.APED.Controls
         }
 
         /// <summary>
-        /// The value of an option of the script; "" when it is not given.
+        /// The value of an option of the script (in its options section unless another is
+        /// named); "" when it is not given.
         /// </summary>
-        private static string ScriptOption(Hashtable script, string name)
+        private static string ScriptOption(Hashtable script, string name, string section = "options")
         {
-            foreach (string line in (ArrayList)script["options"])
+            if (!script.Contains(section))
+                return "";
+            foreach (string line in (ArrayList)script[section])
             {
                 int i = line.IndexOf('=');
                 if (i > 0 && line.Substring(0, i).Trim().ToLowerInvariant() == name)
@@ -348,11 +351,13 @@ namespace BelneLia.APED.Controls
         /// Copies the values that the script lists from its source databanks to the target.
         /// With overwrite-data=yes the sources are taken from the least preferred to the most,
         /// so the preferred one's values stay; with no, from the most preferred on, and values
-        /// already in the target are kept.
+        /// already in the target are kept. With transfer-reaction-data=yes (section reactions)
+        /// the sources' reactions are copied too, by the same rules.
         /// </summary>
         private void ApplyScript(Hashtable script, IDatabank target)
         {
             bool overwrite = ScriptOption(script, "overwrite-data").ToLowerInvariant() == "yes";
+            bool reactions = ScriptOption(script, "transfer-reaction-data", "reactions").ToLowerInvariant() == "yes";
             string identifier = script.Contains("identifier") && ((ArrayList)script["identifier"]).Count > 0 ? (string)((ArrayList)script["identifier"])[0] : "ALIAS";
             ArrayList sources = new ArrayList((ArrayList)script["database.databanks"]);
             if (overwrite)
@@ -389,7 +394,7 @@ namespace BelneLia.APED.Controls
                     throw new GatewayException("The databank " + databankName + " was not found in database " + alias + ".");
 
                 if (((Database)myDatabase).CopyDatabankValues(sourceDatabank, target, (ArrayList)script["properties"], identifier,
-                    (ArrayList)script["compounds"], overwrite))
+                    (ArrayList)script["compounds"], overwrite, reactions))
                 {
                     mybCompoundsChanged = true;
                 }

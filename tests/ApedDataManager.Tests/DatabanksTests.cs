@@ -104,12 +104,15 @@ namespace ApedDataManager.Tests
         }
 
         [Fact]
-        public void Job24_ScriptOfOneDatabankAddsItsValuesToAnotherKeepingValuesThere()
+        public void Job24_ScriptOfOneDatabankAddsItsValuesAndReactionsToAnotherKeepingValuesThere()
         {
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             {
-                database.Sql(Seed);
+                // SOURCE also holds reaction R1 (2 WATER) with KEQ 2.5.
+                database.Sql(Seed + "INSERT INTO properties (name, kind) VALUES ('KEQ', 'REACTION');" +
+                    "INSERT INTO reactions (databank_id, name) VALUES (1, 'R1'); INSERT INTO reaction_compounds VALUES (1, 1, 2);" +
+                    "INSERT INTO reaction_values (reaction_id, property_id, value) VALUES (1, 3, 2.5);");
                 DatabanksNode databanks = Open(session, database);
                 string script = Path.Combine(session.Folder, database.Name + "-SOURCE.aprdts");
 
@@ -137,6 +140,9 @@ namespace ApedDataManager.Tests
                 Assert.Equal(647.1, database.Sql("SELECT value FROM property_values WHERE databank_id = 2 AND property_id = 1"));
                 Assert.Equal(999.0, database.Sql("SELECT value FROM property_values WHERE databank_id = 2 AND property_id = 2"));
                 Assert.Equal(4L, database.Sql("SELECT count(*) FROM property_values"));
+                // R1 arrives in TARGET with its compound, coefficient and KEQ (transfer-reaction-data=yes).
+                Assert.Equal(2.0, database.Sql("SELECT rc.coefficient FROM reactions r JOIN reaction_compounds rc ON rc.reaction_id = r.reaction_id WHERE r.databank_id = 2 AND r.name = 'R1' AND rc.compound_id = 1"));
+                Assert.Equal(2.5, database.Sql("SELECT v.value FROM reactions r JOIN reaction_values v ON v.reaction_id = r.reaction_id WHERE r.databank_id = 2 AND v.property_id = 3"));
             }
         }
 
