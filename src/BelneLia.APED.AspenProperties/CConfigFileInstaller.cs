@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Xml;
 using BelneLia.APED.Controls;
@@ -93,15 +94,20 @@ namespace BelneLia.APED.AspenProperties
 			ApedApplication.GetConfigurationFilePath(ref path);
 			XmlDocument document = new XmlDocument();
 			document.Load(path);
+			ArrayList copies = new ArrayList();
 			foreach (string[] backup in ApedApplication.BackupFiles)
 			{
 				try
 				{
 					SqlServer.CreateDatabase(serverName, "", "", backup[1]);
+					copies.Add(backup[1]);
 					SqlServer.RestoreDatabase(serverName, "", "", backup[1], backup[4], sqlCmdPath);
 				}
 				catch (Exception)
 				{
+					// A failed switch leaves none of the copies it made on the server.
+					foreach (string copy in copies)
+						APEDSMOGlobal.DropDatabase(serverName, "", "", copy);
 					return RestoreNoPermission;
 				}
 				foreach (XmlElement database in document.SelectNodes("/RegisteredDatabases/Database"))

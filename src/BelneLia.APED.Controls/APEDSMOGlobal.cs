@@ -92,7 +92,7 @@ namespace BelneLia.APED.Controls
 
 		/// <summary>
 		/// Signs in with a login and looks up its server role and its role in a database (1 Admin,
-		/// 2 Writer, 3 Viewer). iRole is 1 when the login may connect to the database, else 0.
+		/// 2 Writer, 3 Viewer). iRole is 1 when the login has a role in the database, else 0.
 		/// Returns "" on success, else the reason; the roles are then left as they were.
 		/// </summary>
 		public static string GetDatabaseRole(string serverName, string databaseName, string userName, string userPassword,
@@ -132,8 +132,8 @@ namespace BelneLia.APED.Controls
 		}
 
 		/// <summary>
-		/// The role (1 Admin, 2 Writer, 3 Viewer) of a login in a database, or -1 when it may not
-		/// connect to it (or it is gone), looked up with Windows authentication.
+		/// The role (1 Admin, 2 Writer, 3 Viewer) of a login in a database, or -1 when it has none
+		/// there (or the database is gone), looked up with Windows authentication.
 		/// </summary>
 		public static int GetLoginDatabaseRole(string serverName, string login, string databaseName)
 		{

@@ -361,11 +361,52 @@ namespace SqlServerStandIn
 
         /// <summary>
         /// Restores a backup file with the given restore program (the path of pg_restore; null
-        /// for the one on the PATH).
+        /// for the one on the PATH). The objects and data come first; then the rights that the
+        /// backup gives, each on its own: as SQL Server leaves a restored user whose login the
+        /// server lacks without a login, a right given to a login that the server lacks is left out.
         /// </summary>
         public static void RestoreDatabase(string serverName, string userName, string password, string databaseName, string fileName, string tool)
         {
-            RunClientTool(String.IsNullOrEmpty(tool) ? "pg_restore" : tool, serverName, userName, password, "--clean --if-exists --no-owner --exit-on-error --dbname=" + QuoteArgument(databaseName) + " " + QuoteArgument(fileName));
+            tool = String.IsNullOrEmpty(tool) ? "pg_restore" : tool;
+            RunClientTool(tool, serverName, userName, password, "--clean --if-exists --no-owner --no-privileges --exit-on-error --dbname=" + QuoteArgument(databaseName) + " " + QuoteArgument(fileName));
+
+            // The backup's rights (its ACL entries) as statements, one a line.
+            string list = Path.GetTempFileName();
+            string rights;
+            try
+            {
+                string entries = "";
+                foreach (string entry in RunTool(tool, "--list " + QuoteArgument(fileName), null).Split('\n'))
+                {
+                    if (entry.Contains(" ACL "))
+                        entries += entry + "\n";
+                }
+                File.WriteAllText(list, entries);
+                rights = RunTool(tool, "--no-owner --use-list=" + QuoteArgument(list) + " --file=- " + QuoteArgument(fileName), null);
+            }
+            finally
+            {
+                File.Delete(list);
+            }
+            using (DbConnection connection = OpenConnection(serverName, userName, password, databaseName))
+            {
+                foreach (string statement in rights.Split('\n'))
+                {
+                    // Blank lines, comments and psql's own commands (\restrict) are not SQL.
+                    if (statement.Trim().Length == 0 || statement.StartsWith("--") || statement.StartsWith("\\"))
+                        continue;
+                    try
+                    {
+                        Execute(connection, statement);
+                    }
+                    catch (PostgresException ex)
+                    {
+                        // 42704: the role named does not exist on this server.
+                        if (ex.SqlState != "42704")
+                            throw new SqlServerException(ex.MessageText, ex);
+                    }
+                }
+            }
         }
 
         /// <summary>

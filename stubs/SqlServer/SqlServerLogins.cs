@@ -9,7 +9,8 @@
 //   the owner of a database, or a superuser        = db_owner       (database role 1)
 //   a member of pg_write_all_data, or a role that
 //   may change the data of a table of the database = db_datawriter  (database role 2)
-//   any other role that may connect                = db_datareader  (database role 3)
+//   a role that may read a table of the database   = db_datareader  (database role 3)
+//   any other login (as one without a user in it)  = no database role (-1)
 namespace SqlServerStandIn
 {
 	using System;
@@ -97,8 +98,8 @@ namespace SqlServerStandIn
 		}
 
 		/// <summary>
-		/// The database role (1 to 3) of the login that connects, or -1 when it may not connect
-		/// to the database (or the database does not exist).
+		/// The database role (1 to 3) of the login that connects, or -1 when it has none in the
+		/// database (or the database does not exist).
 		/// </summary>
 		public static int GetDatabaseRole(string serverName, string userName, string password, string databaseName)
 		{
@@ -107,7 +108,7 @@ namespace SqlServerStandIn
 
 		/// <summary>
 		/// The database role (1 to 3) of a login (null: the login that connects), or -1 when it
-		/// may not connect to the database (or the database does not exist).
+		/// has none in the database (or the database does not exist).
 		/// </summary>
 		public static int GetDatabaseRole(string serverName, string userName, string password, string databaseName, string login)
 		{
@@ -131,16 +132,23 @@ namespace SqlServerStandIn
 				}
 			}
 
-			// A login that may change the data of a table of the database is a writer.
+			// A login that may change the data of a table of the database is a writer; one that
+			// may read a table of it, a reader.
 			using (DbConnection connection = OpenConnection(serverName, userName, password, databaseName))
 			using (DbCommand command = connection.CreateCommand())
 			{
 				command.CommandText = "SELECT EXISTS (SELECT 1 FROM pg_tables t WHERE t.schemaname = 'public' AND " +
 					"(has_table_privilege(COALESCE(@login, current_user), format('%I.%I', t.schemaname, t.tablename), 'INSERT') OR " +
 					"has_table_privilege(COALESCE(@login, current_user), format('%I.%I', t.schemaname, t.tablename), 'UPDATE') OR " +
-					"has_table_privilege(COALESCE(@login, current_user), format('%I.%I', t.schemaname, t.tablename), 'DELETE')))";
+					"has_table_privilege(COALESCE(@login, current_user), format('%I.%I', t.schemaname, t.tablename), 'DELETE'))), " +
+					"EXISTS (SELECT 1 FROM pg_tables t WHERE t.schemaname = 'public' AND " +
+					"has_table_privilege(COALESCE(@login, current_user), format('%I.%I', t.schemaname, t.tablename), 'SELECT'))";
 				AddParameter(command, "login", login);
-				return Convert.ToBoolean(command.ExecuteScalar()) ? 2 : 3;
+				using (DbDataReader reader = command.ExecuteReader())
+				{
+					reader.Read();
+					return reader.GetBoolean(0) ? 2 : reader.GetBoolean(1) ? 3 : -1;
+				}
 			}
 		}
 
@@ -164,8 +172,9 @@ namespace SqlServerStandIn
 		}
 
 		/// <summary>
-		/// Gives a login a database role: db_owner makes it the database's owner, db_datareader
-		/// lets it connect and read the tables, db_datawriter also lets it change them.
+		/// Gives a login a database role: db_owner makes it the database's owner and lets it do
+		/// all with the tables, db_datareader lets it connect and read the tables, db_datawriter
+		/// also lets it change them.
 		/// </summary>
 		public static void AddDatabaseRole(string serverName, string userName, string password, string databaseName, string login, string role)
 		{
@@ -175,6 +184,9 @@ namespace SqlServerStandIn
 				{
 					case "db_owner":
 						ExecuteFormatted(connection, "ALTER DATABASE %I OWNER TO %I", databaseName, login);
+						ExecuteFormatted(connection, "GRANT USAGE ON SCHEMA public TO %I", login, null);
+						ExecuteFormatted(connection, "GRANT ALL ON ALL TABLES IN SCHEMA public TO %I", login, null);
+						ExecuteFormatted(connection, "GRANT ALL ON ALL SEQUENCES IN SCHEMA public TO %I", login, null);
 						break;
 					case "db_datareader":
 						ExecuteFormatted(connection, "GRANT CONNECT ON DATABASE %I TO %I", databaseName, login);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Data.Common;
 using System.IO;
 using System.Linq;
@@ -61,9 +62,9 @@ namespace ApedDataManager.Tests
                 SqlServer.DropDatabase(server, null, null, name, true);
         }
 
-        private static object Query(string name, string sql)
+        private static object Query(string name, string sql, string user = null, string password = null)
         {
-            using (DbConnection connection = SqlServer.OpenConnection(Session.Server, null, null, name))
+            using (DbConnection connection = SqlServer.OpenConnection(Session.Server, user, password, name))
             using (DbCommand command = connection.CreateCommand())
             {
                 command.CommandText = sql;
@@ -260,25 +261,43 @@ namespace ApedDataManager.Tests
                 string server = APEDSMOGlobal.GetServerName("");
                 session.Start();
 
+                // The login has no role in the new database until it is given one; each role
+                // given is read back by the form and lets the login read the tables.
+                Func<string, object> asLogin = sql =>
+                {
+                    try { return Query(database.Name, sql, "aped_user", "aped_user_pwd"); }
+                    catch (Exception ex) { return ex.Message; }
+                };
+                List<object> seen = new List<object>();
                 using (Dialogs dialogs = new Dialogs(form =>
                 {
                     if (!(form is ApedConfigureSQLForm2))
                         return false;
                     ((ComboBox)Dialogs.Find(form, "cboServer")).SelectedItem = server;
                     ((ListView)Dialogs.Find(form, "lvLogins")).Items.Cast<ListViewItem>().Single(item => item.Text == "aped_user").Selected = true;
-                    ((ListView)Dialogs.Find(form, "lvDatabases")).Items.Cast<ListViewItem>().Single(item => item.Text == database.Name).Selected = true;
-                    ((ComboBox)Dialogs.Find(form, "cboDatabaseRole")).SelectedItem = "db_datawriter";
-                    ((Button)Dialogs.Find(form, "btnApply")).PerformClick();
+                    Func<ListViewItem> row = () => ((ListView)Dialogs.Find(form, "lvDatabases")).Items.Cast<ListViewItem>().Single(item => item.Text == database.Name);
+                    seen.Add(row().SubItems[1].Text);
+                    foreach (string role in new[] { "db_datareader", "db_owner" })
+                    {
+                        row().Selected = true;
+                        ((ComboBox)Dialogs.Find(form, "cboDatabaseRole")).SelectedItem = role;
+                        ((Button)Dialogs.Find(form, "btnApply")).PerformClick();
+                        seen.Add(row().SubItems[1].Text);
+                        seen.Add(asLogin("SELECT count(*) FROM properties"));
+                    }
                     return Dialogs.Click(form, "btnClose");
                 }))
                 {
                     Session.Menu(session.Root, "&Configure SQL Server...");
                     Assert.Empty(dialogs.Messages);
                 }
+                Assert.Equal(new object[] { "", "db_datareader", 0L, "db_owner", 0L }, seen);
 
+                // The owner may change the tables.
+                Assert.Equal("K", asLogin("INSERT INTO units (name) VALUES ('K') RETURNING name"));
                 int serverRole = -1, databaseRole = -1, iRole = -1;
                 Assert.Equal("", APEDSMOGlobal.GetDatabaseRole(server, database.Name, "aped_user", "aped_user_pwd", ref serverRole, ref databaseRole, ref iRole));
-                Assert.Equal(new[] { 3, 2, 1 }, new[] { serverRole, databaseRole, iRole });
+                Assert.Equal(new[] { 3, 1, 1 }, new[] { serverRole, databaseRole, iRole });
                 Assert.Equal("", APEDSMOGlobal.CheckLogin(server, "aped_user", ref serverRole));
                 Assert.Equal(3, serverRole);
             }
@@ -287,13 +306,16 @@ namespace ApedDataManager.Tests
         [Fact]
         public void Job8_SwitchMovesTheRegisteredDatabaseToTheSecondServer()
         {
-            string target = APEDSMOGlobal.GetServerName("sqlexpress");
+            string target = APEDSMOGlobal.GetServerName("sqlexpress"), login = NewName();
+            // A login that the second server lacks has a role in the database.
+            SqlServer.SetLogin(Session.Server, null, null, login, login);
             using (TestDatabase database = new TestDatabase())
             using (Session session = new Session(true))
             using (new LocalDBMode())
             {
                 try
                 {
+                    SqlServer.AddDatabaseRole(Session.Server, null, null, database.Name, login, "db_datareader");
                     session.Register(database.Name, database.Name, "", "");
                     // The instances are listed before the start, and the console is a Windows PC's.
                     ApedApplication.GetAllSQLInstances();
@@ -322,6 +344,8 @@ namespace ApedDataManager.Tests
                 finally
                 {
                     Drop(target, database.Name);
+                    Drop(Session.Server, database.Name);
+                    Query(null, "DROP ROLE " + SqlServer.QuoteIdentifier(login));
                 }
             }
         }
