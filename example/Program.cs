@@ -181,11 +181,12 @@ namespace ApedDataManagerConsole
 
         private void OnTreeAfterSelect(object sender, TreeViewEventArgs e)
         {
-            BaseNode node = (BaseNode)e.Node.Tag;
-            if (node == mySelectedNode)
+            // Mono reports the removal of the selected tree node as a selection of none.
+            if (e.Node == null || e.Node.Tag == mySelectedNode)
             {
                 return;
             }
+            BaseNode node = (BaseNode)e.Node.Tag;
             if (mySelectedNode != null)
             {
                 BaseNode deselected = mySelectedNode;
