@@ -282,7 +282,6 @@ namespace BelneLia.APED.ApedDataProvider
             bool compoundsAdded = false;
             Hashtable compoundIds = new Hashtable();
             Hashtable propertyIds = new Hashtable();
-            ArrayList rows = new ArrayList();
             using (DbConnection sourceConnection = sourceDatabase.OpenConnection())
             using (DbConnection connection = OpenConnection())
             {
@@ -311,18 +310,9 @@ namespace BelneLia.APED.ApedDataProvider
                     }
                 }
 
-                using (DbCommand command = CreateCommand(sourceConnection,
+                ArrayList rows = ReadRows(sourceConnection,
                     "SELECT upper(p.name), v.compound1_id, v.compound2_id, v.compound3_id, v.element_index, v.value FROM property_values v " +
-                    "JOIN properties p ON p.property_id = v.property_id WHERE v.databank_id = @id", "id", source.Id))
-                using (DbDataReader reader = ExecuteReader(command))
-                {
-                    while (reader.Read())
-                    {
-                        object[] row = new object[6];
-                        reader.GetValues(row);
-                        rows.Add(row);
-                    }
-                }
+                    "JOIN properties p ON p.property_id = v.property_id WHERE v.databank_id = @id", "id", source.Id);
 
                 foreach (object[] row in rows)
                 {
