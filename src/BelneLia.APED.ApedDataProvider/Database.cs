@@ -321,13 +321,8 @@ namespace BelneLia.APED.ApedDataProvider
                     object[] key = new object[] { "databank", target.Id, "property", propertyIds[row[0]], "c1", compoundIds[row[1]],
                         "c2", compoundIds[row[2]], "c3", compoundIds[row[3]], "element", row[4] };
                     const string where = " WHERE databank_id = @databank AND property_id = @property AND compound1_id = @c1 AND compound2_id = @c2 AND compound3_id = @c3 AND element_index = @element";
-                    using (DbCommand command = CreateCommand(connection, (overwrite ? "DELETE FROM property_values" : "SELECT count(*) FROM property_values") + where, key))
-                    {
-                        if (overwrite)
-                            command.ExecuteNonQuery();
-                        else if (Convert.ToInt32(command.ExecuteScalar()) > 0)
-                            continue;
-                    }
+                    if (!ClearForCopy(connection, "property_values" + where, key, overwrite))
+                        continue;
                     ArrayList parameters = new ArrayList(key);
                     parameters.Add("value");
                     parameters.Add(row[5]);
@@ -398,19 +393,32 @@ namespace BelneLia.APED.ApedDataProvider
                         continue;
                     object[] valueKey = new object[] { "reaction", id, "property", propertyIds[value[0]], "element", value[1] };
                     const string where = " WHERE reaction_id = @reaction AND property_id = @property AND element_index = @element";
-                    using (DbCommand command = CreateCommand(connection, (overwrite ? "DELETE FROM reaction_values" : "SELECT count(*) FROM reaction_values") + where, valueKey))
-                    {
-                        if (overwrite)
-                            command.ExecuteNonQuery();
-                        else if (Convert.ToInt32(command.ExecuteScalar()) > 0)
-                            continue;
-                    }
+                    if (!ClearForCopy(connection, "reaction_values" + where, valueKey, overwrite))
+                        continue;
                     using (DbCommand command = CreateCommand(connection, "INSERT INTO reaction_values (reaction_id, property_id, element_index, value) VALUES (@reaction, @property, @element, @value)",
                         "reaction", id, "property", propertyIds[value[0]], "element", value[1], "value", value[2]))
                     {
                         command.ExecuteNonQuery();
                     }
                 }
+            }
+        }
+
+        /// <summary>
+        /// Makes way for a copied value (tableAndWhere: the table and the WHERE clause that finds
+        /// the value): overwrite deletes the target's value; else false when the target already
+        /// holds one, which is kept.
+        /// </summary>
+        private static bool ClearForCopy(DbConnection connection, string tableAndWhere, object[] key, bool overwrite)
+        {
+            using (DbCommand command = CreateCommand(connection, (overwrite ? "DELETE FROM " : "SELECT count(*) FROM ") + tableAndWhere, key))
+            {
+                if (overwrite)
+                {
+                    command.ExecuteNonQuery();
+                    return true;
+                }
+                return Convert.ToInt32(command.ExecuteScalar()) == 0;
             }
         }
 
