@@ -360,6 +360,7 @@ namespace BelneLia.APED.ApedDataManager
                 try
                 {
                     ApedBinaryDataTabCtl binaryDataTabCtl = (ApedBinaryDataTabCtl)UserControl;
+                    binaryDataTabCtl.NewCompoundsAdded -= new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                     binaryDataTabCtl.NewCompoundsAdded += new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                     if (binaryDataTabCtl.Database == null)
                         binaryDataTabCtl.SetDatabase(myDatabase, myApedDatabase);
@@ -398,6 +399,7 @@ namespace BelneLia.APED.ApedDataManager
             ApedBinaryDataTabCtl binaryDataTabCtl = (ApedBinaryDataTabCtl)UserControl;
             if (binaryDataTabCtl != null)
             {
+                binaryDataTabCtl.NewCompoundsAdded -= new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 binaryDataTabCtl.NewCompoundsAdded += new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 if (binaryDataTabCtl.Database == null)
                     binaryDataTabCtl.SetDatabase(myDatabase, myApedDatabase);

@@ -455,8 +455,7 @@ namespace BelneLia.APED.ApedDataManager
 				try		//COM- component which might not regenerate on release
 				{
                     ApedPairDataTabCtl pairDataTabCtl = (ApedPairDataTabCtl)(this.UserControl);
-                    // A handler is attached on every call and never detached, so repeated updates
-                    // can cause the same added compounds to be processed more than once.
+                    pairDataTabCtl.NewCompoundsAdded -= new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                     pairDataTabCtl.NewCompoundsAdded += new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
 
 					// Database, databank and gateway are assigned only when they are still unset,
@@ -507,7 +506,7 @@ namespace BelneLia.APED.ApedDataManager
             ApedPairDataTabCtl pairDataTabCtl = (ApedPairDataTabCtl)(this.UserControl);
 			if (pairDataTabCtl != null)
 			{
-                // Every call adds another NewCompoundsAdded subscription to the same control.
+                pairDataTabCtl.NewCompoundsAdded -= new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 pairDataTabCtl.NewCompoundsAdded += new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
 				if (pairDataTabCtl.Database == null)
 					pairDataTabCtl.SetDatabase(myDatabase, myApedDatabase);

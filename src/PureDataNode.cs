@@ -468,9 +468,9 @@ namespace BelneLia.APED.ApedDataManager
                     ApedPureDataTabCtl ctl =
                         (ApedPureDataTabCtl)UserControl;
 
-                    // Each call adds another subscription without removing the earlier one.
-                    // Repeated updates therefore make one control event call OnCompoundsAdded
-                    // several times.
+                    ctl.NewCompoundsAdded -=
+                        new ApedSelectedCompoundsCtlEventHandler(
+                        OnCompoundsAdded);
                     ctl.NewCompoundsAdded +=
                         new ApedSelectedCompoundsCtlEventHandler(
                         OnCompoundsAdded);
@@ -542,6 +542,9 @@ namespace BelneLia.APED.ApedDataManager
                 (ApedPureDataTabCtl)UserControl;
             if (pureDataTabCtl != null)
             {
+                pureDataTabCtl.NewCompoundsAdded -=
+                    new ApedSelectedCompoundsCtlEventHandler(
+                    OnCompoundsAdded);
                 pureDataTabCtl.NewCompoundsAdded +=
                     new ApedSelectedCompoundsCtlEventHandler(
                     OnCompoundsAdded);

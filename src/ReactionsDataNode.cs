@@ -340,8 +340,7 @@ namespace BelneLia.APED.ApedDataManager
             ApedReactionsDataTabCtl ctl = (ApedReactionsDataTabCtl) this.UserControl;
             if (ctl != null) 
             {
-                // A handler is added on every call, and this runs on each list change and each
-                // init, so the same control can have the handler attached more than once.
+                ctl.NewCompoundsAdded -= new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 ctl.NewCompoundsAdded += new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 // The database is given to the control only once; later calls keep whatever it
                 // already holds.
