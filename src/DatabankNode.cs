@@ -130,6 +130,7 @@ namespace BelneLia.APED.ApedDataManager
             myDatabanks = (IDatabankCollection)myApedDatabase.Databanks;
             myRootCompounds = rootCompounds;
             mySelectedCompounds = new DbankCompoundList();
+            myDataManager = ApedGlobal.DataManager;
 
             // Unlike the other constructor, this one does not check arrList for null, so a null
             // ApedDatabanks throws here.
@@ -149,6 +150,9 @@ namespace BelneLia.APED.ApedDataManager
                     mybLocalDB = true;
             }
 
+            myNode = this;
+            myNodeDatabanks = parentNode;
+            myNodeName = myApedDatabase.Name + myDatabank.Name;
             Initialize();
         }
 

@@ -92,6 +92,9 @@ namespace BelneLia.APED.ApedDataManager
 			myServerRole = myApedDatabase.ServerRole;
 			myDatabaseRole = myApedDatabase.DatabaseRole;
 			myRootCompounds = rootCompounds;
+			myDataManager = ApedGlobal.DataManager;
+			myNodeName = myApedDatabase.Name + "Databanks";
+			myNode = this;
 
 			if (apedDatabase.Databanks != null) 
 			{

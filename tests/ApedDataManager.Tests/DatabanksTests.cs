@@ -134,12 +134,21 @@ namespace ApedDataManager.Tests
                     Assert.True(merge);
                     Assert.Equal(new[] { "ApedDatabanksWizardForm" }, dialogs.Forms);
                     Assert.Single(dialogs.Messages);
+
+                    // A databank added to the node later (its node built as one restored from the console file) takes the script too.
+                    database.Sql("INSERT INTO databanks (name) VALUES ('THIRD')");
+                    IDatabankCollection banks = null;
+                    Child(databanks, "SOURCE").Database.EnumerateDatabanks(ref banks);
+                    Assert.True(databanks.AddDatabankToSelectedList(banks.Cast<IDatabank>().Single(bank => bank.Name == "THIRD")));
+                    Session.Menu(Child(databanks, "THIRD"), "&Add Data Using Script File...");
+                    Assert.Single(dialogs.Messages);
                 }
+                Assert.Equal(2L, database.Sql("SELECT count(*) FROM property_values WHERE databank_id = 3"));
 
                 // TC is copied; PC, already in TARGET, is kept (overwrite-data=no).
                 Assert.Equal(647.1, database.Sql("SELECT value FROM property_values WHERE databank_id = 2 AND property_id = 1"));
                 Assert.Equal(999.0, database.Sql("SELECT value FROM property_values WHERE databank_id = 2 AND property_id = 2"));
-                Assert.Equal(4L, database.Sql("SELECT count(*) FROM property_values"));
+                Assert.Equal(6L, database.Sql("SELECT count(*) FROM property_values"));
                 // R1 arrives in TARGET with its compound, coefficient and KEQ (transfer-reaction-data=yes).
                 Assert.Equal(2.0, database.Sql("SELECT rc.coefficient FROM reactions r JOIN reaction_compounds rc ON rc.reaction_id = r.reaction_id WHERE r.databank_id = 2 AND r.name = 'R1' AND rc.compound_id = 1"));
                 Assert.Equal(2.5, database.Sql("SELECT v.value FROM reactions r JOIN reaction_values v ON v.reaction_id = r.reaction_id WHERE r.databank_id = 2 AND v.property_id = 3"));
