@@ -460,8 +460,9 @@ namespace BelneLia.APED.ApedDataManager
                 }
 
             }
-            catch (Exception)
+            catch (Exception exp)
             {
+                MessageBox.Show(exp.Message, "Aped", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             finally
             {
@@ -857,9 +858,10 @@ namespace BelneLia.APED.ApedDataManager
         {
             if (databaseName == myDatabase.Alias && mybExpand)
             {
-                // Existing children are removed first. The per-type flags are still set, so
-                // updateChildNodes does not add pure, binary, pair or reaction nodes again.
+                // Existing children are removed and the per-type creation flags cleared, so
+                // updateChildNodes adds the pure, binary, pair and reaction nodes again.
                 this.Remove(true);
+                mybPureData = mybBinaryData = mybPairData = mybReactionData = false;
                 updateChildNodes();
             }
         }
@@ -950,8 +952,8 @@ namespace BelneLia.APED.ApedDataManager
                 }
             }
 
-            // Each child node is created at most once per node lifetime. If bView is false, the
-            // flag is still set, so no node for that type is added later.
+            // Each child node is created at most once until the children are rebuilt. If bView is
+            // false, the flag is still set, so no node for that type is added before then.
             if (myApedDatabank.bUnary && !mybPureData)
             {
                 if (myApedDatabase.bView)
