@@ -486,10 +486,6 @@ namespace BelneLia.APED.ApedDataManager
                 MessageBoxDefaultButton.Button1);
             if (dr == DialogResult.Yes)
             {
-                // The node is removed from the console before the database delete is attempted. If
-                // the delete fails, the node stays gone from the tree until it is refreshed.
-                this.RemoveThisNode();
-
                 bool bSuccess = true;
                 try
                 {
@@ -526,6 +522,8 @@ namespace BelneLia.APED.ApedDataManager
 
                 if (bSuccess)
                 {
+                    // The node is removed from the console only once the database delete succeeded.
+                    this.RemoveThisNode();
                     // The databank list is reloaded and bSetup is cleared only after a successful
                     // delete, so the database node rebuilds from fresh data.
                     ApedSharedMethods.GetAllDatabanks(myApedDatabase);
@@ -1008,8 +1006,8 @@ namespace BelneLia.APED.ApedDataManager
                 ApedUtils.GetAllWithDatabank(myDatabank, myApedDatabank);
             }
 
-            // These flags are only ever set to true, never reset. A type that disappears keeps its
-            // tab visible.
+            // The flags follow the databank's current types, so a type that disappears loses its tab.
+            bPure = bBinary = bTernary = bPair = bReaction = false;
             if (myApedDatabank.bUnary)
                 bPure = true;
             if (myApedDatabank.bBinary)

@@ -518,8 +518,12 @@ namespace BelneLia.APED.ApedDataManager
 									MessageBox.Show(en.Message,"APED",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 								}
 							} 
-							catch (Exception)
+							catch (Exception e)
 							{
+								if (!e.Message.Contains("Cannot access a disposed object"))
+								{
+									MessageBox.Show(e.Message, "Aped", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+								}
 							}
 						}
 					}
