@@ -130,6 +130,7 @@ namespace BelneLia.APED.ApedDataManager
             myDatabanks = (IDatabankCollection)myApedDatabase.Databanks;
             myRootCompounds = rootCompounds;
             mySelectedCompounds = new DbankCompoundList();
+            myDataManager = ApedGlobal.DataManager;
 
             // Unlike the other constructor, this one does not check arrList for null, so a null
             // ApedDatabanks throws here.
@@ -149,6 +150,9 @@ namespace BelneLia.APED.ApedDataManager
                     mybLocalDB = true;
             }
 
+            myNode = this;
+            myNodeDatabanks = parentNode;
+            myNodeName = myApedDatabase.Name + myDatabank.Name;
             Initialize();
         }
 
@@ -456,8 +460,9 @@ namespace BelneLia.APED.ApedDataManager
                 }
 
             }
-            catch (Exception)
+            catch (Exception exp)
             {
+                MessageBox.Show(exp.Message, "Aped", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
             finally
             {
@@ -481,10 +486,6 @@ namespace BelneLia.APED.ApedDataManager
                 MessageBoxDefaultButton.Button1);
             if (dr == DialogResult.Yes)
             {
-                // The node is removed from the console before the database delete is attempted. If
-                // the delete fails, the node stays gone from the tree until it is refreshed.
-                this.RemoveThisNode();
-
                 bool bSuccess = true;
                 try
                 {
@@ -521,6 +522,8 @@ namespace BelneLia.APED.ApedDataManager
 
                 if (bSuccess)
                 {
+                    // The node is removed from the console only once the database delete succeeded.
+                    this.RemoveThisNode();
                     // The databank list is reloaded and bSetup is cleared only after a successful
                     // delete, so the database node rebuilds from fresh data.
                     ApedSharedMethods.GetAllDatabanks(myApedDatabase);
@@ -853,9 +856,10 @@ namespace BelneLia.APED.ApedDataManager
         {
             if (databaseName == myDatabase.Alias && mybExpand)
             {
-                // Existing children are removed first. The per-type flags are still set, so
-                // updateChildNodes does not add pure, binary, pair or reaction nodes again.
+                // Existing children are removed and the per-type creation flags cleared, so
+                // updateChildNodes adds the pure, binary, pair and reaction nodes again.
                 this.Remove(true);
+                mybPureData = mybBinaryData = mybPairData = mybReactionData = false;
                 updateChildNodes();
             }
         }
@@ -946,8 +950,8 @@ namespace BelneLia.APED.ApedDataManager
                 }
             }
 
-            // Each child node is created at most once per node lifetime. If bView is false, the
-            // flag is still set, so no node for that type is added later.
+            // Each child node is created at most once until the children are rebuilt. If bView is
+            // false, the flag is still set, so no node for that type is added before then.
             if (myApedDatabank.bUnary && !mybPureData)
             {
                 if (myApedDatabase.bView)
@@ -1002,8 +1006,8 @@ namespace BelneLia.APED.ApedDataManager
                 ApedUtils.GetAllWithDatabank(myDatabank, myApedDatabank);
             }
 
-            // These flags are only ever set to true, never reset. A type that disappears keeps its
-            // tab visible.
+            // The flags follow the databank's current types, so a type that disappears loses its tab.
+            bPure = bBinary = bTernary = bPair = bReaction = false;
             if (myApedDatabank.bUnary)
                 bPure = true;
             if (myApedDatabank.bBinary)

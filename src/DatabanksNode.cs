@@ -92,6 +92,9 @@ namespace BelneLia.APED.ApedDataManager
 			myServerRole = myApedDatabase.ServerRole;
 			myDatabaseRole = myApedDatabase.DatabaseRole;
 			myRootCompounds = rootCompounds;
+			myDataManager = ApedGlobal.DataManager;
+			myNodeName = myApedDatabase.Name + "Databanks";
+			myNode = this;
 
 			if (apedDatabase.Databanks != null) 
 			{
@@ -515,8 +518,12 @@ namespace BelneLia.APED.ApedDataManager
 									MessageBox.Show(en.Message,"APED",MessageBoxButtons.OK,MessageBoxIcon.Warning);
 								}
 							} 
-							catch (Exception)
+							catch (Exception e)
 							{
+								if (!e.Message.Contains("Cannot access a disposed object"))
+								{
+									MessageBox.Show(e.Message, "Aped", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+								}
 							}
 						}
 					}
