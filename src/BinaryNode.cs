@@ -347,6 +347,7 @@ namespace BelneLia.APED.ApedDataManager
             ApedBinaryTabCtl propertyTabCtl = (ApedBinaryTabCtl)UserControl;
             if (propertyTabCtl != null)
             {
+                propertyTabCtl.NewCompoundsAdded -= new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 propertyTabCtl.NewCompoundsAdded += new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 if (propertyTabCtl.Database == null)
                     propertyTabCtl.SetDatabase(myDatabase, myApedDatabase);

@@ -339,6 +339,7 @@ namespace BelneLia.APED.ApedDataManager
             ApedPairTabCtl pairTabCtl = (ApedPairTabCtl)UserControl;
             if (pairTabCtl != null)
             {
+                pairTabCtl.NewCompoundsAdded -= new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 pairTabCtl.NewCompoundsAdded += new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 if(pairTabCtl.Database == null)
                     pairTabCtl.SetDatabase(myDatabase, myApedDatabase);

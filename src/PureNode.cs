@@ -506,6 +506,9 @@ namespace BelneLia.APED.ApedDataManager
                 (ApedPureTabCtl)UserControl;
             if (pureTabCtl != null)
             {
+                pureTabCtl.NewCompoundsAdded -=
+                    new ApedSelectedCompoundsCtlEventHandler(
+                    OnCompoundsAdded);
                 pureTabCtl.NewCompoundsAdded +=
                     new ApedSelectedCompoundsCtlEventHandler(
                     OnCompoundsAdded);

@@ -324,8 +324,7 @@ namespace BelneLia.APED.ApedDataManager
             ApedReactionsTabCtl ctl = (ApedReactionsTabCtl) this.UserControl;
             if (ctl != null) 
             {
-                // A handler is added on every call, so repeated calls can attach it more than
-                // once.
+                ctl.NewCompoundsAdded -= new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 ctl.NewCompoundsAdded += new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 if (ctl.Database == null)
                 {

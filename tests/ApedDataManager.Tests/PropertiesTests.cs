@@ -147,6 +147,10 @@ namespace ApedDataManager.Tests
                 ApedChangedProperty change = (ApedChangedProperty)Assert.Single(apedDatabase.AllChangedProperties.Values);
                 Assert.Equal("BANK1 TC ETHANOL  514", change.Databank.Name + " " + change.Property.Name + " " + change.Compounds[0].Compound1Name + " " + change.OldValue + " " + change.NewValue);
 
+                // Shown twice, the sheet's add-compounds event reaches the node once.
+                Delegate added = (Delegate)typeof(ApedPropertySheetCtl).GetField("NewCompoundsAdded", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pure.UserControl);
+                Assert.Single(added.GetInvocationList());
+
                 BinaryNode binary = Child<BinaryNode>(node);
                 Assert.True(binary.InitOcx(new OcxHost()));
                 Assert.Equal(new[] { "WATER=0.3", "ETHANOL=" }, Column(binary.UserControl, "BANK1", "NRTL/1"));
