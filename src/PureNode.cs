@@ -424,8 +424,8 @@ namespace BelneLia.APED.ApedDataManager
                 if (database == myApedDatabase.Name)
                 {
                     // After a ChangeDatabase notice for this node's database, the cached database
-                    // reference is replaced. The control keeps its earlier database, because
-                    // ShowCompounds rebinds only when the control's database is null.
+                    // reference is replaced. ShowCompounds binds the control to it when the node
+                    // is shown again.
                     myDatabase = myApedDatabase.Database;
                 }
             }
@@ -512,7 +512,7 @@ namespace BelneLia.APED.ApedDataManager
                 pureTabCtl.NewCompoundsAdded +=
                     new ApedSelectedCompoundsCtlEventHandler(
                     OnCompoundsAdded);
-                if (pureTabCtl.Database == null)
+                if (pureTabCtl.Database != myDatabase)
                     pureTabCtl.SetDatabase(myDatabase, myApedDatabase);
 
                 ShowAllCompounds(pureTabCtl);

@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using BelneLia.APED;
 using BelneLia.APED.ApedDataManager;
+using BelneLia.APED.ApedDataProvider;
 using BelneLia.APED.Controls;
 using Ironring.Management.MMC;
 using Ironring.Management.UI;
@@ -150,6 +151,14 @@ namespace ApedDataManager.Tests
                 // Shown twice, the sheet's add-compounds event reaches the node once.
                 Delegate added = (Delegate)typeof(ApedPropertySheetCtl).GetField("NewCompoundsAdded", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pure.UserControl);
                 Assert.Single(added.GetInvocationList());
+
+                // After a ChangeDatabase update, the sheet shown again reads the new connection.
+                SqlServerDatabase reconnected = new SqlServerDatabase();
+                Assert.True(reconnected.Connect(database.Name, Session.Server, "", "", database.Name));
+                apedDatabase.Database = reconnected;
+                ApedGlobal.DataManager.Update(ApedUpdateType.ChangeDatabase, database.Name);
+                Assert.True(pure.InitOcx(new OcxHost()));
+                Assert.Same(reconnected, ((ApedPureTabCtl)pure.UserControl).Database);
 
                 BinaryNode binary = Child<BinaryNode>(node);
                 Assert.True(binary.InitOcx(new OcxHost()));
