@@ -84,8 +84,7 @@ namespace BelneLia.APED.ApedDataManager
 		}
 		
 		/// <summary>
-		/// This constructor never sets myDataManager, so the subscription in AddHandlers runs
-		/// against a null data manager.
+		/// This constructor takes the data manager from ApedGlobal, which AddHandlers subscribes to.
 		/// </summary>
 		public PropertiesAndParametersNode(Ironring.Management.MMC.SnapinBase snapin, IDatabase database, 
                                            DbankCompoundList rootCompounds, IApedDatabase apedDatabase) : base (snapin)
@@ -98,6 +97,7 @@ namespace BelneLia.APED.ApedDataManager
             myServerRole = myApedDatabase.ServerRole;
             myDatabaseRole = myApedDatabase.DatabaseRole;
             myRootCompounds = rootCompounds;
+            myDataManager = ApedGlobal.DataManager;
 
 #pragma warning disable 472
             // Databanks are read only when the collection is present. Otherwise myDatabank and
@@ -116,6 +116,9 @@ namespace BelneLia.APED.ApedDataManager
             {
                 mybLocalDB = true;
             }
+
+			myNode = this;
+            myNodeName = myApedDatabase.Name + "Properties and Parameters";
 
 			Initialize();
 			SetPropertiesAndParametersNodeResultPaneImages(this.Snapin);
