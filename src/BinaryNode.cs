@@ -168,7 +168,7 @@ namespace BelneLia.APED.ApedDataManager
 		public override void OnDeselectScope()
 		{
 			base.OnDeselectScope();
-			if(ApedGlobal.NodeName == myNodeName && ApedGlobal.bEdit)
+			if(ApedGlobal.NodeName == myNodeName)
 			{
 				try
 				{
