@@ -572,6 +572,7 @@ namespace BelneLia.APED.ApedDataManager
                 dlg.apedPropertiesAndParametersManagerTabCtl1.SetDatabase(myDatabase, myApedDatabase);
             }
 			dlg.ShowDialog();
+			dlg.Dispose();
 
 		}
 
@@ -583,11 +584,13 @@ namespace BelneLia.APED.ApedDataManager
             {
                 ApedViewChangesForm viewChangesDlg = new ApedViewChangesForm(myDatabase, myApedDatabase);
                 viewChangesDlg.ShowDialog();
+                viewChangesDlg.Dispose();
             }
 			else if (myApedDatabase.AllChangedReactions != null && myApedDatabase.AllChangedReactions.Count > 0)
 			{
 				ApedViewChangesForm viewChangesDlg = new ApedViewChangesForm(myDatabase, myApedDatabase);
                 viewChangesDlg.ShowDialog();
+                viewChangesDlg.Dispose();
 			}
             else
             {
@@ -603,11 +606,13 @@ namespace BelneLia.APED.ApedDataManager
             {
                 ApedSubmitForm submitChangesDlg = new ApedSubmitForm(myDatabase, myApedDatabase);
                 submitChangesDlg.ShowDialog();
+                submitChangesDlg.Dispose();
             }
 			else if (myApedDatabase.AllChangedReactions != null && myApedDatabase.AllChangedReactions.Count > 0)
 			{
 				ApedSubmitForm submitChangesDlg = new ApedSubmitForm(myDatabase, myApedDatabase);
                 submitChangesDlg.ShowDialog();
+                submitChangesDlg.Dispose();
 			}
             else
             {
