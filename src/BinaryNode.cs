@@ -168,7 +168,7 @@ namespace BelneLia.APED.ApedDataManager
 		public override void OnDeselectScope()
 		{
 			base.OnDeselectScope();
-			if(ApedGlobal.NodeName == myNodeName && ApedGlobal.bEdit)
+			if(ApedGlobal.NodeName == myNodeName)
 			{
 				try
 				{
@@ -347,6 +347,7 @@ namespace BelneLia.APED.ApedDataManager
             ApedBinaryTabCtl propertyTabCtl = (ApedBinaryTabCtl)UserControl;
             if (propertyTabCtl != null)
             {
+                propertyTabCtl.NewCompoundsAdded -= new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 propertyTabCtl.NewCompoundsAdded += new ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 if (propertyTabCtl.Database == null)
                     propertyTabCtl.SetDatabase(myDatabase, myApedDatabase);

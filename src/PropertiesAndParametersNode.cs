@@ -84,8 +84,7 @@ namespace BelneLia.APED.ApedDataManager
 		}
 		
 		/// <summary>
-		/// This constructor never sets myDataManager, so the subscription in AddHandlers runs
-		/// against a null data manager.
+		/// This constructor takes the data manager from ApedGlobal, which AddHandlers subscribes to.
 		/// </summary>
 		public PropertiesAndParametersNode(Ironring.Management.MMC.SnapinBase snapin, IDatabase database, 
                                            DbankCompoundList rootCompounds, IApedDatabase apedDatabase) : base (snapin)
@@ -98,6 +97,7 @@ namespace BelneLia.APED.ApedDataManager
             myServerRole = myApedDatabase.ServerRole;
             myDatabaseRole = myApedDatabase.DatabaseRole;
             myRootCompounds = rootCompounds;
+            myDataManager = ApedGlobal.DataManager;
 
 #pragma warning disable 472
             // Databanks are read only when the collection is present. Otherwise myDatabank and
@@ -116,6 +116,9 @@ namespace BelneLia.APED.ApedDataManager
             {
                 mybLocalDB = true;
             }
+
+			myNode = this;
+            myNodeName = myApedDatabase.Name + "Properties and Parameters";
 
 			Initialize();
 			SetPropertiesAndParametersNodeResultPaneImages(this.Snapin);
@@ -569,6 +572,7 @@ namespace BelneLia.APED.ApedDataManager
                 dlg.apedPropertiesAndParametersManagerTabCtl1.SetDatabase(myDatabase, myApedDatabase);
             }
 			dlg.ShowDialog();
+			dlg.Dispose();
 
 		}
 
@@ -580,11 +584,13 @@ namespace BelneLia.APED.ApedDataManager
             {
                 ApedViewChangesForm viewChangesDlg = new ApedViewChangesForm(myDatabase, myApedDatabase);
                 viewChangesDlg.ShowDialog();
+                viewChangesDlg.Dispose();
             }
 			else if (myApedDatabase.AllChangedReactions != null && myApedDatabase.AllChangedReactions.Count > 0)
 			{
 				ApedViewChangesForm viewChangesDlg = new ApedViewChangesForm(myDatabase, myApedDatabase);
                 viewChangesDlg.ShowDialog();
+                viewChangesDlg.Dispose();
 			}
             else
             {
@@ -600,11 +606,13 @@ namespace BelneLia.APED.ApedDataManager
             {
                 ApedSubmitForm submitChangesDlg = new ApedSubmitForm(myDatabase, myApedDatabase);
                 submitChangesDlg.ShowDialog();
+                submitChangesDlg.Dispose();
             }
 			else if (myApedDatabase.AllChangedReactions != null && myApedDatabase.AllChangedReactions.Count > 0)
 			{
 				ApedSubmitForm submitChangesDlg = new ApedSubmitForm(myDatabase, myApedDatabase);
                 submitChangesDlg.ShowDialog();
+                submitChangesDlg.Dispose();
 			}
             else
             {
