@@ -194,6 +194,7 @@ namespace BelneLia.APED.ApedDataManager
 				throw new ArgumentException("dbankCompounds");
 
 			bool listUpdated = false;
+			ArrayList addedCompounds = new ArrayList();
 			
 			// Each element is cast to IDbankCompound during the foreach, so a list holding any
 			// other type throws InvalidCastException after earlier items may already have been
@@ -206,16 +207,16 @@ namespace BelneLia.APED.ApedDataManager
 				if (ContainsThisName(dbComp.AspenName) == false)
 				{
 					this.myListImpl.Add(dbComp);
+					addedCompounds.Add(dbComp);
 					if(!listUpdated)		
 						listUpdated = true;
 				}
 			}
 
-			// Subscribers receive the whole input list, including items skipped as duplicates, and
-			// the event fires only when at least one item was actually added. For example, adding
-			// [A, B] when A is present stores only B but reports [A, B].
+			// Subscribers receive only the items actually added, and the event fires only when at
+			// least one was. For example, adding [A, B] when A is present stores and reports [B].
 			if(listUpdated == true)
-				OnCompoundsAdded(dbankCompounds,nodeType,nodeName);		
+				OnCompoundsAdded(addedCompounds,nodeType,nodeName);		
 		}
 
 		///<summary>
@@ -239,6 +240,7 @@ namespace BelneLia.APED.ApedDataManager
 				throw new ArgumentException("dbankCompounds");
 
 			bool listUpdated = false;
+			ArrayList removedCompounds = new ArrayList();
 
 			foreach (IDbankCompound dbComp in dbankCompounds)
 			{
@@ -249,15 +251,15 @@ namespace BelneLia.APED.ApedDataManager
 				if(index >= 0)
 				{
 					myListImpl.RemoveAt(index);
+					removedCompounds.Add(dbComp);
 					if(!listUpdated)		
 						listUpdated = true;
 				}
 			}
 
-			// As with Adds, the event carries the caller's full list, not only the items that were
-			// found and removed.
+			// As with Adds, the event carries only the items that were found and removed.
 			if(listUpdated == true)
-				OnCompoundsRemoved(dbankCompounds,nodeType,nodeName);	
+				OnCompoundsRemoved(removedCompounds,nodeType,nodeName);	
 
 		}
 

@@ -114,6 +114,17 @@ namespace ApedDataManager.Tests
                 Assert.Equal(new[] { "ETHANOL", "METHANE" }, Pane(compounds));
                 Assert.Equal(new[] { "ETHANOL", "METHANE" }, Tree(compounds));
                 Assert.All(compounds.Children.Cast<BaseNode>(), node => Assert.IsType<CompoundNode>(node));
+
+                // A batch add or remove reports only the compounds it really added or removed.
+                List<string> reported = new List<string>();
+                DbankCompoundsEventHandler report = (sender, list, type, name) => reported.AddRange(list.Cast<IDbankCompound>().Select(dbc => dbc.AspenName));
+                compounds.SelectedCompounds.CompoundsAdded += report;
+                compounds.SelectedCompounds.CompoundsRemoved += report;
+                Assert.Equal(3, Find(compounds, "*", true, "btnOK"));
+                IDbankCompound water;
+                compounds.SelectedCompounds.GetCompound("WATER", out water);
+                compounds.SelectedCompounds.Removes(new ArrayList { water, new DbankCompound(FindByName(database, "WATER")) }, ApedNodeType.SelectedCompounds, compounds.NodeName);
+                Assert.Equal(new[] { "WATER", "WATER" }, reported);
             }
         }
 
