@@ -1129,8 +1129,8 @@ namespace BelneLia.APED.ApedDataManager
         }
         /// <summary>
         /// Returns false if a compound with the same CompoundIndex already has a node. Otherwise
-        /// records it and, when the databank's bShow is set, redraws the tab control.
-        /// myApedDatabank must be non-null here.
+        /// records it and, unless a databank entry with bShow cleared is kept, redraws the tab
+        /// control.
         /// </summary>
         private bool NewCompound(IDbankCompound dbc)
         {
@@ -1143,7 +1143,7 @@ namespace BelneLia.APED.ApedDataManager
                 }
             }
             myListCompounds.Add(dbc);
-            if (myApedDatabank.bShow)
+            if (myApedDatabank == null || myApedDatabank.bShow)
                 ShowCompounds();
             return true;
         }

@@ -135,6 +135,7 @@ namespace ApedDataManager.Tests
             using (Session session = new Session(true))
             {
                 AddCompound(database, "WATER", "H2O");
+                AddCompound(database, "METHANE", "CH4");
                 CompoundsNode compounds = Open(session, database);
 
                 Assert.Equal(0, Find(compounds, "NOSUCH*", true, "btnOK"));
@@ -148,6 +149,11 @@ namespace ApedDataManager.Tests
                 Assert.Equal(1, compounds.SelectedCompounds.Count);
                 Assert.Equal(new[] { "WATER" }, Pane(compounds));
                 Assert.Equal(new[] { "WATER" }, Tree(compounds));
+
+                // A compound added to the list alone gets its row and its node as well.
+                compounds.SelectedCompounds.Add(new DbankCompound(FindByName(database, "METHANE")));
+                Assert.Equal(new[] { "METHANE", "WATER" }, Pane(compounds));
+                Assert.Equal(new[] { "WATER", "METHANE" }, Tree(compounds));
             }
         }
 
