@@ -769,8 +769,7 @@ namespace BelneLia.APED.ApedDataManager
         }
         /// <summary>
         /// Does nothing when the tab control is absent; an empty list empties the grid.
-        /// Each call adds the two event handlers again, so repeated calls attach them more than
-        /// once.
+        /// Each call removes the two event handlers before adding them, so they stay attached once.
         /// </summary>
         private void ShowCompounds()
         {
@@ -778,8 +777,12 @@ namespace BelneLia.APED.ApedDataManager
                 (ApedSelectedCompoundsTabCtl)this.UserControl;
             if (selectedcompoundtabctl != null)
             {
+                selectedcompoundtabctl.CompoundsRemoved -=
+                    new BelneLia.APED.Controls.ApedSelectedCompoundsCtlEventHandler(OnRemoveCompounds);
                 selectedcompoundtabctl.CompoundsRemoved +=
                     new BelneLia.APED.Controls.ApedSelectedCompoundsCtlEventHandler(OnRemoveCompounds);
+                selectedcompoundtabctl.NewCompoundsAdded -=
+                    new BelneLia.APED.Controls.ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 selectedcompoundtabctl.NewCompoundsAdded +=
                     new BelneLia.APED.Controls.ApedSelectedCompoundsCtlEventHandler(OnCompoundsAdded);
                 if (selectedcompoundtabctl.Database == null)
@@ -923,6 +926,7 @@ namespace BelneLia.APED.ApedDataManager
                 myApedDatabase.bSetup = false;
                 ApedGlobal.DataManager.Update(ApedUpdateType.expandTreeNode, myApedDatabase.Name);
             }
+            acwf.Dispose();
         }
         private void OnFinishClicked(object sender, object changedPropertyList)
         {
@@ -937,6 +941,7 @@ namespace BelneLia.APED.ApedDataManager
                     myApedDatabase);
             }
             DialogResult drResult = apedForm.ShowDialog();
+            apedForm.Dispose();
         }
         /// <summary>
         /// The dialog opens when either pending properties or pending reactions exist.
@@ -950,6 +955,7 @@ namespace BelneLia.APED.ApedDataManager
                 ApedViewChangesForm viewChanges =
                     new ApedViewChangesForm(myDatabase, myApedDatabase);
                 viewChanges.ShowDialog();
+                viewChanges.Dispose();
             }
             else if (myApedDatabase.AllChangedReactions != null &&
                 ((SortedList)myApedDatabase.AllChangedReactions).Count > 0)
@@ -957,6 +963,7 @@ namespace BelneLia.APED.ApedDataManager
                 ApedViewChangesForm viewChanges =
                     new ApedViewChangesForm(myDatabase, myApedDatabase);
                 viewChanges.ShowDialog();
+                viewChanges.Dispose();
             }
             else
             {
@@ -973,6 +980,7 @@ namespace BelneLia.APED.ApedDataManager
                 ApedSubmitForm submitChanges =
                     new ApedSubmitForm(myDatabase, myApedDatabase);
                 submitChanges.ShowDialog();
+                submitChanges.Dispose();
             }
             else if (myApedDatabase.AllChangedReactions != null &&
                 ((SortedList)myApedDatabase.AllChangedReactions).Count > 0)
@@ -980,6 +988,7 @@ namespace BelneLia.APED.ApedDataManager
                 ApedSubmitForm submitChanges =
                     new ApedSubmitForm(myDatabase, myApedDatabase);
                 submitChanges.ShowDialog();
+                submitChanges.Dispose();
             }
             else
             {
@@ -987,8 +996,8 @@ namespace BelneLia.APED.ApedDataManager
             }
         }
         /// <summary>
-        /// Constructor without the database map or data manager. It never assigns myDataManager, so
-        /// Initialize, which subscribes to myDataManager's event, relies on that field being set.
+        /// Constructor without the database map or data manager. It takes the data manager from
+        /// ApedGlobal, before Initialize subscribes to its event.
         /// </summary>
         public CompoundsNode(SnapinBase snapin, IDatabase database, IApedDatabase apedDatabase)
 			: base(snapin)
@@ -1020,6 +1029,9 @@ namespace BelneLia.APED.ApedDataManager
                     }
                 }
             }
+            myDataManager = ApedGlobal.DataManager;
+            myNode = this;
+            myNodeName = myApedDatabase.Name + "Selected Compounds";
 
 
             Initialize();
@@ -1039,6 +1051,7 @@ namespace BelneLia.APED.ApedDataManager
                     {
                         BelneLia.APED.Controls.ApedGlobal.bAdvancedSearch = true;
                         LaunchSelectCompoundsDlg();
+                        BelneLia.APED.Controls.ApedGlobal.bAdvancedSearch = false;
                     }
 					break;
 				default:
