@@ -205,6 +205,13 @@ namespace BelneLia.APED.ApedDataManager
 			if (sCompoundID == null || sCompoundID == "")
 				sCompoundID = myCompound.CompoundIndex.ToString();
 			this.DisplayName = sCompoundID;
+			// As the compound-name constructor does: the name, the node name, the selected
+			// compound of that name, the node itself and the data manager.
+			myCompoundName = sCompoundID;
+			myNodeName = myApedDatabase.Name + sCompoundID;
+			mySelectedCompounds.GetCompound(sCompoundID, out myDBCompound);
+			myNode = this;
+			myDataManager = ApedGlobal.DataManager;
 
 			SetImageIndicesForNode();
 
@@ -583,8 +590,7 @@ namespace BelneLia.APED.ApedDataManager
 				myApedDatabase.bProperties = false;
 			}
 			ApedSharedMethods.CleanCompoundNode(myApedDatabase);
-			// myDBCompound is set only by the compound-name constructor, and only when some
-			// selected compound's AspenName matches. In every other case it is null here.
+			// myDBCompound is the selected compound whose AspenName matches the node's name.
 			compoundTabCtl.PopulateGlobalPropertiesFromCompound(myDBCompound);
 
 			// The ApedNodes entry is replaced only when the bank compound's AspenName equals this
