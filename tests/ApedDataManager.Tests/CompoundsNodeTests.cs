@@ -114,6 +114,17 @@ namespace ApedDataManager.Tests
                 Assert.Equal(new[] { "ETHANOL", "METHANE" }, Pane(compounds));
                 Assert.Equal(new[] { "ETHANOL", "METHANE" }, Tree(compounds));
                 Assert.All(compounds.Children.Cast<BaseNode>(), node => Assert.IsType<CompoundNode>(node));
+
+                // A batch add or remove reports only the compounds it really added or removed.
+                List<string> reported = new List<string>();
+                DbankCompoundsEventHandler report = (sender, list, type, name) => reported.AddRange(list.Cast<IDbankCompound>().Select(dbc => dbc.AspenName));
+                compounds.SelectedCompounds.CompoundsAdded += report;
+                compounds.SelectedCompounds.CompoundsRemoved += report;
+                Assert.Equal(3, Find(compounds, "*", true, "btnOK"));
+                IDbankCompound water;
+                compounds.SelectedCompounds.GetCompound("WATER", out water);
+                compounds.SelectedCompounds.Removes(new ArrayList { water, new DbankCompound(FindByName(database, "WATER")) }, ApedNodeType.SelectedCompounds, compounds.NodeName);
+                Assert.Equal(new[] { "WATER", "WATER" }, reported);
             }
         }
 
@@ -124,6 +135,7 @@ namespace ApedDataManager.Tests
             using (Session session = new Session(true))
             {
                 AddCompound(database, "WATER", "H2O");
+                AddCompound(database, "METHANE", "CH4");
                 CompoundsNode compounds = Open(session, database);
 
                 Assert.Equal(0, Find(compounds, "NOSUCH*", true, "btnOK"));
@@ -137,6 +149,11 @@ namespace ApedDataManager.Tests
                 Assert.Equal(1, compounds.SelectedCompounds.Count);
                 Assert.Equal(new[] { "WATER" }, Pane(compounds));
                 Assert.Equal(new[] { "WATER" }, Tree(compounds));
+
+                // A compound added to the list alone gets its row and its node as well.
+                compounds.SelectedCompounds.Add(new DbankCompound(FindByName(database, "METHANE")));
+                Assert.Equal(new[] { "METHANE", "WATER" }, Pane(compounds));
+                Assert.Equal(new[] { "WATER", "METHANE" }, Tree(compounds));
             }
         }
 
