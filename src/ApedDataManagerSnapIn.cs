@@ -93,7 +93,7 @@ namespace BelneLia.APED.ApedDataManager
 
         /// <summary>
         /// Steps run in order: close help, release the license, clean the databases, then end the
-        /// console processes.
+        /// console process.
         /// </summary>
         public override void Destroy()
 		{
@@ -109,9 +109,9 @@ namespace BelneLia.APED.ApedDataManager
             {
                 int cnt = myNewDatabases.Count;
             }
-            // This kills every process whose name starts with "mmc", including the current one,
-            // and waits for each to exit.
-            foreach (Process p in Process.GetProcesses())
+            // This ends the console process that hosts this snap-in (named "mmc"), not other
+            // console windows.
+            foreach (Process p in new Process[] { Process.GetCurrentProcess() })
             {
                 if (p.ProcessName.StartsWith("mmc"))
                 {

@@ -135,8 +135,7 @@ namespace ApedDataManager.Tests
 
         public void Dispose()
         {
-            // Not the snap-in's Destroy: it reads the name of every process, which throws for one
-            // that ends meanwhile; and it leaves the static state, which is cleared here.
+            // Not the snap-in's Destroy: it leaves the static state, which is cleared here.
             ClearSnapinState();
             GlobalControl.iSkip = 0;
             GlobalControl.defaultConfigurationFilePath = myOldConfigPath;

@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Windows.Forms;
 using BelneLia.APED.Controls;
 using Xunit;
@@ -46,6 +48,23 @@ namespace ApedDataManager.Tests
                 Assert.Equal(new[] { "ApedSLMCheckout" }, dialogs.Forms);
                 Assert.Empty(dialogs.Messages);
                 Assert.Null(session.Snapin.RootNode);
+            }
+        }
+
+        [Fact]
+        public void ClosingLeavesOtherConsoleWindowsRunning()
+        {
+            using (Session session = new Session(false))
+            {
+                // Another console window: a process named "mmc".
+                string console = Path.Combine(session.Folder, "mmc");
+                File.Copy("/bin/sleep", console);
+                using (Process other = Process.Start(console, "60"))
+                {
+                    Start(session, "btnCancel");
+                    Assert.False(other.HasExited);
+                    other.Kill();
+                }
             }
         }
     }
