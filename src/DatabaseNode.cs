@@ -143,6 +143,9 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			myDatabase = database;
 			myApedDatabase = apedDatabase;
+			myDataManager = ApedGlobal.DataManager;
+			myNodeName = myDatabase.Alias;
+			myNode = this;
 
 			// EnumerateDatabanks fills this by ref. If it stays null, apedDatabase.Databanks is
 			// left unchanged.
