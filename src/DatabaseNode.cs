@@ -813,11 +813,11 @@ namespace BelneLia.APED.ApedDataManager
 						}
 
 						myDatabase = newDatabase;
-						// Children are cleared before re-expanding, so the child nodes are rebuilt
+						// The child nodes are removed before re-expanding, so they are rebuilt
 						// against the new connection.
-						Children.Clear();
+						Remove(true);
 
-						base.OnExpand();
+						OnExpand();
 					}
 					catch (GatewayException ee)
 					{
