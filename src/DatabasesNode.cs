@@ -2109,14 +2109,15 @@ namespace BelneLia.APED.ApedDataManager
 		private void CaseOne(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
 		//Full synchronization
 		{
-			// With matching identities, the user may keep the target contents: No means no flush.
-			// Yes, and also Cancel, both flush.
+			// With matching identities, the user may keep the target contents: No means no flush,
+			// Yes flushes and Cancel stops.
 			if (target.DatabaseIdentity == source.DatabaseIdentity)
 			{	
 				string warning;
 				warning = "Do you want to flush the contents of the target database before synchronizing?  If you flush "
 					+ "the target database, you will not be able to restore the existing data in " + targetDatabase.Alias + ".";
-				if (MessageBox.Show(warning, "APED", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.No)
+				DialogResult answer = MessageBox.Show(warning, "APED", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+				if (answer == DialogResult.No)
 				{
 					if (ConfirmSynchro() == true)
 					{
@@ -2137,7 +2138,7 @@ namespace BelneLia.APED.ApedDataManager
 
 					}
 				}
-				else
+				else if (answer == DialogResult.Yes)
 				{
 					if (ConfirmSynchro() == true)
 					{
@@ -2161,9 +2162,8 @@ namespace BelneLia.APED.ApedDataManager
 				string warning;
 				warning = "The database identities are different.  In order to synchronize " + sourceDatabase.Alias + " to " + targetDatabase.Alias + ", the existing data in the target database must be flushed of data."
 					+ "  By doing this, you will not be able to restore the existing data in the target database.  Do you wish to continue?";
-				// Only No aborts here. Cancel falls into the flush branch and still asks
-				// ConfirmSynchro.
-				if (MessageBox.Show(warning, "APED", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.No)
+				// Only Yes goes on to the flush; No and Cancel stop here.
+				if (MessageBox.Show(warning, "APED", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) != DialogResult.Yes)
 				{
 					return;
 				}
