@@ -264,8 +264,7 @@ namespace BelneLia.APED.ApedDataManager
 				{
 					string sqlInstanceName = string.Empty;
 					GetSelectedSQLServerInstance(out sqlInstanceName);
-					// The selected instance's seventh field is the sysadmin flag. An empty
-					// selection name would make this lookup fail.
+					// The selected instance's seventh field is the sysadmin flag.
 					string val = GlobalControl.listOfSQLInstances[sqlInstanceName].ToString();
 					string[] keyValues = val.Split(';');
 					GlobalControl.isSysAdminH = Convert.ToInt32(keyValues[6]);
@@ -280,7 +279,7 @@ namespace BelneLia.APED.ApedDataManager
 		private void GetSelectedSQLServerInstance(out string sqlInstanceName)
 		{
 			sqlInstanceName = string.Empty;
-			int iCheck = 0;
+			int iCheck = int.MinValue;
 			if (GlobalControl.listOfSQLInstances != null && GlobalControl.listOfSQLInstances.Count > 0)
 			{
 				foreach (string key in GlobalControl.listOfSQLInstances.Keys)
@@ -288,7 +287,7 @@ namespace BelneLia.APED.ApedDataManager
 					string val = GlobalControl.listOfSQLInstances[key].ToString();
 					string[] keyValues = val.Split(';');
 					// The instance with the largest sixth field wins. Ties keep the first one
-					// found, and if all values are zero or below, the name stays empty.
+					// found.
 					if (Convert.ToInt32(keyValues[5]) > iCheck)
 					{
 						sqlInstanceName = key;
