@@ -1194,13 +1194,13 @@ namespace BelneLia.APED.ApedDataManager
 			// The restore runs on a background thread so the modal wait dialog can keep pumping
 			// messages. The thread is a background thread, so it does not keep the process alive
 			// if the snap-in closes.
+			// The dialog is assigned before the thread starts, so RunUpdateDatabases closes this
+			// run's dialog however quickly the restore ends.
+			_waitForDialog = new WaitForDialog();
 			Thread thread1 = new Thread(new ThreadStart(RunUpdateDatabases));
 			thread1.IsBackground = true;
 			thread1.Start();
 
-			// The dialog is assigned after the thread starts, so RunUpdateDatabases relies on the
-			// restore taking long enough for _waitForDialog to be set before it is used.
-			_waitForDialog = new WaitForDialog();
 			_waitForDialog.title = "Aspen Properties Database Configuration";
 			_waitForDialog.label11 = "Please wait while Aspen system databases are being updated.";
 			_waitForDialog.label22 = "This is a one-time process and may take a few minutes.";
