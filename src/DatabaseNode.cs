@@ -635,11 +635,13 @@ namespace BelneLia.APED.ApedDataManager
 			{
 				ApedViewChangesForm viewChangesForm = new ApedViewChangesForm(myDatabase, myApedDatabase);
 				viewChangesForm.ShowDialog();
+				viewChangesForm.Dispose();
 			}
 			else if(myApedDatabase.AllChangedReactions != null && myApedDatabase.AllChangedReactions.Count > 0)
 			{
 				ApedViewChangesForm viewChangesForm = new ApedViewChangesForm(myDatabase, myApedDatabase);
 				viewChangesForm.ShowDialog();
+				viewChangesForm.Dispose();
 			}
 			else
 			{
@@ -658,11 +660,13 @@ namespace BelneLia.APED.ApedDataManager
 			{
 				ApedSubmitForm submitForm = new ApedSubmitForm(myDatabase, myApedDatabase);
 				submitForm.ShowDialog();
+				submitForm.Dispose();
 			}
 			else if(myApedDatabase.AllChangedReactions != null && myApedDatabase.AllChangedReactions.Count > 0)
 			{
 				ApedSubmitForm submitForm = new ApedSubmitForm(myDatabase, myApedDatabase);
 				submitForm.ShowDialog();
+				submitForm.Dispose();
 			}
 			else
 			{
@@ -833,11 +837,13 @@ namespace BelneLia.APED.ApedDataManager
 						databaseForm.Cursor = Cursors.Default;
 					}
 				}
+				databaseForm.Dispose();
 			}
 			else
 			{
 				DatabasePropertiesForm databaseForm = new DatabasePropertiesForm(myDatabase, myApedDatabase);
 				databaseForm.ShowDialog();
+				databaseForm.Dispose();
 				return;
 			}
 			ApedGlobal.DataManager.Update(ApedUpdateType.DatabaseRefresh, "");

@@ -1471,9 +1471,11 @@ namespace BelneLia.APED.ApedDataManager
 			{
 				try
 				{
-					System.IO.Stream stream = new System.IO.FileStream(saveFileDialog1.FileName, System.IO.FileMode.Create);
-					myDatabases.ExportConfigurationFile(stream);
-					stream.Close();
+					using (System.IO.Stream stream = new System.IO.FileStream(saveFileDialog1.FileName, System.IO.FileMode.Create))
+					{
+						myDatabases.ExportConfigurationFile(stream);
+						stream.Close();
+					}
 				}
 				catch(GatewayException ex)
 				{

@@ -386,6 +386,7 @@ namespace BelneLia.APED.ApedDataManager
 						cmbTarget.SelectedIndex = cmbTarget.Items.Count - 1;
 					}
 				}
+				dbPropForm.Dispose();
 			}
 			catch(Exception ex)
 			{
