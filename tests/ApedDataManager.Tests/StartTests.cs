@@ -43,25 +43,16 @@ namespace ApedDataManager.Tests
         {
             using (Session session = new Session(false))
             {
-                Dialogs dialogs = Start(session, "btnCancel");
-
-                Assert.Equal(new[] { "ApedSLMCheckout" }, dialogs.Forms);
-                Assert.Empty(dialogs.Messages);
-                Assert.Null(session.Snapin.RootNode);
-            }
-        }
-
-        [Fact]
-        public void ClosingLeavesOtherConsoleWindowsRunning()
-        {
-            using (Session session = new Session(false))
-            {
-                // Another console window: a process named "mmc".
+                // Another console window: a process named "mmc", which closing this one leaves running.
                 string console = Path.Combine(session.Folder, "mmc");
                 File.Copy("/bin/sleep", console);
                 using (Process other = Process.Start(console, "60"))
                 {
-                    Start(session, "btnCancel");
+                    Dialogs dialogs = Start(session, "btnCancel");
+
+                    Assert.Equal(new[] { "ApedSLMCheckout" }, dialogs.Forms);
+                    Assert.Empty(dialogs.Messages);
+                    Assert.Null(session.Snapin.RootNode);
                     Assert.False(other.HasExited);
                     other.Kill();
                 }
