@@ -143,6 +143,9 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			myDatabase = database;
 			myApedDatabase = apedDatabase;
+			myDataManager = ApedGlobal.DataManager;
+			myNodeName = myDatabase.Alias;
+			myNode = this;
 
 			// EnumerateDatabanks fills this by ref. If it stays null, apedDatabase.Databanks is
 			// left unchanged.
@@ -632,11 +635,13 @@ namespace BelneLia.APED.ApedDataManager
 			{
 				ApedViewChangesForm viewChangesForm = new ApedViewChangesForm(myDatabase, myApedDatabase);
 				viewChangesForm.ShowDialog();
+				viewChangesForm.Dispose();
 			}
 			else if(myApedDatabase.AllChangedReactions != null && myApedDatabase.AllChangedReactions.Count > 0)
 			{
 				ApedViewChangesForm viewChangesForm = new ApedViewChangesForm(myDatabase, myApedDatabase);
 				viewChangesForm.ShowDialog();
+				viewChangesForm.Dispose();
 			}
 			else
 			{
@@ -655,11 +660,13 @@ namespace BelneLia.APED.ApedDataManager
 			{
 				ApedSubmitForm submitForm = new ApedSubmitForm(myDatabase, myApedDatabase);
 				submitForm.ShowDialog();
+				submitForm.Dispose();
 			}
 			else if(myApedDatabase.AllChangedReactions != null && myApedDatabase.AllChangedReactions.Count > 0)
 			{
 				ApedSubmitForm submitForm = new ApedSubmitForm(myDatabase, myApedDatabase);
 				submitForm.ShowDialog();
+				submitForm.Dispose();
 			}
 			else
 			{
@@ -810,11 +817,11 @@ namespace BelneLia.APED.ApedDataManager
 						}
 
 						myDatabase = newDatabase;
-						// Children are cleared before re-expanding, so the child nodes are rebuilt
+						// The child nodes are removed before re-expanding, so they are rebuilt
 						// against the new connection.
-						Children.Clear();
+						Remove(true);
 
-						base.OnExpand();
+						OnExpand();
 					}
 					catch (GatewayException ee)
 					{
@@ -830,11 +837,13 @@ namespace BelneLia.APED.ApedDataManager
 						databaseForm.Cursor = Cursors.Default;
 					}
 				}
+				databaseForm.Dispose();
 			}
 			else
 			{
 				DatabasePropertiesForm databaseForm = new DatabasePropertiesForm(myDatabase, myApedDatabase);
 				databaseForm.ShowDialog();
+				databaseForm.Dispose();
 				return;
 			}
 			ApedGlobal.DataManager.Update(ApedUpdateType.DatabaseRefresh, "");

@@ -264,8 +264,7 @@ namespace BelneLia.APED.ApedDataManager
 				{
 					string sqlInstanceName = string.Empty;
 					GetSelectedSQLServerInstance(out sqlInstanceName);
-					// The selected instance's seventh field is the sysadmin flag. An empty
-					// selection name would make this lookup fail.
+					// The selected instance's seventh field is the sysadmin flag.
 					string val = GlobalControl.listOfSQLInstances[sqlInstanceName].ToString();
 					string[] keyValues = val.Split(';');
 					GlobalControl.isSysAdminH = Convert.ToInt32(keyValues[6]);
@@ -280,7 +279,7 @@ namespace BelneLia.APED.ApedDataManager
 		private void GetSelectedSQLServerInstance(out string sqlInstanceName)
 		{
 			sqlInstanceName = string.Empty;
-			int iCheck = 0;
+			int iCheck = int.MinValue;
 			if (GlobalControl.listOfSQLInstances != null && GlobalControl.listOfSQLInstances.Count > 0)
 			{
 				foreach (string key in GlobalControl.listOfSQLInstances.Keys)
@@ -288,7 +287,7 @@ namespace BelneLia.APED.ApedDataManager
 					string val = GlobalControl.listOfSQLInstances[key].ToString();
 					string[] keyValues = val.Split(';');
 					// The instance with the largest sixth field wins. Ties keep the first one
-					// found, and if all values are zero or below, the name stays empty.
+					// found.
 					if (Convert.ToInt32(keyValues[5]) > iCheck)
 					{
 						sqlInstanceName = key;
@@ -1195,13 +1194,13 @@ namespace BelneLia.APED.ApedDataManager
 			// The restore runs on a background thread so the modal wait dialog can keep pumping
 			// messages. The thread is a background thread, so it does not keep the process alive
 			// if the snap-in closes.
+			// The dialog is assigned before the thread starts, so RunUpdateDatabases closes this
+			// run's dialog however quickly the restore ends.
+			_waitForDialog = new WaitForDialog();
 			Thread thread1 = new Thread(new ThreadStart(RunUpdateDatabases));
 			thread1.IsBackground = true;
 			thread1.Start();
 
-			// The dialog is assigned after the thread starts, so RunUpdateDatabases relies on the
-			// restore taking long enough for _waitForDialog to be set before it is used.
-			_waitForDialog = new WaitForDialog();
 			_waitForDialog.title = "Aspen Properties Database Configuration";
 			_waitForDialog.label11 = "Please wait while Aspen system databases are being updated.";
 			_waitForDialog.label22 = "This is a one-time process and may take a few minutes.";
@@ -1472,9 +1471,11 @@ namespace BelneLia.APED.ApedDataManager
 			{
 				try
 				{
-					System.IO.Stream stream = new System.IO.FileStream(saveFileDialog1.FileName, System.IO.FileMode.Create);
-					myDatabases.ExportConfigurationFile(stream);
-					stream.Close();
+					using (System.IO.Stream stream = new System.IO.FileStream(saveFileDialog1.FileName, System.IO.FileMode.Create))
+					{
+						myDatabases.ExportConfigurationFile(stream);
+						stream.Close();
+					}
 				}
 				catch(GatewayException ex)
 				{
@@ -2109,14 +2110,15 @@ namespace BelneLia.APED.ApedDataManager
 		private void CaseOne(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
 		//Full synchronization
 		{
-			// With matching identities, the user may keep the target contents: No means no flush.
-			// Yes, and also Cancel, both flush.
+			// With matching identities, the user may keep the target contents: No means no flush,
+			// Yes flushes and Cancel stops.
 			if (target.DatabaseIdentity == source.DatabaseIdentity)
 			{	
 				string warning;
 				warning = "Do you want to flush the contents of the target database before synchronizing?  If you flush "
 					+ "the target database, you will not be able to restore the existing data in " + targetDatabase.Alias + ".";
-				if (MessageBox.Show(warning, "APED", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.No)
+				DialogResult answer = MessageBox.Show(warning, "APED", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+				if (answer == DialogResult.No)
 				{
 					if (ConfirmSynchro() == true)
 					{
@@ -2137,7 +2139,7 @@ namespace BelneLia.APED.ApedDataManager
 
 					}
 				}
-				else
+				else if (answer == DialogResult.Yes)
 				{
 					if (ConfirmSynchro() == true)
 					{
@@ -2161,9 +2163,8 @@ namespace BelneLia.APED.ApedDataManager
 				string warning;
 				warning = "The database identities are different.  In order to synchronize " + sourceDatabase.Alias + " to " + targetDatabase.Alias + ", the existing data in the target database must be flushed of data."
 					+ "  By doing this, you will not be able to restore the existing data in the target database.  Do you wish to continue?";
-				// Only No aborts here. Cancel falls into the flush branch and still asks
-				// ConfirmSynchro.
-				if (MessageBox.Show(warning, "APED", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) == DialogResult.No)
+				// Only Yes goes on to the flush; No and Cancel stop here.
+				if (MessageBox.Show(warning, "APED", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question) != DialogResult.Yes)
 				{
 					return;
 				}

@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.IO;
 using System.Windows.Forms;
 using BelneLia.APED.Controls;
 using Xunit;
@@ -41,11 +43,19 @@ namespace ApedDataManager.Tests
         {
             using (Session session = new Session(false))
             {
-                Dialogs dialogs = Start(session, "btnCancel");
+                // Another console window: a process named "mmc", which closing this one leaves running.
+                string console = Path.Combine(session.Folder, "mmc");
+                File.Copy("/bin/sleep", console);
+                using (Process other = Process.Start(console, "60"))
+                {
+                    Dialogs dialogs = Start(session, "btnCancel");
 
-                Assert.Equal(new[] { "ApedSLMCheckout" }, dialogs.Forms);
-                Assert.Empty(dialogs.Messages);
-                Assert.Null(session.Snapin.RootNode);
+                    Assert.Equal(new[] { "ApedSLMCheckout" }, dialogs.Forms);
+                    Assert.Empty(dialogs.Messages);
+                    Assert.Null(session.Snapin.RootNode);
+                    Assert.False(other.HasExited);
+                    other.Kill();
+                }
             }
         }
     }
