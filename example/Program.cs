@@ -106,11 +106,15 @@ namespace ApedDataManagerConsole
             }
             if (childrenOnly)
             {
-                foreach (TreeNode child in treeNode.Nodes)
+                // A node not expanded yet keeps its placeholder, so it can still be expanded.
+                for (int i = treeNode.Nodes.Count - 1; i >= 0; i--)
                 {
-                    ForgetTreeNode(child);
+                    if (!NotExpanded.Equals(treeNode.Nodes[i].Tag))
+                    {
+                        ForgetTreeNode(treeNode.Nodes[i]);
+                        treeNode.Nodes.RemoveAt(i);
+                    }
                 }
-                treeNode.Nodes.Clear();
             }
             else
             {

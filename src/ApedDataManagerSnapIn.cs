@@ -82,8 +82,8 @@ namespace BelneLia.APED.ApedDataManager
 
         protected override void Dispose(bool disposing)
         {
-            // This override never calls base.Dispose.
             GC.Collect();
+            base.Dispose(disposing);
         }
 
 		#endregion
