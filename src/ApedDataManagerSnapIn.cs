@@ -111,13 +111,11 @@ namespace BelneLia.APED.ApedDataManager
             }
             // This ends the console process that hosts this snap-in (named "mmc"), not other
             // console windows.
-            foreach (Process p in new Process[] { Process.GetCurrentProcess() })
+            Process p = Process.GetCurrentProcess();
+            if (p.ProcessName.StartsWith("mmc"))
             {
-                if (p.ProcessName.StartsWith("mmc"))
-                {
-                    p.Kill();
-                    p.WaitForExit();
-                }
+                p.Kill();
+                p.WaitForExit();
             }
         }
 
