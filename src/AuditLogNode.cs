@@ -125,12 +125,12 @@ namespace BelneLia.APED.ApedDataManager
             base.OnSelectScope();
 
             //add current toolbars for scope pane menu items
-            m_Snapin.AddCurrentToolbarsInfo(6);
+            m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.AuditLog);
         }
 
         /// <summary>
-        /// isGlobal is true, so 5 indexes the snap-in's shared image list. The same index is used
-        /// open or closed.
+        /// isGlobal is true, so the index is into the snap-in's shared image list. The same index
+        /// is used open or closed.
         /// </summary>
         protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
         {
@@ -138,11 +138,11 @@ namespace BelneLia.APED.ApedDataManager
 
             if (isClosed)
             {
-                return 5;
+                return (int)ApedDataManagerSnapIn.IconIndices.AuditLog;
             }
             else
             {
-                return 5;
+                return (int)ApedDataManagerSnapIn.IconIndices.AuditLog;
             }
         }
 
@@ -153,10 +153,10 @@ namespace BelneLia.APED.ApedDataManager
 
         private void SetImageIndicesForNode()
         {
-            this.ClosedImageIndex = 5;
-            this.OpenImageIndex = 5;
-            this.LargeImageIndex = 5;
-            this.SmallImageIndex = 5;
+            this.ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.AuditLog;
+            this.OpenImageIndex = (int)ApedDataManagerSnapIn.IconIndices.AuditLog;
+            this.LargeImageIndex = (int)ApedDataManagerSnapIn.IconIndices.AuditLog;
+            this.SmallImageIndex = (int)ApedDataManagerSnapIn.IconIndices.AuditLog;
         }
 
         /// <summary>

@@ -63,21 +63,21 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			base.OnSelectScope();
              
-            m_Snapin.AddCurrentToolbarsInfo(9);
+            m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Binary);
 		}
 
 		protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
 		{
 			isGlobal = true;
-            return 9;
+            return (int)ApedDataManagerSnapIn.IconIndices.Binary;
 		}
 
 		private void SetImageIndicesForNode()
 		{
-            ClosedImageIndex = 9;
-            OpenImageIndex = 9;
-            LargeImageIndex = 9;
-            SmallImageIndex = 9;
+            ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Binary;
+            OpenImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Binary;
+            LargeImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Binary;
+            SmallImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Binary;
 		}
 		private void AddHandlers()
 		{

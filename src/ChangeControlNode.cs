@@ -142,11 +142,11 @@ namespace BelneLia.APED.ApedDataManager
             base.OnSelectScope();
 
             //add current toolbars for scope pane menu items
-            m_Snapin.AddCurrentToolbarsInfo(7);
+            m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.ChangeControl);
         }
 
         /// <summary>
-        /// The shared image list index 6 is used whether the node is open or closed.
+        /// The same shared image list index is used whether the node is open or closed.
         /// </summary>
         protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
         {
@@ -154,11 +154,11 @@ namespace BelneLia.APED.ApedDataManager
 
             if (isClosed)
             {
-                return 6;
+                return (int)ApedDataManagerSnapIn.IconIndices.ChangeControl;
             }
             else
             {
-                return 6;
+                return (int)ApedDataManagerSnapIn.IconIndices.ChangeControl;
             }
         }
 
@@ -169,10 +169,10 @@ namespace BelneLia.APED.ApedDataManager
 
         private void SetImageIndicesForNode()
         {
-            this.ClosedImageIndex = 6;
-            this.OpenImageIndex = 6;
-            this.LargeImageIndex = 6;
-            this.SmallImageIndex = 6;
+            this.ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.ChangeControl;
+            this.OpenImageIndex = (int)ApedDataManagerSnapIn.IconIndices.ChangeControl;
+            this.LargeImageIndex = (int)ApedDataManagerSnapIn.IconIndices.ChangeControl;
+            this.SmallImageIndex = (int)ApedDataManagerSnapIn.IconIndices.ChangeControl;
         }
 
 		#region ContextHelp

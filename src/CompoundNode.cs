@@ -785,7 +785,7 @@ namespace BelneLia.APED.ApedDataManager
 		{ 
 			base.OnSelectScope();
 
-			m_Snapin.AddCurrentToolbarsInfo((int)ApedTaskPad.Compounds);
+			m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Compounds);
 
 			// Delete is hidden for every database role other than 1. It is never set visible again
 			// on this node.
@@ -808,7 +808,7 @@ namespace BelneLia.APED.ApedDataManager
 		protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
 		{
 			isGlobal = true;
-			return 7;
+			return (int)ApedDataManagerSnapIn.IconIndices.Compound;
 		}
 		private void SetCompoundNodeResultPaneImages(SnapinBase snapin)
 		{
@@ -818,10 +818,10 @@ namespace BelneLia.APED.ApedDataManager
 		
 		private void SetImageIndicesForNode()
 		{
-			ClosedImageIndex = 7;
-			OpenImageIndex = 7;
-			LargeImageIndex = 7;
-			SmallImageIndex = 7;
+			ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Compound;
+			OpenImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Compound;
+			LargeImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Compound;
+			SmallImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Compound;
 		}
 		
 		public override SCOPEDATAITEM GetScopeDataItem(BaseNode parentNode)

@@ -1062,7 +1062,7 @@ namespace BelneLia.APED.ApedDataManager
         public override void OnSelectScope()
         {
             base.OnSelectScope();
-            Snapin.AddCurrentToolbarsInfo(3);
+            Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Compounds);
             // For any database role other than 1, the edit-related menu items are hidden again
             // each time the node is selected.
             if (myApedDatabase.DatabaseRole != 1)
@@ -1091,7 +1091,7 @@ namespace BelneLia.APED.ApedDataManager
         protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
         {
             isGlobal = true;
-            return (int)ApedViewIconType.Database;
+            return (int)ApedDataManagerSnapIn.IconIndices.Database;
         }
 
         private void SetCompoundsNodeResultPaneImages(SnapinBase snapin)
@@ -1101,10 +1101,10 @@ namespace BelneLia.APED.ApedDataManager
 
         private void SetImageIndicesForNode()
         {
-            ClosedImageIndex = (int)ApedViewIconType.Database;
-            OpenImageIndex = (int)ApedViewIconType.Database;
-            LargeImageIndex = (int)ApedViewIconType.Database;
-            SmallImageIndex = (int)ApedViewIconType.Database;
+            ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Database;
+            OpenImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Database;
+            LargeImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Database;
+            SmallImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Database;
         }
         private void OnAddDBSelectedCompounds(object obj, BaseNode node)
         {

@@ -255,7 +255,7 @@ namespace BelneLia.APED.ApedDataManager
         {
             base.OnSelectScope();
             // set menu options
-            base.Snapin.AddCurrentToolbarsInfo(toolbarType.Databanks);
+            base.Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Databanks);
 
             //disable menus if role not databank writer
             if (myApedDatabase.DatabaseRole != 1)
@@ -281,10 +281,10 @@ namespace BelneLia.APED.ApedDataManager
 
         protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
         {
-            // Index 12 refers to the shared global image list, which is the same index set in
+            // The index is into the shared global image list, the same index set in
             // SetImageIndicesForNode.
             isGlobal = true;
-            return 12;
+            return (int)ApedDataManagerSnapIn.IconIndices.Databank;
         }
 
         /// <summary>
@@ -292,10 +292,10 @@ namespace BelneLia.APED.ApedDataManager
         /// </summary>
         private void SetImageIndicesForNode()
         {
-            ClosedImageIndex = 12;
-            OpenImageIndex = 12;
-            LargeImageIndex = 12;
-            SmallImageIndex = 12;
+            ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Databank;
+            OpenImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Databank;
+            LargeImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Databank;
+            SmallImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Databank;
         }
 
         /// <summary>

@@ -212,7 +212,7 @@ namespace BelneLia.APED.ApedDataManager
 		public override void OnSelectScope()
 		{
 			base.OnSelectScope ();
-			m_Snapin.AddCurrentToolbarsInfo((int) NodeInfoKind.Databanks);
+			m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Databanks);
 
 			// A DatabaseRole of 1 is treated as the master database; for any other role the create
 			// command is hidden each time the scope is selected.
@@ -243,7 +243,7 @@ namespace BelneLia.APED.ApedDataManager
 		protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
 		{
 			isGlobal = true;
-			return (int) APEDImages.Databank;
+			return (int)ApedDataManagerSnapIn.IconIndices.Databanks;
 		}
 
 
@@ -254,13 +254,13 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			// The left-pane tree node view will be subscripted with these images 
 			// based on the current node state via logic in GetScopeViewImageIndex.
-			ClosedImageIndex = (int) APEDImages.Databank;
-			OpenImageIndex   = (int) APEDImages.Databank;
+			ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Databanks;
+			OpenImageIndex   = (int)ApedDataManagerSnapIn.IconIndices.Databanks;
 
 			// The right-pane result view will be subscripted with these images
 			// dependent on the current display type and display mode.
-			LargeImageIndex = (int) APEDImages.Databank;
-			SmallImageIndex = (int) APEDImages.Databank;
+			LargeImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Databanks;
+			SmallImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Databanks;
 		}
 
 		///<summary>

@@ -371,7 +371,7 @@ namespace BelneLia.APED.ApedDataManager
 			base.OnSelectScope();
 
 			SetVerbState(MMC.MMC_CONSOLE_VERB.MMC_VERB_REFRESH, MMC.MMC_BUTTON_STATE.ENABLED, true);
-			m_Snapin.AddCurrentToolbarsInfo(2);
+			m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Database);
 		}
 
 		private bool bHideItem()
@@ -394,7 +394,7 @@ namespace BelneLia.APED.ApedDataManager
 		protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal) 
 		{
 			isGlobal = true; 
-			return 1;
+			return (int)ApedDataManagerSnapIn.IconIndices.Database;
 		}
 
 
@@ -415,10 +415,10 @@ namespace BelneLia.APED.ApedDataManager
 		 '====================================================================*/
 		private void SetImageIndicesForNode() 
 		{
-			ClosedImageIndex = 1; //Globe open and closed icon
-			OpenImageIndex = 1;   //Globe open and closed icon
-			LargeImageIndex = 1;  //3 cube look
-			SmallImageIndex = 1;  //3 cube look - almost same as parent/globe icon
+			ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Database; //Globe open and closed icon
+			OpenImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Database;   //Globe open and closed icon
+			LargeImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Database;  //3 cube look
+			SmallImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Database;  //3 cube look - almost same as parent/globe icon
 		}
 
 		/*=====================================================================

@@ -25,7 +25,7 @@ namespace BelneLia.APED.ApedDataManager
 	{
 		private const string ApplicationPassword = "<application-password>";
 		private const int LocalDBAspenDB = 2;
-		private const int DataManagerImageIndex = 14;
+		private const int DataManagerImageIndex = (int)ApedDataManagerSnapIn.IconIndices.DatabaseManager;
 		private const int BetaSchemaVersion = 22;
 		private const int CurrentSchemaVersion = 39;
 		private const int FipsSchemaVersion = 34;
@@ -578,7 +578,7 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			base.OnSelectScope();
 			SetVerbState(MMC_CONSOLE_VERB.MMC_VERB_REFRESH, MMC_BUTTON_STATE.ENABLED, true);
-			m_Snapin.AddCurrentToolbarsInfo(1);
+			m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Databases);
 
 			ArrayList myMenuItems = myNode.m_MenuItems;
 			

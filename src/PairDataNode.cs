@@ -82,7 +82,7 @@ namespace BelneLia.APED.ApedDataManager
 			base.OnSelectScope ();
 
 			// set toolbar
-			m_Snapin.AddCurrentToolbarsInfo(16);
+			m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.PairData);
 		}
 
 		/// <summary>
@@ -95,7 +95,7 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			// return image index of global property
 			isGlobal = true;
-			return (int)ApedImageIndex.PairData;
+			return (int)ApedDataManagerSnapIn.IconIndices.Pair;
 		}
 
 		/// <summary>
@@ -103,10 +103,10 @@ namespace BelneLia.APED.ApedDataManager
 		/// </summary>
 		private void SetImageIndicesForNode()
 		{
-			ClosedImageIndex = (int)ApedImageIndex.PairData;
-			OpenImageIndex   = (int)ApedImageIndex.PairData;
-			LargeImageIndex  = (int)ApedImageIndex.PairData;
-			SmallImageIndex  = (int)ApedImageIndex.PairData;
+			ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Pair;
+			OpenImageIndex   = (int)ApedDataManagerSnapIn.IconIndices.Pair;
+			LargeImageIndex  = (int)ApedDataManagerSnapIn.IconIndices.Pair;
+			SmallImageIndex  = (int)ApedDataManagerSnapIn.IconIndices.Pair;
 
 		}
 

@@ -62,21 +62,21 @@ namespace BelneLia.APED.ApedDataManager
         public override void OnSelectScope()
         {
             base.OnSelectScope();
-            m_Snapin.AddCurrentToolbarsInfo((int)ApedConstant.PAIRNODE);
+            m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Pair);
         }
 
         protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
         {
 			isGlobal = true;
-			return (int)ApedConstant.PAIRNODE;
+			return (int)ApedDataManagerSnapIn.IconIndices.Pair;
 		}
 
 		private void SetImageIndicesForNode()
         {
-            ClosedImageIndex    = (int) ApedConstant.PAIRNODE;
-            OpenImageIndex      = (int) ApedConstant.PAIRNODE;
-            LargeImageIndex     = (int) ApedConstant.PAIRNODE;
-            SmallImageIndex     = (int) ApedConstant.PAIRNODE;
+            ClosedImageIndex    = (int)ApedDataManagerSnapIn.IconIndices.Pair;
+            OpenImageIndex      = (int)ApedDataManagerSnapIn.IconIndices.Pair;
+            LargeImageIndex     = (int)ApedDataManagerSnapIn.IconIndices.Pair;
+            SmallImageIndex     = (int)ApedDataManagerSnapIn.IconIndices.Pair;
         }
 
 		private void AddHandlers()

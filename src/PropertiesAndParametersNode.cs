@@ -187,7 +187,7 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			base.OnSelectScope();
 
-			m_Snapin.AddCurrentToolbarsInfo(4);
+			m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.PropertiesAndParameters);
             // In any database role other than 1, the edit, view and submit commands added by
             // AddMenuItems are hidden each time the node is selected.
             if (myApedDatabase.DatabaseRole != 1)
@@ -215,15 +215,15 @@ namespace BelneLia.APED.ApedDataManager
 		protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
 		{
 			isGlobal = true;
-			return 3;
+			return (int)ApedDataManagerSnapIn.IconIndices.PropertiesAndParameters;
 		}
 
 		private void SetImageIndicesForNode()	
 		{
-			this.ClosedImageIndex	= 3;
-			this.OpenImageIndex		= 3;
-			this.LargeImageIndex	= 3;
-			this.SmallImageIndex	= 3;
+			this.ClosedImageIndex	= (int)ApedDataManagerSnapIn.IconIndices.PropertiesAndParameters;
+			this.OpenImageIndex		= (int)ApedDataManagerSnapIn.IconIndices.PropertiesAndParameters;
+			this.LargeImageIndex	= (int)ApedDataManagerSnapIn.IconIndices.PropertiesAndParameters;
+			this.SmallImageIndex	= (int)ApedDataManagerSnapIn.IconIndices.PropertiesAndParameters;
 		}
 		
 		private void SetPropertiesAndParametersNodeResultPaneImages(Ironring.Management.MMC.SnapinBase snapin)

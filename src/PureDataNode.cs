@@ -86,28 +86,26 @@ namespace BelneLia.APED.ApedDataManager
         public override void OnSelectScope()
         {
             base.OnSelectScope();
-            // The toolbar id is a bare number here, while PureNode passes its node type cast to
-            // int.
-            m_Snapin.AddCurrentToolbarsInfo(14);
+            m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.PureData);
         }
 
         protected override int GetScopeViewImageIndex(bool isClosed,
                                                       out bool isGlobal)
         {
             isGlobal = true;
-            return (int) ApedImageIndices.Pure;
+            return (int)ApedDataManagerSnapIn.IconIndices.Pure;
         }
 
         private void SetImageIndicesForNode()
         {
             this.ClosedImageIndex =
-                (int) ApedImageIndices.Pure;
+                (int)ApedDataManagerSnapIn.IconIndices.Pure;
             this.OpenImageIndex =
-                (int) ApedImageIndices.Pure;
+                (int)ApedDataManagerSnapIn.IconIndices.Pure;
             this.LargeImageIndex =
-                (int) ApedImageIndices.Pure;
+                (int)ApedDataManagerSnapIn.IconIndices.Pure;
             this.SmallImageIndex =
-                (int) ApedImageIndices.Pure;
+                (int)ApedDataManagerSnapIn.IconIndices.Pure;
         }
 
         private void AddHandlers()

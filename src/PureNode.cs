@@ -73,27 +73,26 @@ namespace BelneLia.APED.ApedDataManager
         public override void OnSelectScope()
         {
             base.OnSelectScope();
-            // The node type value doubles as the toolbar id.
-            m_Snapin.AddCurrentToolbarsInfo((int) ApedNodeType.NODE_PURE);
+            m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Pure);
         }
 
         protected override int GetScopeViewImageIndex(bool isClosed,
                                                       out bool isGlobal)
         {
             isGlobal = true;
-            return (int) ApedImageIndices.Pure;
+            return (int)ApedDataManagerSnapIn.IconIndices.Pure;
         }
 
         private void SetImageIndicesForNode()
         {
             this.ClosedImageIndex =
-                (int) ApedImageIndices.Pure;
+                (int)ApedDataManagerSnapIn.IconIndices.Pure;
             this.OpenImageIndex =
-                (int) ApedImageIndices.Pure;
+                (int)ApedDataManagerSnapIn.IconIndices.Pure;
             this.LargeImageIndex =
-                (int) ApedImageIndices.Pure;
+                (int)ApedDataManagerSnapIn.IconIndices.Pure;
             this.SmallImageIndex =
-                (int) ApedImageIndices.Pure;
+                (int)ApedDataManagerSnapIn.IconIndices.Pure;
         }
 
         private void AddHandlers()

@@ -66,21 +66,21 @@ namespace BelneLia.APED.ApedDataManager
         public override void OnSelectScope()
         {
             base.OnSelectScope ();
-		    m_Snapin.AddCurrentToolbarsInfo(17);
+		    m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Reactions);
         }
 
 		protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
 		{
 			isGlobal = true;
-			return 11;
+			return (int)ApedDataManagerSnapIn.IconIndices.Reactions;
 		}
 
 		private void SetImageIndicesForNode()
 		{
-			this.ClosedImageIndex = 11;
-			this.OpenImageIndex = 11;
-			this.LargeImageIndex = 11;
-			this.SmallImageIndex = 11;
+			this.ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Reactions;
+			this.OpenImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Reactions;
+			this.LargeImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Reactions;
+			this.SmallImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Reactions;
 		}
 
 		private void AddHandlers( )

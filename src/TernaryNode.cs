@@ -56,23 +56,23 @@ namespace BelneLia.APED.ApedDataManager
         {
             base.OnSelectScope();
 
-            // Toolbar set 11 is added every time this node is selected in the scope pane.
-            m_Snapin.AddCurrentToolbarsInfo(11);
+            // The Ternary toolbar set is added every time this node is selected in the scope pane.
+            m_Snapin.AddCurrentToolbarsInfo((int)ApedDataManagerSnapIn.ToolBarIds.Ternary);
         }
         protected override int GetScopeViewImageIndex(bool isClosed, out bool isGlobal)
         {
             // Sets the same image index as SetImageIndicesForNode, so the node looks identical
             // whether open or closed.
             isGlobal = true;
-            return 10;
+            return (int)ApedDataManagerSnapIn.IconIndices.Pair;
         }
 
         private void SetImageIndicesForNode()
         {
-            ClosedImageIndex = 10;
-            OpenImageIndex = 10;
-            LargeImageIndex = 10;
-            SmallImageIndex = 10;
+            ClosedImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Pair;
+            OpenImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Pair;
+            LargeImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Pair;
+            SmallImageIndex = (int)ApedDataManagerSnapIn.IconIndices.Pair;
         }
 
         private void AddHandlers()
