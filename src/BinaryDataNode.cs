@@ -39,7 +39,7 @@ namespace BelneLia.APED.ApedDataManager
             myApedDatabase = apedDatabase;
             myApedDatabank = apedDatabank;
             myDataManager = dataManager;
-            myDatabanks = (IDatabankCollection)apedDatabase.Databanks;
+            myDatabanks = apedDatabase.Databanks;
             myRootCompounds = rootCompounds;
             mySelectedCompounds = selectedCompounds;
             myCompGateway = new CompoundPropertyGateway();
@@ -99,7 +99,7 @@ namespace BelneLia.APED.ApedDataManager
 		private void onToolbarClickEvent(Object sender, NodeEventArgs args)
 		{
 
-			int iCommand = (int)((CommandArgs)args).m_command;
+			int iCommand = ((CommandArgs)args).m_command;
 			switch (iCommand)
 			{
 				default :
@@ -159,7 +159,7 @@ namespace BelneLia.APED.ApedDataManager
         
 		protected internal void LaunchSelectCompoundsDlg()
 		{
-            DbankCompoundDialogBox dialog = new DbankCompoundDialogBox(this as IFindCompoundLauncher);
+            DbankCompoundDialogBox dialog = new DbankCompoundDialogBox(this);
 
 			if (dialog.TabDialogControl.OKorCancel == DbankFindTabDialogCloseEventArgs.Close_Type.OK)
 			{

@@ -81,9 +81,9 @@ namespace BelneLia.APED.ApedDataManager
             myApedDatabases = apedDatabases;
             myDataManager = dataManager;
 
-            // The cast assumes ApedDatabanks is an ArrayList. If no entry has a matching name,
-            // myApedDatabank stays null, and later code that reads its flags would throw.
-            ArrayList arrList = (ArrayList)myApedDatabase.ApedDatabanks;
+            // If no entry has a matching name, myApedDatabank stays null, and later code that
+            // reads its flags would throw.
+            ArrayList arrList = myApedDatabase.ApedDatabanks;
             if (arrList != null)
             {
                 foreach (IApedDatabank apedDatabank in arrList)
@@ -127,14 +127,14 @@ namespace BelneLia.APED.ApedDataManager
             myApedDatabase = apedDatabase;
             myServerRole = myApedDatabase.ServerRole;
             myDatabaseRole = myApedDatabase.DatabaseRole;
-            myDatabanks = (IDatabankCollection)myApedDatabase.Databanks;
+            myDatabanks = myApedDatabase.Databanks;
             myRootCompounds = rootCompounds;
             mySelectedCompounds = new DbankCompoundList();
             myDataManager = ApedGlobal.DataManager;
 
             // Unlike the other constructor, this one does not check arrList for null, so a null
             // ApedDatabanks throws here.
-            ArrayList arrList = (ArrayList)myApedDatabase.ApedDatabanks;
+            ArrayList arrList = myApedDatabase.ApedDatabanks;
             foreach (IApedDatabank apedDatabank in arrList)
             {
                 if (apedDatabank.Name == myDatabank.Name)
@@ -438,7 +438,7 @@ namespace BelneLia.APED.ApedDataManager
                         ICompoundManager propMgr3 = ((ISupportsCompounds)Database).CompoundManager;
                         ApedUtils.GetAllCompounds(myDatabank, myApedDatabank, propMgr3);
                     }
-                    SortedList dbankCompounds = (SortedList)myApedDatabank.Compounds;
+                    SortedList dbankCompounds = myApedDatabank.Compounds;
                     foreach (DbankCompound Compound in dbankCompounds.Values)
                     {
                         // Compounds are written by alias, which matches the ALIAS identifier

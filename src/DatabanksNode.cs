@@ -98,11 +98,11 @@ namespace BelneLia.APED.ApedDataManager
 
 			if (apedDatabase.Databanks != null) 
 			{
-				myDatabanks = (IDatabankCollection)apedDatabase.Databanks;
+				myDatabanks = apedDatabase.Databanks;
 
-				// The cast assumes ApedDatabanks is an ArrayList. If several entries share the
-				// name, the last one is kept; if none match, myApedDatabank stays null.
-				ArrayList apedDatabanks = (ArrayList)myApedDatabase.ApedDatabanks;
+				// If several entries share the name, the last one is kept; if none match,
+				// myApedDatabank stays null.
+				ArrayList apedDatabanks = myApedDatabase.ApedDatabanks;
 				foreach (IApedDatabank iApedDatabank in apedDatabanks) 
 				{
 					if (iApedDatabank.Name == myApedDatabankName) 
@@ -198,7 +198,7 @@ namespace BelneLia.APED.ApedDataManager
 
 			// The notification args are always treated as CommandArgs here; the command id is
 			// compared against the console verb ids.
-			toolbarIndex = (int) ((CommandArgs) args).m_command;
+			toolbarIndex = ((CommandArgs) args).m_command;
 
 			if (toolbarIndex == ConsoleVerbID.AddDatabank16)
 			{
@@ -634,7 +634,7 @@ namespace BelneLia.APED.ApedDataManager
 				ApedSharedMethods.GetAllDatabanks(myApedDatabase);
 			}
 		
-			myDatabanks = (IDatabankCollection)myApedDatabase.Databanks;
+			myDatabanks = myApedDatabase.Databanks;
 
 			if (myDatabanks != null)
 			{
@@ -844,9 +844,8 @@ namespace BelneLia.APED.ApedDataManager
 		/// </summary>
 		internal void LaunchViewChangesForm()
 		{
-			// AllChangedProperties is expected to be a SortedList; null or a count of zero means
-			// there are no pending changes.
-			if (myApedDatabase.AllChangedProperties != null && ((SortedList)myApedDatabase.AllChangedProperties).Count > 0)
+			// A null AllChangedProperties or a count of zero means there are no pending changes.
+			if (myApedDatabase.AllChangedProperties != null && myApedDatabase.AllChangedProperties.Count > 0)
 			{
 				ApedViewChangesForm viewChangesForm = new ApedViewChangesForm(myDatabase, myApedDatabase);
 				viewChangesForm.ShowDialog();
@@ -862,7 +861,7 @@ namespace BelneLia.APED.ApedDataManager
 		///</summary>
 		internal void LaunchSubmitChangesForm()
 		{
-			if (myApedDatabase.AllChangedProperties != null && ((SortedList)myApedDatabase.AllChangedProperties).Count > 0)
+			if (myApedDatabase.AllChangedProperties != null && myApedDatabase.AllChangedProperties.Count > 0)
 			{
 				ApedSubmitForm submitForm = new ApedSubmitForm(myDatabase, myApedDatabase);
 				submitForm.ShowDialog();

@@ -235,7 +235,7 @@ namespace BelneLia.APED.ApedDataManager
         protected internal void LaunchSelectCompoundsDlg()
         {
             DbankCompoundDialogBox myDbankCompoundDialogBox =
-                   new DbankCompoundDialogBox(this as IFindCompoundLauncher);
+                   new DbankCompoundDialogBox(this);
 
             if (myDbankCompoundDialogBox.TabDialogControl.OKorCancel == DbankFindTabDialogCloseEventArgs.Close_Type.Cancel)
             {

@@ -42,7 +42,7 @@ namespace BelneLia.APED.ApedDataManager
             // the current view.
             myNodeName = myApedDatabase.Name + myDatabank.Name + "Reactions";
             myDataManager = dataManager;
-            myDatabanks = (IDatabankCollection) apedDatabase.Databanks;
+            myDatabanks = apedDatabase.Databanks;
 		    myRootCompounds = rootCompounds;
 	        mySelectedCompounds = selectedCompounds;
             myCompGateway = new CompoundPropertyGateway();
@@ -420,7 +420,7 @@ namespace BelneLia.APED.ApedDataManager
 
 		public void GetAvailableDatabanks(out IDatabankCollection availableDbanks)
 		{
-			IDatabank dbank = (IDatabank) myApedDatabase.Databank;
+			IDatabank dbank = myApedDatabase.Databank;
 			availableDbanks = new DatabankCollection(dbank);
 		}
 
