@@ -435,8 +435,8 @@ namespace BelneLia.APED.ApedDataManager
                     // get list of compounds
                     if (myApedDatabank.Compounds == null)
                     {
-                        ICompoundManager propMgr3 = ((ISupportsCompounds)Database).CompoundManager;
-                        ApedUtils.GetAllCompounds(myDatabank, myApedDatabank, propMgr3);
+                        ICompoundManager compoundMgr = ((ISupportsCompounds)Database).CompoundManager;
+                        ApedUtils.GetAllCompounds(myDatabank, myApedDatabank, compoundMgr);
                     }
                     SortedList dbankCompounds = myApedDatabank.Compounds;
                     foreach (DbankCompound Compound in dbankCompounds.Values)
