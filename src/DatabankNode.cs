@@ -454,8 +454,7 @@ namespace BelneLia.APED.ApedDataManager
                     textWriter.WriteLine("</reactions>");
                     textWriter.WriteLine("\n");
 
-                    DialogResult dres;
-                    dres = MessageBox.Show("Aspen Properties data transfer script file : " + myDatabank.Database.Alias + "-" + myDatabank.Name + ".aprdts for this databank has been successfully created in folder : " + configDirPath,
+                    MessageBox.Show("Aspen Properties data transfer script file : " + myDatabank.Database.Alias + "-" + myDatabank.Name + ".aprdts for this databank has been successfully created in folder : " + configDirPath,
                     "APED", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
 

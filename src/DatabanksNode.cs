@@ -576,7 +576,7 @@ namespace BelneLia.APED.ApedDataManager
 		///<param name="updateType"></param>
 		private void OnUpdateDatabase(object sender, ApedUpdateType updateType)
 		{
-			if (ApedGlobal.NodeName == myNodeName.ToString())
+			if (ApedGlobal.NodeName == myNodeName)
 			{
 				try
 				{

@@ -625,7 +625,6 @@ namespace BelneLia.APED.ApedDataManager
         }
         public void SetSelectedDatabanks(IDatabankCollection selectedDbanks)
         {
-            IDatabankCollection mypaned = selectedDbanks;
         }
         public void GetAvailableDatabanks(
                            out IDatabankCollection availableDbanks)
@@ -635,7 +634,6 @@ namespace BelneLia.APED.ApedDataManager
         }
         public void SetAvailableDatabanks(IDatabankCollection availableDbanks)
         {
-            IDatabankCollection mypaned = availableDbanks;
         }
         public bool FilterEnabled()
         {

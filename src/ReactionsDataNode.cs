@@ -355,7 +355,6 @@ namespace BelneLia.APED.ApedDataManager
 
         private void ShowAllCompounds(ApedReactionsDataTabCtl reactionsDataTabCtl)
         {
-            bool bdb = myApedDatabase.bDatabanks;
             // With an empty root list the control switches to its add-compounds mode, and the
             // working list is left as it was.
             if (myRootCompounds.Count > 0)	
