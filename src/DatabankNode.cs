@@ -194,7 +194,7 @@ namespace BelneLia.APED.ApedDataManager
         {            
             // add handler for the help link in the tool bar
             OnToolbarClickEvent += new NodeNotificationHandler(onToolbarClickEvent);
-            // These subscriptions are never removed in the code shown. A node that has been taken
+            // These subscriptions are never removed. A node that has been taken
             // out of the tree still receives events from the shared compound list, database and
             // data manager.
             myRootCompounds.DatabaseUpdated += new DatabaseUpdatedEventHandler(OnDatabaseUpdated);
