@@ -1099,7 +1099,7 @@ namespace BelneLia.APED.ApedDataManager
 
         #region Private Helper Methods
 
-        private bool IsCompound(IDbankCompound dbc, ArrayList dbankcompIDs)
+        private bool DBContainCompound(IDbankCompound dbc, ArrayList dbankcompIDs)
         {
             string dbNum;
             foreach (int num in dbankcompIDs)
