@@ -81,9 +81,9 @@ namespace BelneLia.APED.ApedDataManager
             myApedDatabases = apedDatabases;
             myDataManager = dataManager;
 
-            // The cast assumes ApedDatabanks is an ArrayList. If no entry has a matching name,
-            // myApedDatabank stays null, and later code that reads its flags would throw.
-            ArrayList arrList = (ArrayList)myApedDatabase.ApedDatabanks;
+            // If no entry has a matching name, myApedDatabank stays null, and later code that
+            // reads its flags would throw.
+            ArrayList arrList = myApedDatabase.ApedDatabanks;
             if (arrList != null)
             {
                 foreach (IApedDatabank apedDatabank in arrList)
@@ -127,14 +127,14 @@ namespace BelneLia.APED.ApedDataManager
             myApedDatabase = apedDatabase;
             myServerRole = myApedDatabase.ServerRole;
             myDatabaseRole = myApedDatabase.DatabaseRole;
-            myDatabanks = (IDatabankCollection)myApedDatabase.Databanks;
+            myDatabanks = myApedDatabase.Databanks;
             myRootCompounds = rootCompounds;
             mySelectedCompounds = new DbankCompoundList();
             myDataManager = ApedGlobal.DataManager;
 
             // Unlike the other constructor, this one does not check arrList for null, so a null
             // ApedDatabanks throws here.
-            ArrayList arrList = (ArrayList)myApedDatabase.ApedDatabanks;
+            ArrayList arrList = myApedDatabase.ApedDatabanks;
             foreach (IApedDatabank apedDatabank in arrList)
             {
                 if (apedDatabank.Name == myDatabank.Name)
@@ -194,7 +194,7 @@ namespace BelneLia.APED.ApedDataManager
         {            
             // add handler for the help link in the tool bar
             OnToolbarClickEvent += new NodeNotificationHandler(onToolbarClickEvent);
-            // These subscriptions are never removed in the code shown. A node that has been taken
+            // These subscriptions are never removed. A node that has been taken
             // out of the tree still receives events from the shared compound list, database and
             // data manager.
             myRootCompounds.DatabaseUpdated += new DatabaseUpdatedEventHandler(OnDatabaseUpdated);
@@ -242,7 +242,7 @@ namespace BelneLia.APED.ApedDataManager
         private void onToolbarClickEvent(object sender, NodeEventArgs args)
         {
             int iCommand = ((CommandArgs)args).m_command;
-            if (iCommand == 2)
+            if (iCommand == ConsoleVerbID.AddDatabank16)
             {
                 MessageBox.Show("Toolbar AddDatabank16 " + iCommand);
             }
@@ -435,10 +435,10 @@ namespace BelneLia.APED.ApedDataManager
                     // get list of compounds
                     if (myApedDatabank.Compounds == null)
                     {
-                        ICompoundManager propMgr3 = ((ISupportsCompounds)Database).CompoundManager;
-                        ApedUtils.GetAllCompounds(myDatabank, myApedDatabank, propMgr3);
+                        ICompoundManager compoundMgr = ((ISupportsCompounds)Database).CompoundManager;
+                        ApedUtils.GetAllCompounds(myDatabank, myApedDatabank, compoundMgr);
                     }
-                    SortedList dbankCompounds = (SortedList)myApedDatabank.Compounds;
+                    SortedList dbankCompounds = myApedDatabank.Compounds;
                     foreach (DbankCompound Compound in dbankCompounds.Values)
                     {
                         // Compounds are written by alias, which matches the ALIAS identifier
@@ -454,8 +454,7 @@ namespace BelneLia.APED.ApedDataManager
                     textWriter.WriteLine("</reactions>");
                     textWriter.WriteLine("\n");
 
-                    DialogResult dres;
-                    dres = MessageBox.Show("Aspen Properties data transfer script file : " + myDatabank.Database.Alias + "-" + myDatabank.Name + ".aprdts for this databank has been successfully created in folder : " + configDirPath,
+                    MessageBox.Show("Aspen Properties data transfer script file : " + myDatabank.Database.Alias + "-" + myDatabank.Name + ".aprdts for this databank has been successfully created in folder : " + configDirPath,
                     "APED", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 }
 
@@ -1100,7 +1099,7 @@ namespace BelneLia.APED.ApedDataManager
 
         #region Private Helper Methods
 
-        private bool IsCompound(IDbankCompound dbc, ArrayList dbankcompIDs)
+        private bool DBContainCompound(IDbankCompound dbc, ArrayList dbankcompIDs)
         {
             string dbNum;
             foreach (int num in dbankcompIDs)

@@ -42,7 +42,7 @@ namespace BelneLia.APED.ApedDataManager
             // the current view.
             myNodeName = myApedDatabase.Name + myDatabank.Name + "Reactions";
             myDataManager = dataManager;
-            myDatabanks = (IDatabankCollection) apedDatabase.Databanks;
+            myDatabanks = apedDatabase.Databanks;
 		    myRootCompounds = rootCompounds;
 	        mySelectedCompounds = selectedCompounds;
             myCompGateway = new CompoundPropertyGateway();
@@ -355,7 +355,6 @@ namespace BelneLia.APED.ApedDataManager
 
         private void ShowAllCompounds(ApedReactionsDataTabCtl reactionsDataTabCtl)
         {
-            bool bdb = myApedDatabase.bDatabanks;
             // With an empty root list the control switches to its add-compounds mode, and the
             // working list is left as it was.
             if (myRootCompounds.Count > 0)	
@@ -420,7 +419,7 @@ namespace BelneLia.APED.ApedDataManager
 
 		public void GetAvailableDatabanks(out IDatabankCollection availableDbanks)
 		{
-			IDatabank dbank = (IDatabank) myApedDatabase.Databank;
+			IDatabank dbank = myApedDatabase.Databank;
 			availableDbanks = new DatabankCollection(dbank);
 		}
 
