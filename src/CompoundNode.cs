@@ -776,7 +776,7 @@ namespace BelneLia.APED.ApedDataManager
 			//This structure bears the toolbar button id
 			int buttonId = ((CommandArgs)args).m_command;
 
-			if(buttonId == 2)
+			if(buttonId == ConsoleVerbID.AddDatabank16)
 				MessageBox.Show("Toolbar AddDatabank16 " + buttonId);
 		}
 		

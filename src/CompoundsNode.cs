@@ -1047,7 +1047,7 @@ namespace BelneLia.APED.ApedDataManager
 			int command = ((CommandArgs)args).m_command;
 			switch (command)
 			{
-				case 5:
+				case (int)CommandID.SearchCommand:
                     {
                         BelneLia.APED.Controls.ApedGlobal.bAdvancedSearch = true;
                         LaunchSelectCompoundsDlg();
