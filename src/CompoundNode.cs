@@ -74,7 +74,7 @@ namespace BelneLia.APED.ApedDataManager
 			myCompoundNodeType = CompoundNodeType.Global; 
 
 			myNodeDatabase = (DatabaseNode)parentNode.ParentNode;
-			myNodeCompounds = (CompoundsNode)parentNode;
+			myNodeCompounds = parentNode;
 			myNodeDatabank = null; 
 
 			mySelectedCompounds = selectedCompounds; 
@@ -175,9 +175,7 @@ namespace BelneLia.APED.ApedDataManager
 				}
 				else
 				{
-					// The "as" cast gives null when ApedNodes is some other collection type, and
-					// Contains then throws, so ApedNodes must be a SortedList.
-					apedNodes = myApedDatabase.ApedNodes as SortedList;
+					apedNodes = myApedDatabase.ApedNodes;
 					if (!apedNodes.Contains(myApedNode.Name))
 					{
 						apedNodes.Add(myApedNode.Name, myApedNode);
@@ -234,7 +232,7 @@ namespace BelneLia.APED.ApedDataManager
 				}
 				else
 				{
-					apedNodes = myApedDatabase.ApedNodes as SortedList;
+					apedNodes = myApedDatabase.ApedNodes;
 					if (!apedNodes.Contains(myApedNode.Name))
 					{
 						apedNodes.Add(myApedNode.Name, myApedNode);
@@ -601,7 +599,7 @@ namespace BelneLia.APED.ApedDataManager
 			{
 				myApedNode.bGlobalCompound = true;
 				myApedNode.CompoundTabCtl = compoundTabCtl;
-				SortedList apedNodes = (SortedList) myApedDatabase.ApedNodes;
+				SortedList apedNodes = myApedDatabase.ApedNodes;
 				string apedNodeName = myDBCompound.AspenName;
 				// IndexOfKey returns -1 when the name is absent, and SetByIndex(-1) then throws.
 				// Initialize adds the key before this point, so the entry has to stay in ApedNodes
@@ -744,7 +742,7 @@ namespace BelneLia.APED.ApedDataManager
 			myCompoundNodeType = CompoundNodeType.Interaction; 
 
 			myNodeDatabase = (DatabaseNode)parentNode.ParentNode.ParentNode;
-			myNodeDatabank = (DatabankNode)parentNode;
+			myNodeDatabank = parentNode;
 
 			myDatabank = databank;
 

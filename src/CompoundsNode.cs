@@ -461,7 +461,7 @@ namespace BelneLia.APED.ApedDataManager
                     dbcList.Add(dbc.AspenName, dbc);
                 }
                 bool bChanged = false;
-                SortedList changedCompounds = (SortedList)BelneLia.APED.Controls.ApedGlobal.DataManager.ChangedCompounds;
+                SortedList changedCompounds = BelneLia.APED.Controls.ApedGlobal.DataManager.ChangedCompounds;
                 foreach (IApedChangedCompound dbcc in changedCompounds.Values)
                 {
                     if (dbcc.OldValue != "")
@@ -516,7 +516,7 @@ namespace BelneLia.APED.ApedDataManager
             myApedDatabase.bNewCompounds = false;
             if (myApedDatabase.NewCompounds != null)
             {
-                SortedList newcList = (SortedList)myApedDatabase.NewCompounds;
+                SortedList newcList = myApedDatabase.NewCompounds;
                 if (newcList.Count > 0)
                 {
                     ApedSharedMethods.ConvertToDbankCompounds(newcList, out newCompoundList);
@@ -524,7 +524,7 @@ namespace BelneLia.APED.ApedDataManager
             }
             else if (myApedDatabase.SelectedCompounds != null)
             {
-                SortedList newcList = (SortedList)myApedDatabase.SelectedCompounds;
+                SortedList newcList = myApedDatabase.SelectedCompounds;
                 if (newcList.Count > 0)
                 {
                     ApedSharedMethods.ConvertToDbankCompounds(newcList, out newCompoundList);
@@ -543,7 +543,7 @@ namespace BelneLia.APED.ApedDataManager
                 ArrayList newCompoundList = null;
                 if (myApedDatabase.NewCompounds != null)
                 {
-                    SortedList newcList = (SortedList)myApedDatabase.NewCompounds;
+                    SortedList newcList = myApedDatabase.NewCompounds;
                     if (newcList.Count > 0)
                     {
                         ApedSharedMethods.ConvertToDbankCompounds(newcList, out newCompoundList);
@@ -551,7 +551,7 @@ namespace BelneLia.APED.ApedDataManager
                 }
                 else if (myApedDatabase.SelectedCompounds != null)
                 {
-                    SortedList newcList = (SortedList)myApedDatabase.SelectedCompounds;
+                    SortedList newcList = myApedDatabase.SelectedCompounds;
                     if (newcList.Count > 0)
                     {
                         ApedSharedMethods.ConvertToDbankCompounds(newcList, out newCompoundList);
@@ -599,7 +599,7 @@ namespace BelneLia.APED.ApedDataManager
                     ArrayList newCompoundList = null;
                     if (myApedDatabase.NewCompounds != null)
                     {
-                        SortedList newcList = (SortedList)myApedDatabase.NewCompounds;
+                        SortedList newcList = myApedDatabase.NewCompounds;
                         if (newcList.Count > 0)
                         {
                             ApedSharedMethods.ConvertToDbankCompounds(newcList, out newCompoundList);
@@ -607,7 +607,7 @@ namespace BelneLia.APED.ApedDataManager
                     }
                     else if (myApedDatabase.SelectedCompounds != null)
                     {
-                        SortedList newcList = (SortedList)myApedDatabase.SelectedCompounds;
+                        SortedList newcList = myApedDatabase.SelectedCompounds;
                         if (newcList.Count > 0)
                         {
                             ApedSharedMethods.ConvertToDbankCompounds(newcList, out newCompoundList);
@@ -950,7 +950,7 @@ namespace BelneLia.APED.ApedDataManager
         {
 
             if (myApedDatabase.AllChangedProperties != null && 
-                ((SortedList)myApedDatabase.AllChangedProperties).Count > 0)
+                myApedDatabase.AllChangedProperties.Count > 0)
             {
                 ApedViewChangesForm viewChanges =
                     new ApedViewChangesForm(myDatabase, myApedDatabase);
@@ -958,7 +958,7 @@ namespace BelneLia.APED.ApedDataManager
                 viewChanges.Dispose();
             }
             else if (myApedDatabase.AllChangedReactions != null &&
-                ((SortedList)myApedDatabase.AllChangedReactions).Count > 0)
+                myApedDatabase.AllChangedReactions.Count > 0)
             {
                 ApedViewChangesForm viewChanges =
                     new ApedViewChangesForm(myDatabase, myApedDatabase);
@@ -975,7 +975,7 @@ namespace BelneLia.APED.ApedDataManager
         {
 
             if (myApedDatabase.AllChangedProperties != null && 
-                ((SortedList)myApedDatabase.AllChangedProperties).Count > 0)
+                myApedDatabase.AllChangedProperties.Count > 0)
             {
                 ApedSubmitForm submitChanges =
                     new ApedSubmitForm(myDatabase, myApedDatabase);
@@ -983,7 +983,7 @@ namespace BelneLia.APED.ApedDataManager
                 submitChanges.Dispose();
             }
             else if (myApedDatabase.AllChangedReactions != null &&
-                ((SortedList)myApedDatabase.AllChangedReactions).Count > 0)
+                myApedDatabase.AllChangedReactions.Count > 0)
             {
                 ApedSubmitForm submitChanges =
                     new ApedSubmitForm(myDatabase, myApedDatabase);
@@ -1008,8 +1008,8 @@ namespace BelneLia.APED.ApedDataManager
             myDatabaseRole = myApedDatabase.DatabaseRole;
             if (myApedDatabase.Databanks != null)
             {
-                myDatabanks = (IDatabankCollection)myApedDatabase.Databanks;
-                ArrayList apedDatabanks = (ArrayList)myApedDatabase.ApedDatabanks;
+                myDatabanks = myApedDatabase.Databanks;
+                ArrayList apedDatabanks = myApedDatabase.ApedDatabanks;
                 foreach (IApedDatabank apedDatabank in apedDatabanks)
                 {
                     if (apedDatabank.Name == myApedDatabankName)

@@ -140,7 +140,7 @@ namespace BelneLia.APED.ApedDataManager
 
 			// Duplicates are detected by compound id, not by reference, so a second IDbankCompound
 			// wrapping the same compound is ignored and CompoundAdded is not raised for it.
-			if(ContainsCorresponding((ICompoundObject)dbankCompound.CompoundObjectOfId))
+			if(ContainsCorresponding(dbankCompound.CompoundObjectOfId))
 			   return;
 
 			myListImpl.Add(dbankCompound);
