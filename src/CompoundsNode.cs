@@ -722,7 +722,6 @@ namespace BelneLia.APED.ApedDataManager
             try
             {
 
-                rk =
                 rk = Registry.CurrentUser.OpenSubKey(CONFIG_FILE_REGKEY);
                 if (rk != null)
                 {
@@ -898,8 +897,7 @@ namespace BelneLia.APED.ApedDataManager
                     else
                         compoundobjectlist.Add(dbc.Compound);
                 }
-                System.Collections.ICollection comps = compoundobjectlist;
-                myCompoundManager.SetWorkingCompounds(comps);
+                myCompoundManager.SetWorkingCompounds(compoundobjectlist);
                 ApedGlobal.bCompounds = true;
             }
         }
