@@ -91,7 +91,7 @@ namespace BelneLia.APED.ApedDataManager
 		private void onToolbarClickEvent(Object sender, NodeEventArgs args)
 		{
 
-			int iCommand = (int)((CommandArgs)args).m_command;
+			int iCommand = ((CommandArgs)args).m_command;
 			switch (iCommand)
 			{
 				default :
@@ -135,7 +135,7 @@ namespace BelneLia.APED.ApedDataManager
         
 		protected internal void LaunchSelectCompoundsDlg()
 		{
-			DbankCompoundDialogBox dialog = new DbankCompoundDialogBox(this as IFindCompoundLauncher);
+			DbankCompoundDialogBox dialog = new DbankCompoundDialogBox(this);
 
 			if (dialog.TabDialogControl.OKorCancel == DbankFindTabDialogCloseEventArgs.Close_Type.OK)
 			{

@@ -99,14 +99,12 @@ namespace BelneLia.APED.ApedDataManager
             myRootCompounds = rootCompounds;
             myDataManager = ApedGlobal.DataManager;
 
-#pragma warning disable 472
             // Databanks are read only when the collection is present. Otherwise myDatabank and
             // myDatabanks stay null and SelectedDatabanks returns null.
             if (apedDatabase.Databanks != null)
-#pragma warning restore 472
             {
                 myDatabank = apedDatabase.Databank;
-                myDatabanks = (IDatabankCollection)(object)apedDatabase.Databanks;
+                myDatabanks = apedDatabase.Databanks;
             }
 
             if (((myDatabase != null) &&
@@ -292,7 +290,7 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			base.OnExpand();
 
-			((Control)m_Snapin).Cursor = Cursors.WaitCursor;
+			m_Snapin.Cursor = Cursors.WaitCursor;
 
 			mybExpand = true;
 			try
@@ -314,7 +312,7 @@ namespace BelneLia.APED.ApedDataManager
 			}
 			finally
 			{
-				((Control)m_Snapin).Cursor = Cursors.Default;
+				m_Snapin.Cursor = Cursors.Default;
 			}
 		}
 
@@ -326,7 +324,7 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			base.OnInitOcx(objOCX);
 
-			((Control)m_Snapin).Cursor = Cursors.WaitCursor;
+			m_Snapin.Cursor = Cursors.WaitCursor;
 
             // Records this node as the one currently shown, so the update handlers refresh only
             // the visible tab control.
@@ -350,7 +348,7 @@ namespace BelneLia.APED.ApedDataManager
 			}
 			finally
 			{
-				((Control)m_Snapin).Cursor = Cursors.Default;
+				m_Snapin.Cursor = Cursors.Default;
 			}
 			return false;
 		}

@@ -194,7 +194,7 @@ namespace BelneLia.APED.ApedDataManager
         protected internal void LaunchSelectCompoundsDlg()
         {
             DbankCompoundDialogBox myDbankCompoundDialogBox =
-                   new DbankCompoundDialogBox(this as IFindCompoundLauncher);
+                   new DbankCompoundDialogBox(this);
 
             if (myDbankCompoundDialogBox.TabDialogControl.OKorCancel == DbankFindTabDialogCloseEventArgs.Close_Type.Cancel)
             {

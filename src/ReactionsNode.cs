@@ -397,7 +397,7 @@ namespace BelneLia.APED.ApedDataManager
 		public void GetAvailableDatabanks(out IDatabankCollection availableDbanks)
 		{
 			// The only databank offered to the search is the database's own Databank.
-			IDatabank dbank = (IDatabank) myApedDatabase.Databank;
+			IDatabank dbank = myApedDatabase.Databank;
 			availableDbanks = new DatabankCollection(dbank);
 		}
 

@@ -215,7 +215,7 @@ namespace BelneLia.APED.ApedDataManager
             // The wait cursor is set before loading and the finally block always restores the
             // default cursor, whichever way the method exits.
             base.OnInitOcx(objOCX);
-            ((Control)Snapin).Cursor = Cursors.WaitCursor;
+            Snapin.Cursor = Cursors.WaitCursor;
             // OnInitOcx stamps the global node name with this node's name, and the update handlers
             // only refresh while the two match, so only the node whose view was last initialised
             // reacts.
@@ -237,7 +237,7 @@ namespace BelneLia.APED.ApedDataManager
             }
             finally 
             {
-                ((Control)Snapin).Cursor = Cursors.Default;
+                Snapin.Cursor = Cursors.Default;
             }
 
             return false;
