@@ -580,11 +580,11 @@ namespace BelneLia.APED.ApedDataManager
         public void GetAvailableDatabanks(
                             out IDatabankCollection availableDbanks)
         {
-            // This local hides the field. The dialog is offered only the APED database's own
+            // The dialog is offered only the APED database's own
             // databank, in a one-element collection.
-            IDatabank myDatabank = myApedDatabase.Databank;
+            IDatabank databank = myApedDatabase.Databank;
             availableDbanks =
-                new DatabankCollection(new IDatabank[] { myDatabank });
+                new DatabankCollection(new IDatabank[] { databank });
             return;
         }
         public void SetAvailableDatabanks(IDatabankCollection availableDbanks)
