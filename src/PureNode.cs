@@ -146,7 +146,7 @@ namespace BelneLia.APED.ApedDataManager
                                                 ApedNodeType nodeType,
                                                 string nodeName)
         {
-            // This matches on node type alone. Any NODE_PURE change refreshes this node, whichever
+            // Any NODE_PURE change refreshes this node, whichever
             // database raised it, and so does being the currently shown node.
             if (nodeType == this.myNodeType ||
                 ApedGlobal.NodeName == myNodeName)
