@@ -173,8 +173,8 @@ namespace BelneLia.APED.ApedDataManager
 
 			switch (arg)
 			{
-				// Only toolbar command 2 is handled. Every other command id is ignored.
-				case 2:
+				// Only the AddDatabank16 command is handled. Every other command id is ignored.
+				case (int)ApedDataManagerSnapIn.BitmapIndices.AddDatabank16:
 					MessageBox.Show("Toolbar AddDatabank16 " + arg);
 					break;
 			}
