@@ -146,7 +146,7 @@ namespace BelneLia.APED.ApedDataManager
                                                 ApedNodeType nodeType,
                                                 string nodeName)
         {
-            // This matches on node type alone. Any NODE_PURE change refreshes this node, whichever
+            // Any NODE_PURE change refreshes this node, whichever
             // database raised it, and so does being the currently shown node.
             if (nodeType == this.myNodeType ||
                 ApedGlobal.NodeName == myNodeName)
@@ -194,7 +194,7 @@ namespace BelneLia.APED.ApedDataManager
         protected internal void LaunchSelectCompoundsDlg()
         {
             DbankCompoundDialogBox myDbankCompoundDialogBox =
-                   new DbankCompoundDialogBox(this as IFindCompoundLauncher);
+                   new DbankCompoundDialogBox(this);
 
             if (myDbankCompoundDialogBox.TabDialogControl.OKorCancel == DbankFindTabDialogCloseEventArgs.Close_Type.Cancel)
             {
@@ -580,11 +580,11 @@ namespace BelneLia.APED.ApedDataManager
         public void GetAvailableDatabanks(
                             out IDatabankCollection availableDbanks)
         {
-            // This local hides the field. The dialog is offered only the APED database's own
+            // The dialog is offered only the APED database's own
             // databank, in a one-element collection.
-            IDatabank myDatabank = myApedDatabase.Databank;
+            IDatabank databank = myApedDatabase.Databank;
             availableDbanks =
-                new DatabankCollection(new IDatabank[] { myDatabank });
+                new DatabankCollection(new IDatabank[] { databank });
             return;
         }
         public void SetAvailableDatabanks(IDatabankCollection availableDbanks)
