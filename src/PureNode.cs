@@ -146,8 +146,8 @@ namespace BelneLia.APED.ApedDataManager
                                                 ApedNodeType nodeType,
                                                 string nodeName)
         {
-            // Any NODE_PURE change refreshes this node, whichever
-            // database raised it, and so does being the currently shown node.
+            // Any NODE_PURE change refreshes this node, whichever database raised it, and so
+            // does being the currently shown node.
             if (nodeType == this.myNodeType ||
                 ApedGlobal.NodeName == myNodeName)
             {
