@@ -774,7 +774,7 @@ namespace BelneLia.APED.ApedDataManager
 			//This structure bears the toolbar button id
 			int buttonId = ((CommandArgs)args).m_command;
 
-			if(buttonId == ConsoleVerbID.AddDatabank16)
+			if(buttonId == (int)ApedDataManagerSnapIn.BitmapIndices.AddDatabank16)
 				MessageBox.Show("Toolbar AddDatabank16 " + buttonId);
 		}
 		

@@ -242,7 +242,7 @@ namespace BelneLia.APED.ApedDataManager
         private void onToolbarClickEvent(object sender, NodeEventArgs args)
         {
             int iCommand = ((CommandArgs)args).m_command;
-            if (iCommand == ConsoleVerbID.AddDatabank16)
+            if (iCommand == (int)ApedDataManagerSnapIn.BitmapIndices.AddDatabank16)
             {
                 MessageBox.Show("Toolbar AddDatabank16 " + iCommand);
             }

@@ -197,10 +197,10 @@ namespace BelneLia.APED.ApedDataManager
 			int toolbarIndex;
 
 			// The notification args are always treated as CommandArgs here; the command id is
-			// compared against the console verb ids.
+			// compared against the toolbar bitmap indices.
 			toolbarIndex = ((CommandArgs) args).m_command;
 
-			if (toolbarIndex == ConsoleVerbID.AddDatabank16)
+			if (toolbarIndex == (int)ApedDataManagerSnapIn.BitmapIndices.AddDatabank16)
 			{
 				MessageBox.Show("Toolbar AddDatabank16 " + toolbarIndex);
 			}
