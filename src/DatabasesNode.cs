@@ -1572,13 +1572,13 @@ namespace BelneLia.APED.ApedDataManager
 				switch (switchType)
 				{
 					case (int)SynchronizeType.FullSynchronization:
-						CaseOne(sourceDatabase, targetDatabase, source, target);
+						SynchronizeFully(sourceDatabase, targetDatabase, source, target);
 						break;
 					case (int)SynchronizeType.PartialSynchronization:
-						CaseTwo(sourceDatabase, targetDatabase, source, target);
+						SynchronizeChanges(sourceDatabase, targetDatabase, source, target);
 						break;
 					case (int)SynchronizeType.CreateAndSynchronize: // asp DB
-						CaseThree(sourceDatabase, targetDatabase, source, target);
+						SynchronizeNewDatabase(sourceDatabase, targetDatabase, source, target);
 						break;
 					default:
 						break;
@@ -2106,8 +2106,8 @@ namespace BelneLia.APED.ApedDataManager
 		}
 		#endregion
 
-		#region CaseOne
-		private void CaseOne(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
+		#region SynchronizeFully
+		private void SynchronizeFully(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
 		//Full synchronization
 		{
 			// With matching identities, the user may keep the target contents: No means no flush,
@@ -2192,8 +2192,8 @@ namespace BelneLia.APED.ApedDataManager
 		}
 		#endregion
 
-		#region CaseTwo
-		private void CaseTwo(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
+		#region SynchronizeChanges
+		private void SynchronizeChanges(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
 		//Partial synchronization
 		{
 			try
@@ -2224,8 +2224,8 @@ namespace BelneLia.APED.ApedDataManager
 		}
 		#endregion
 
-		#region CaseThree
-		private void CaseThree(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
+		#region SynchronizeNewDatabase
+		private void SynchronizeNewDatabase(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
 		//Create and synchronize
 		{
 			try
