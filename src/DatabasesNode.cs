@@ -1548,7 +1548,7 @@ namespace BelneLia.APED.ApedDataManager
 				{
                     // If creation is cancelled or fails, targetDatabase stays null and SyncChecks
                     // stops the operation.
-                    CreateNewDatabase1(out targetDatabase);
+                    CreateSynchronizationTarget(out targetDatabase);
 				}
 				else
 				{
@@ -2021,7 +2021,7 @@ namespace BelneLia.APED.ApedDataManager
 		#endregion
 
 		#region CreateNewDatabase
-		private void CreateNewDatabase1(out IDatabase targetDatabase)
+		private void CreateSynchronizationTarget(out IDatabase targetDatabase)
 		{
 			targetDatabase = null;
 			RegisteredDatabaseForm form = new RegisteredDatabaseForm();
@@ -2702,7 +2702,7 @@ namespace BelneLia.APED.ApedDataManager
 								MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 								// The restore wizard has already created the database by this
 								// point, so rejecting it also has to drop it from the server.
-								DeleteDatabase1(database);
+								DeleteRestoredDatabase(database);
 							}
 							else
 							{
@@ -2744,7 +2744,7 @@ namespace BelneLia.APED.ApedDataManager
                                             if (!String.IsNullOrEmpty(strErrMessage))
                                             {
                                                 MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                                DeleteDatabase1(database);
+                                                DeleteRestoredDatabase(database);
                                             }
                                         }
 									}
@@ -2758,7 +2758,7 @@ namespace BelneLia.APED.ApedDataManager
 										{
 											strErrMessage = "The database backup file APLDB from V7.2 can be restored but cannot be registered as " + apedDatabase.Name + ". It must be restored to a new database as APLDB. Please see the online help topic: \"Maintaining Access to Retired Databanks\".";
 											MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-											DeleteDatabase1(database);
+											DeleteRestoredDatabase(database);
 										}
 									}
 									else if (version == V84SchemaVersion)
@@ -2771,7 +2771,7 @@ namespace BelneLia.APED.ApedDataManager
 										{
 											strErrMessage = "The database backup file APLDB from V8.4 can be restored but cannot be registered as " + apedDatabase.Name + ". It must be restored to a new database as APLDB or APLDB84. Please see the online help topic: \"Maintaining Access to Retired Databanks\".";
 											MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-											DeleteDatabase1(database);
+											DeleteRestoredDatabase(database);
 										}
                                     }
                                     else if (version == V88SchemaVersion)
@@ -2784,7 +2784,7 @@ namespace BelneLia.APED.ApedDataManager
                                         {
                                             strErrMessage = "The database backup file APLDB from V8.8 can be restored but cannot be registered as " + apedDatabase.Name + ". It must be restored to a new database as APLDB or APLDB88. Please see the online help topic: \"Maintaining Access to Retired Databanks\".";
                                             MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                            DeleteDatabase1(database);
+                                            DeleteRestoredDatabase(database);
                                         }
                                     }
                                     else if (version == V12SchemaVersion)
@@ -2797,7 +2797,7 @@ namespace BelneLia.APED.ApedDataManager
                                         {
                                             strErrMessage = "The database backup file APLDB from V12 can be restored but cannot be registered as " + apedDatabase.Name + ". It must be restored to a new database as APLDB or APLDB120. Please see the online help topic: \"Maintaining Access to Retired Databanks\".";
                                             MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                            DeleteDatabase1(database);
+                                            DeleteRestoredDatabase(database);
                                         }
                                     }
 								}
@@ -2824,7 +2824,7 @@ namespace BelneLia.APED.ApedDataManager
 			}
 		}
 
-		public void DeleteDatabase1(IDatabase database)
+		public void DeleteRestoredDatabase(IDatabase database)
 		{
 			try
 			{
