@@ -82,13 +82,6 @@ namespace BelneLia.APED.ApedDataManager
 			GlobalControl.bDataManager = true;
 			ApedGlobal.DataManager = myDataManager;
 
-			string sorted = "abcdefghijklmnopqrstuvwxyz";
-			string capitalized = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-			string upper = sorted.ToUpper(); 
-			string lower = capitalized.ToLower();
-			upper = sorted.ToUpperInvariant(); 
-			lower = capitalized.ToLowerInvariant();
-
 			// The decimal and group separators are taken from the currency settings of the current
 			// culture, not the number settings.
 			if (myNumInfo == null)
