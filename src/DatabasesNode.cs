@@ -2361,8 +2361,7 @@ namespace BelneLia.APED.ApedDataManager
 			myDatabases.DatabaseRemoved += new DatabaseCollectionEventHandlerDelegate(DatabaseCollectionChange);
 			try
 			{
-				string userPassword = ApplicationPassword;
-				myDatabases.InitializeFromConfigurationFile(null, userPassword);
+				myDatabases.InitializeFromConfigurationFile(null, ApplicationPassword);
                 return true;
 			}
 			catch (System.Exception)
@@ -2386,8 +2385,7 @@ namespace BelneLia.APED.ApedDataManager
 			System.IO.Stream stream = new System.IO.FileStream(strSelectedfile, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
 			using (stream)
 			{
-				string userPassword = ApplicationPassword;
-				tmpCollection.InitializeFromConfigurationFile(stream, userPassword);
+				tmpCollection.InitializeFromConfigurationFile(stream, ApplicationPassword);
 			}
 			
 			// Imported entries whose alias is already registered are skipped rather than
