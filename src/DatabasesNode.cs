@@ -94,7 +94,7 @@ namespace BelneLia.APED.ApedDataManager
 			GlobalControl.isAPlusRun = false;
 
 			string configfilepath = "";
-			// A null or empty result means the file is missing or not writable-checked. A message
+			// A null or empty result means the file is missing or registers no database. A message
 			// is shown only for text other than "OK".
 			string fileReadOnly = ConfigFileCheck(out configfilepath);
 			if (String.IsNullOrEmpty(fileReadOnly))
@@ -1402,7 +1402,7 @@ namespace BelneLia.APED.ApedDataManager
 		private void UpdateLogin()
 		{
 			// All three markers must be absent, so this test-only login update is skipped for any
-			// server name containing "pipe", "tsql" or "query". The three-argument overload below
+			// server name containing "pipe", "tsql" or "query". The three-argument overload above
 			// requires all three to be present.
 			if (!GlobalControl.serverName.Contains("pipe") && !GlobalControl.serverName.Contains("tsql") && !GlobalControl.serverName.Contains("query"))
 			{
@@ -2966,7 +2966,7 @@ namespace BelneLia.APED.ApedDataManager
 					// Keeps the exception text up to and including the "because it already exists"
 					// phrase plus one more character, so trailing server detail is dropped from
 					// the message. For example, if the phrase starts at index 40, the substring
-					// length is 40 + 24 + 1 = 65.
+					// length is 40 + 25 + 1 = 66.
 					myDatabaseAlias = ex.Message.Substring(0, iPos + strCreateRestore.Length + 1);
 					MessageBox.Show(myDatabaseAlias, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				}
