@@ -82,13 +82,6 @@ namespace BelneLia.APED.ApedDataManager
 			GlobalControl.bDataManager = true;
 			ApedGlobal.DataManager = myDataManager;
 
-			string sorted = "abcdefghijklmnopqrstuvwxyz";
-			string capitalized = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-			string upper = sorted.ToUpper(); 
-			string lower = capitalized.ToLower();
-			upper = sorted.ToUpperInvariant(); 
-			lower = capitalized.ToLowerInvariant();
-
 			// The decimal and group separators are taken from the currency settings of the current
 			// culture, not the number settings.
 			if (myNumInfo == null)
@@ -101,7 +94,7 @@ namespace BelneLia.APED.ApedDataManager
 			GlobalControl.isAPlusRun = false;
 
 			string configfilepath = "";
-			// A null or empty result means the file is missing or not writable-checked. A message
+			// A null or empty result means the file is missing or registers no database. A message
 			// is shown only for text other than "OK".
 			string fileReadOnly = ConfigFileCheck(out configfilepath);
 			if (String.IsNullOrEmpty(fileReadOnly))
@@ -1409,7 +1402,7 @@ namespace BelneLia.APED.ApedDataManager
 		private void UpdateLogin()
 		{
 			// All three markers must be absent, so this test-only login update is skipped for any
-			// server name containing "pipe", "tsql" or "query". The three-argument overload below
+			// server name containing "pipe", "tsql" or "query". The three-argument overload above
 			// requires all three to be present.
 			if (!GlobalControl.serverName.Contains("pipe") && !GlobalControl.serverName.Contains("tsql") && !GlobalControl.serverName.Contains("query"))
 			{
@@ -1548,7 +1541,7 @@ namespace BelneLia.APED.ApedDataManager
 				{
                     // If creation is cancelled or fails, targetDatabase stays null and SyncChecks
                     // stops the operation.
-                    CreateNewDatabase1(out targetDatabase);
+                    CreateSynchronizationTarget(out targetDatabase);
 				}
 				else
 				{
@@ -1572,13 +1565,13 @@ namespace BelneLia.APED.ApedDataManager
 				switch (switchType)
 				{
 					case (int)SynchronizeType.FullSynchronization:
-						CaseOne(sourceDatabase, targetDatabase, source, target);
+						SynchronizeFully(sourceDatabase, targetDatabase, source, target);
 						break;
 					case (int)SynchronizeType.PartialSynchronization:
-						CaseTwo(sourceDatabase, targetDatabase, source, target);
+						SynchronizeChanges(sourceDatabase, targetDatabase, source, target);
 						break;
 					case (int)SynchronizeType.CreateAndSynchronize: // asp DB
-						CaseThree(sourceDatabase, targetDatabase, source, target);
+						SynchronizeNewDatabase(sourceDatabase, targetDatabase, source, target);
 						break;
 					default:
 						break;
@@ -2021,7 +2014,7 @@ namespace BelneLia.APED.ApedDataManager
 		#endregion
 
 		#region CreateNewDatabase
-		private void CreateNewDatabase1(out IDatabase targetDatabase)
+		private void CreateSynchronizationTarget(out IDatabase targetDatabase)
 		{
 			targetDatabase = null;
 			RegisteredDatabaseForm form = new RegisteredDatabaseForm();
@@ -2106,8 +2099,8 @@ namespace BelneLia.APED.ApedDataManager
 		}
 		#endregion
 
-		#region CaseOne
-		private void CaseOne(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
+		#region SynchronizeFully
+		private void SynchronizeFully(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
 		//Full synchronization
 		{
 			// With matching identities, the user may keep the target contents: No means no flush,
@@ -2192,8 +2185,8 @@ namespace BelneLia.APED.ApedDataManager
 		}
 		#endregion
 
-		#region CaseTwo
-		private void CaseTwo(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
+		#region SynchronizeChanges
+		private void SynchronizeChanges(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
 		//Partial synchronization
 		{
 			try
@@ -2224,8 +2217,8 @@ namespace BelneLia.APED.ApedDataManager
 		}
 		#endregion
 
-		#region CaseThree
-		private void CaseThree(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
+		#region SynchronizeNewDatabase
+		private void SynchronizeNewDatabase(IDatabase sourceDatabase, IDatabase targetDatabase, IDatabaseSynchronizationSource source, IDatabaseSynchronizationTarget target)
 		//Create and synchronize
 		{
 			try
@@ -2368,8 +2361,7 @@ namespace BelneLia.APED.ApedDataManager
 			myDatabases.DatabaseRemoved += new DatabaseCollectionEventHandlerDelegate(DatabaseCollectionChange);
 			try
 			{
-				string userPassword = ApplicationPassword;
-				myDatabases.InitializeFromConfigurationFile(null, userPassword);
+				myDatabases.InitializeFromConfigurationFile(null, ApplicationPassword);
                 return true;
 			}
 			catch (System.Exception)
@@ -2393,8 +2385,7 @@ namespace BelneLia.APED.ApedDataManager
 			System.IO.Stream stream = new System.IO.FileStream(strSelectedfile, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
 			using (stream)
 			{
-				string userPassword = ApplicationPassword;
-				tmpCollection.InitializeFromConfigurationFile(stream, userPassword);
+				tmpCollection.InitializeFromConfigurationFile(stream, ApplicationPassword);
 			}
 			
 			// Imported entries whose alias is already registered are skipped rather than
@@ -2702,7 +2693,7 @@ namespace BelneLia.APED.ApedDataManager
 								MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 								// The restore wizard has already created the database by this
 								// point, so rejecting it also has to drop it from the server.
-								DeleteDatabase1(database);
+								DeleteRestoredDatabase(database);
 							}
 							else
 							{
@@ -2744,7 +2735,7 @@ namespace BelneLia.APED.ApedDataManager
                                             if (!String.IsNullOrEmpty(strErrMessage))
                                             {
                                                 MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                                DeleteDatabase1(database);
+                                                DeleteRestoredDatabase(database);
                                             }
                                         }
 									}
@@ -2758,7 +2749,7 @@ namespace BelneLia.APED.ApedDataManager
 										{
 											strErrMessage = "The database backup file APLDB from V7.2 can be restored but cannot be registered as " + apedDatabase.Name + ". It must be restored to a new database as APLDB. Please see the online help topic: \"Maintaining Access to Retired Databanks\".";
 											MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-											DeleteDatabase1(database);
+											DeleteRestoredDatabase(database);
 										}
 									}
 									else if (version == V84SchemaVersion)
@@ -2771,7 +2762,7 @@ namespace BelneLia.APED.ApedDataManager
 										{
 											strErrMessage = "The database backup file APLDB from V8.4 can be restored but cannot be registered as " + apedDatabase.Name + ". It must be restored to a new database as APLDB or APLDB84. Please see the online help topic: \"Maintaining Access to Retired Databanks\".";
 											MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-											DeleteDatabase1(database);
+											DeleteRestoredDatabase(database);
 										}
                                     }
                                     else if (version == V88SchemaVersion)
@@ -2784,7 +2775,7 @@ namespace BelneLia.APED.ApedDataManager
                                         {
                                             strErrMessage = "The database backup file APLDB from V8.8 can be restored but cannot be registered as " + apedDatabase.Name + ". It must be restored to a new database as APLDB or APLDB88. Please see the online help topic: \"Maintaining Access to Retired Databanks\".";
                                             MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                            DeleteDatabase1(database);
+                                            DeleteRestoredDatabase(database);
                                         }
                                     }
                                     else if (version == V12SchemaVersion)
@@ -2797,7 +2788,7 @@ namespace BelneLia.APED.ApedDataManager
                                         {
                                             strErrMessage = "The database backup file APLDB from V12 can be restored but cannot be registered as " + apedDatabase.Name + ". It must be restored to a new database as APLDB or APLDB120. Please see the online help topic: \"Maintaining Access to Retired Databanks\".";
                                             MessageBox.Show(strErrMessage, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                                            DeleteDatabase1(database);
+                                            DeleteRestoredDatabase(database);
                                         }
                                     }
 								}
@@ -2824,7 +2815,7 @@ namespace BelneLia.APED.ApedDataManager
 			}
 		}
 
-		public void DeleteDatabase1(IDatabase database)
+		public void DeleteRestoredDatabase(IDatabase database)
 		{
 			try
 			{
@@ -2975,7 +2966,7 @@ namespace BelneLia.APED.ApedDataManager
 					// Keeps the exception text up to and including the "because it already exists"
 					// phrase plus one more character, so trailing server detail is dropped from
 					// the message. For example, if the phrase starts at index 40, the substring
-					// length is 40 + 24 + 1 = 65.
+					// length is 40 + 25 + 1 = 66.
 					myDatabaseAlias = ex.Message.Substring(0, iPos + strCreateRestore.Length + 1);
 					MessageBox.Show(myDatabaseAlias, "APED", MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				}
