@@ -27,8 +27,8 @@ namespace BelneLia.APED.ApedDataManager
 			// Zero children keeps the console from showing an expand button on the error
 			// placeholder.
 			scopeDataItem.cChildren = 0;			// no children
-			scopeDataItem.nImage = 13;
-			scopeDataItem.nOpenImage = 13;
+			scopeDataItem.nImage = (int)ApedDataManagerSnapIn.IconIndices.Empty;
+			scopeDataItem.nOpenImage = (int)ApedDataManagerSnapIn.IconIndices.Empty;
 
 			return scopeDataItem;
 		}
