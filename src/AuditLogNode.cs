@@ -221,7 +221,7 @@ namespace BelneLia.APED.ApedDataManager
         {
             base.OnInitOcx(objOCX);
 
-            ((Control)this.Snapin).Cursor = Cursors.WaitCursor;
+            this.Snapin.Cursor = Cursors.WaitCursor;
 
             ApedGlobal.NodeName = myNodeName;
 
@@ -249,7 +249,7 @@ namespace BelneLia.APED.ApedDataManager
             }
             finally
             {
-                ((Control)this.Snapin).Cursor = Cursors.Default;
+                this.Snapin.Cursor = Cursors.Default;
             }
 
             // Reached only after an exception, so false means the control did not initialize.

@@ -220,7 +220,7 @@ namespace BelneLia.APED.ApedDataManager
         {
             base.OnInitOcx(objOCX);
 
-            ((Control)this.Snapin).Cursor = Cursors.WaitCursor;
+            this.Snapin.Cursor = Cursors.WaitCursor;
 
             // Marks this node as the active screen for later RefreshCurrentScreen comparisons.
             ApedGlobal.NodeName = myNodeName;
@@ -248,7 +248,7 @@ namespace BelneLia.APED.ApedDataManager
             }
             finally
             {
-                ((Control)this.Snapin).Cursor = Cursors.Default;
+                this.Snapin.Cursor = Cursors.Default;
             }
 
             return false;
