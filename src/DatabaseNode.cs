@@ -341,16 +341,16 @@ namespace BelneLia.APED.ApedDataManager
 			// ignored.
 			switch (args.m_command)
 			{
-				case 4: //Remove Database
+				case (int)ApedDataManagerSnapIn.BitmapIndices.RemoveDatabase16: //Remove Database
 					RemoveThisNode();
 					break;
 	
-				case 3:
+				case (int)ApedDataManagerSnapIn.BitmapIndices.AddCompound16:
 					ApedGlobal.bAdvancedSearch = true;
 					LaunchSelectCompoundsDlg();
 					break;
 	
-				case 6:   
+				case (int)ApedDataManagerSnapIn.BitmapIndices.UserOptions16:
 					ShowUserOptionsDialog();
 					break;
 	
