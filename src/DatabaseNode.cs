@@ -1567,30 +1567,30 @@ namespace BelneLia.APED.ApedDataManager
                 if (GlobalControl.runAdmin) // If it is APEDAdminUser .exe, we treat any user as an Admin user.
                 {
                     string pwd = "";
-                    Int32 annRole = (Int32)GlobalControl.ServerRoles.Viewer;
+                    Int32 loginRole = (Int32)GlobalControl.ServerRoles.Viewer;
 
-                    pwd = APEDSMOGlobal.CheckLogin(myServerName, GlobalControl.currentLogin, ref annRole);
+                    pwd = APEDSMOGlobal.CheckLogin(myServerName, GlobalControl.currentLogin, ref loginRole);
                     // An Admin login result is taken as it stands. Otherwise, with a stored
-                    // password, the lower of the two role numbers is kept. For example, annRole 2
-                    // and amRole 1 give a server role of 1.
-                    if (annRole == (Int32)GlobalControl.ServerRoles.Admin)
+                    // password, the lower of the two role numbers is kept. For example, loginRole 2
+                    // and storedUserRole 1 give a server role of 1.
+                    if (loginRole == (Int32)GlobalControl.ServerRoles.Admin)
                     {
-                        myServerRole = annRole;
+                        myServerRole = loginRole;
                     }
                     else if (!string.IsNullOrEmpty(myApedDatabase.Password))
                     {
-                        Int32 amRole = (Int32)GlobalControl.ServerRoles.Viewer;
+                        Int32 storedUserRole = (Int32)GlobalControl.ServerRoles.Viewer;
                         Int32 iRole = 0;
 
                         pwd = APEDSMOGlobal.GetDatabaseRole(myServerName, myApedDatabase.Name, myApedDatabase.UserName,
-                                                myApedDatabase.Password, ref amRole, ref myDatabaseRole, ref iRole);
-                        if (amRole < annRole)
+                                                myApedDatabase.Password, ref storedUserRole, ref myDatabaseRole, ref iRole);
+                        if (storedUserRole < loginRole)
                         {
-                            myServerRole = amRole;
+                            myServerRole = storedUserRole;
                         }
                         else
                         {
-                            myServerRole = annRole;
+                            myServerRole = loginRole;
                         }
                     }
                 }
@@ -1634,30 +1634,30 @@ namespace BelneLia.APED.ApedDataManager
 				return;
 			}
 
-			Int32 annRole = (Int32)GlobalControl.ServerRoles.Viewer;
+			Int32 loginRole = (Int32)GlobalControl.ServerRoles.Viewer;
 			string pwd = "";
 
 
-			pwd = APEDSMOGlobal.CheckLogin(myServerName, GlobalControl.currentLogin, ref annRole);
+			pwd = APEDSMOGlobal.CheckLogin(myServerName, GlobalControl.currentLogin, ref loginRole);
 			// Stored credentials are checked only when the login role is above 0 and a password is
 			// stored. The lower number wins.
-			if ((annRole > 0) && (!string.IsNullOrEmpty(myApedDatabase.Password)))
+			if ((loginRole > 0) && (!string.IsNullOrEmpty(myApedDatabase.Password)))
 			{
-				Int32 amRole = (Int32)GlobalControl.ServerRoles.Viewer;
+				Int32 storedUserRole = (Int32)GlobalControl.ServerRoles.Viewer;
 
-				pwd = APEDSMOGlobal.CheckLogin(myServerName, myApedDatabase.UserName, myApedDatabase.Password, ref amRole);
-				if (amRole < annRole)
+				pwd = APEDSMOGlobal.CheckLogin(myServerName, myApedDatabase.UserName, myApedDatabase.Password, ref storedUserRole);
+				if (storedUserRole < loginRole)
 				{
-					myServerRole = amRole;
+					myServerRole = storedUserRole;
 				}
 				else
 				{
-					myServerRole = annRole;
+					myServerRole = loginRole;
 				}
 			}
 			else
 			{
-				myServerRole = annRole;
+				myServerRole = loginRole;
 			}
 			myApedDatabase.ServerRole = myServerRole;
 		}
