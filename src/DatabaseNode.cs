@@ -1544,7 +1544,7 @@ namespace BelneLia.APED.ApedDataManager
 		/// </summary>
 		public void GetRolesForThisDB()
 		{
-			myServerRole = 3;
+			myServerRole = (int)GlobalControl.ServerRoles.Viewer;
 			myDatabaseRole = 3; //default: viewer
 			
 			if (myDatabase == null)
@@ -1557,7 +1557,7 @@ namespace BelneLia.APED.ApedDataManager
             // database. It gets server role 0 and database role 1 with no login check.
             if (myServerName.Contains("pipe") && myServerName.Contains("tsql") && myServerName.Contains("query"))
             {
-                myServerRole = 0;
+                myServerRole = (int)GlobalControl.ServerRoles.Admin;
                 myDatabaseRole = 1;
             }
             else
@@ -1623,7 +1623,7 @@ namespace BelneLia.APED.ApedDataManager
 
 		public void GetServerRoleForThisDB()
 		{
-			myServerRole = 3;
+			myServerRole = (int)GlobalControl.ServerRoles.Viewer;
 			if (myDatabase == null)
 			{
 				return;
