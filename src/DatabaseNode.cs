@@ -1363,7 +1363,7 @@ namespace BelneLia.APED.ApedDataManager
 			}
 
 
-			DialogResult dlgResult = upgradeDatabaseForm.ShowDialog();
+			upgradeDatabaseForm.ShowDialog();
 		}
 
 		/*=====================================================================
@@ -1396,7 +1396,7 @@ namespace BelneLia.APED.ApedDataManager
 				updateDatabaseForm.LocalServerNames = localServerNames;
 			}
 
-			DialogResult dlgResult = updateDatabaseForm.ShowDialog();
+			updateDatabaseForm.ShowDialog();
 			if (!ApedGlobal.bAbort)
 			{
 				if (updateDatabaseForm.bDatabaseChanged)
@@ -1416,7 +1416,7 @@ namespace BelneLia.APED.ApedDataManager
                         myDatabase = updateDatabase;
 						myApedDatabase.Database = myDatabase;
 
-                        ((BelneLia.APED.ApedDataProvider.Database)(BelneLia.APED.ApedDataProvider.SqlServerDatabase)(myDatabase)).ConfirmApplicationPwd(ApedGlobal.APEDreadersPassword);
+                        ((SqlServerDatabase)myDatabase).ConfirmApplicationPwd(ApedGlobal.APEDreadersPassword);
                         ApedSharedMethods.GetAllDatabanks(myApedDatabase);
                         // The sorted list entry is replaced only if the name is already a key. No
                         // new key is added.
