@@ -263,7 +263,7 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			OnToolbarClickEvent += new NodeNotificationHandler(onToolbarClickEventHandler);
 			// Both subscriptions hold this node alive through those objects' events, and nothing
-			// shown removes them.
+			// removes them.
 			myApedDatabase.DatabaseUpdate += new ApedDatabaseEventHandler(OnUpdateDatabase);
 			myDataManager.DataManagerUpdate += new ApedMMCEventHandler(OnDataManagerUpdate);
 		}
@@ -513,7 +513,7 @@ namespace BelneLia.APED.ApedDataManager
 				else
 				{
 					// Only when no registered databases remain is the configuration file path
-					// checked. The result of that check is overwritten and never shown.
+					// checked. The result of that check is never shown.
 					if (myApedDatabases.Count == 0)
 					{
 						string databaseFilesPath = string.Empty;
