@@ -105,10 +105,6 @@ namespace BelneLia.APED.ApedDataManager
             // CleanDatabasesNode is skipped when the list is null or empty.
             if ((myApedDatabases != null) && (myApedDatabases.Count > 0))
                 ApedSharedMethods.CleanDatabasesNode(myApedDatabases);
-            if (myNewDatabases != null)
-            {
-                int cnt = myNewDatabases.Count;
-            }
             // This ends the console process that hosts this snap-in (named "mmc"), not other
             // console windows.
             Process p = Process.GetCurrentProcess();
