@@ -263,7 +263,7 @@ namespace BelneLia.APED.ApedDataManager
 		{
 			OnToolbarClickEvent += new NodeNotificationHandler(onToolbarClickEventHandler);
 			// Both subscriptions hold this node alive through those objects' events, and nothing
-			// shown removes them.
+			// removes them.
 			myApedDatabase.DatabaseUpdate += new ApedDatabaseEventHandler(OnUpdateDatabase);
 			myDataManager.DataManagerUpdate += new ApedMMCEventHandler(OnDataManagerUpdate);
 		}
@@ -341,16 +341,16 @@ namespace BelneLia.APED.ApedDataManager
 			// ignored.
 			switch (args.m_command)
 			{
-				case 4: //Remove Database
+				case (int)ApedDataManagerSnapIn.BitmapIndices.RemoveDatabase16: //Remove Database
 					RemoveThisNode();
 					break;
 	
-				case 3:
+				case (int)ApedDataManagerSnapIn.BitmapIndices.AddCompound16:
 					ApedGlobal.bAdvancedSearch = true;
 					LaunchSelectCompoundsDlg();
 					break;
 	
-				case 6:   
+				case (int)ApedDataManagerSnapIn.BitmapIndices.UserOptions16:
 					ShowUserOptionsDialog();
 					break;
 	
@@ -513,7 +513,7 @@ namespace BelneLia.APED.ApedDataManager
 				else
 				{
 					// Only when no registered databases remain is the configuration file path
-					// checked. The result of that check is overwritten and never shown.
+					// checked. The result of that check is never shown.
 					if (myApedDatabases.Count == 0)
 					{
 						string databaseFilesPath = string.Empty;
@@ -1363,7 +1363,7 @@ namespace BelneLia.APED.ApedDataManager
 			}
 
 
-			DialogResult dlgResult = upgradeDatabaseForm.ShowDialog();
+			upgradeDatabaseForm.ShowDialog();
 		}
 
 		/*=====================================================================
@@ -1396,7 +1396,7 @@ namespace BelneLia.APED.ApedDataManager
 				updateDatabaseForm.LocalServerNames = localServerNames;
 			}
 
-			DialogResult dlgResult = updateDatabaseForm.ShowDialog();
+			updateDatabaseForm.ShowDialog();
 			if (!ApedGlobal.bAbort)
 			{
 				if (updateDatabaseForm.bDatabaseChanged)
@@ -1416,7 +1416,7 @@ namespace BelneLia.APED.ApedDataManager
                         myDatabase = updateDatabase;
 						myApedDatabase.Database = myDatabase;
 
-                        ((BelneLia.APED.ApedDataProvider.Database)(BelneLia.APED.ApedDataProvider.SqlServerDatabase)(myDatabase)).ConfirmApplicationPwd(ApedGlobal.APEDreadersPassword);
+                        ((SqlServerDatabase)myDatabase).ConfirmApplicationPwd(ApedGlobal.APEDreadersPassword);
                         ApedSharedMethods.GetAllDatabanks(myApedDatabase);
                         // The sorted list entry is replaced only if the name is already a key. No
                         // new key is added.
@@ -1544,7 +1544,7 @@ namespace BelneLia.APED.ApedDataManager
 		/// </summary>
 		public void GetRolesForThisDB()
 		{
-			myServerRole = 3;
+			myServerRole = (int)GlobalControl.ServerRoles.Viewer;
 			myDatabaseRole = 3; //default: viewer
 			
 			if (myDatabase == null)
@@ -1557,7 +1557,7 @@ namespace BelneLia.APED.ApedDataManager
             // database. It gets server role 0 and database role 1 with no login check.
             if (myServerName.Contains("pipe") && myServerName.Contains("tsql") && myServerName.Contains("query"))
             {
-                myServerRole = 0;
+                myServerRole = (int)GlobalControl.ServerRoles.Admin;
                 myDatabaseRole = 1;
             }
             else
@@ -1567,30 +1567,30 @@ namespace BelneLia.APED.ApedDataManager
                 if (GlobalControl.runAdmin) // If it is APEDAdminUser .exe, we treat any user as an Admin user.
                 {
                     string pwd = "";
-                    Int32 annRole = (Int32)GlobalControl.ServerRoles.Viewer;
+                    Int32 loginRole = (Int32)GlobalControl.ServerRoles.Viewer;
 
-                    pwd = APEDSMOGlobal.CheckLogin(myServerName, GlobalControl.currentLogin, ref annRole);
+                    pwd = APEDSMOGlobal.CheckLogin(myServerName, GlobalControl.currentLogin, ref loginRole);
                     // An Admin login result is taken as it stands. Otherwise, with a stored
-                    // password, the lower of the two role numbers is kept. For example, annRole 2
-                    // and amRole 1 give a server role of 1.
-                    if (annRole == (Int32)GlobalControl.ServerRoles.Admin)
+                    // password, the lower of the two role numbers is kept. For example, loginRole 2
+                    // and storedUserRole 1 give a server role of 1.
+                    if (loginRole == (Int32)GlobalControl.ServerRoles.Admin)
                     {
-                        myServerRole = annRole;
+                        myServerRole = loginRole;
                     }
                     else if (!string.IsNullOrEmpty(myApedDatabase.Password))
                     {
-                        Int32 amRole = (Int32)GlobalControl.ServerRoles.Viewer;
+                        Int32 storedUserRole = (Int32)GlobalControl.ServerRoles.Viewer;
                         Int32 iRole = 0;
 
                         pwd = APEDSMOGlobal.GetDatabaseRole(myServerName, myApedDatabase.Name, myApedDatabase.UserName,
-                                                myApedDatabase.Password, ref amRole, ref myDatabaseRole, ref iRole);
-                        if (amRole < annRole)
+                                                myApedDatabase.Password, ref storedUserRole, ref myDatabaseRole, ref iRole);
+                        if (storedUserRole < loginRole)
                         {
-                            myServerRole = amRole;
+                            myServerRole = storedUserRole;
                         }
                         else
                         {
-                            myServerRole = annRole;
+                            myServerRole = loginRole;
                         }
                     }
                 }
@@ -1623,7 +1623,7 @@ namespace BelneLia.APED.ApedDataManager
 
 		public void GetServerRoleForThisDB()
 		{
-			myServerRole = 3;
+			myServerRole = (int)GlobalControl.ServerRoles.Viewer;
 			if (myDatabase == null)
 			{
 				return;
@@ -1634,30 +1634,30 @@ namespace BelneLia.APED.ApedDataManager
 				return;
 			}
 
-			Int32 annRole = (Int32)GlobalControl.ServerRoles.Viewer;
+			Int32 loginRole = (Int32)GlobalControl.ServerRoles.Viewer;
 			string pwd = "";
 
 
-			pwd = APEDSMOGlobal.CheckLogin(myServerName, GlobalControl.currentLogin, ref annRole);
+			pwd = APEDSMOGlobal.CheckLogin(myServerName, GlobalControl.currentLogin, ref loginRole);
 			// Stored credentials are checked only when the login role is above 0 and a password is
 			// stored. The lower number wins.
-			if ((annRole > 0) && (!string.IsNullOrEmpty(myApedDatabase.Password)))
+			if ((loginRole > 0) && (!string.IsNullOrEmpty(myApedDatabase.Password)))
 			{
-				Int32 amRole = (Int32)GlobalControl.ServerRoles.Viewer;
+				Int32 storedUserRole = (Int32)GlobalControl.ServerRoles.Viewer;
 
-				pwd = APEDSMOGlobal.CheckLogin(myServerName, myApedDatabase.UserName, myApedDatabase.Password, ref amRole);
-				if (amRole < annRole)
+				pwd = APEDSMOGlobal.CheckLogin(myServerName, myApedDatabase.UserName, myApedDatabase.Password, ref storedUserRole);
+				if (storedUserRole < loginRole)
 				{
-					myServerRole = amRole;
+					myServerRole = storedUserRole;
 				}
 				else
 				{
-					myServerRole = annRole;
+					myServerRole = loginRole;
 				}
 			}
 			else
 			{
-				myServerRole = annRole;
+				myServerRole = loginRole;
 			}
 			myApedDatabase.ServerRole = myServerRole;
 		}
