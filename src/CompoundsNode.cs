@@ -1041,11 +1041,11 @@ namespace BelneLia.APED.ApedDataManager
 		}
 		private void onToolbarClickEvent(object sender, NodeEventArgs args)
 		{
-			// Only toolbar command 5, which opens the find dialog, is handled.
+			// Only the AddDBankComps16 command, which opens the find dialog, is handled.
 			int command = ((CommandArgs)args).m_command;
 			switch (command)
 			{
-				case (int)CommandID.SearchCommand:
+				case (int)ApedDataManagerSnapIn.BitmapIndices.AddDBankComps16:
                     {
                         BelneLia.APED.Controls.ApedGlobal.bAdvancedSearch = true;
                         LaunchSelectCompoundsDlg();

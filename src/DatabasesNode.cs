@@ -1195,9 +1195,9 @@ namespace BelneLia.APED.ApedDataManager
 			thread1.Start();
 
 			_waitForDialog.title = "Aspen Properties Database Configuration";
-			_waitForDialog.label11 = "Please wait while Aspen system databases are being updated.";
-			_waitForDialog.label22 = "This is a one-time process and may take a few minutes.";
-			_waitForDialog.label33 = "Please stay with this window until the process is complete.";
+			_waitForDialog.line1 = "Please wait while Aspen system databases are being updated.";
+			_waitForDialog.line2 = "This is a one-time process and may take a few minutes.";
+			_waitForDialog.line3 = "Please stay with this window until the process is complete.";
             _waitForDialog.ShowDialog();
 		}
 

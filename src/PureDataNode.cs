@@ -132,10 +132,10 @@ namespace BelneLia.APED.ApedDataManager
         private void onToolbarClickEvent(object sender,
                                          NodeEventArgs args)
         {
-            CommandID cmd = (CommandID)((CommandArgs)args).m_command;
+            int cmd = ((CommandArgs)args).m_command;
             switch (cmd)
             {
-                case CommandID.SearchCommand:
+                case (int)ApedDataManagerSnapIn.BitmapIndices.AddDBankComps16:
                     break;
                 default:
                     break;

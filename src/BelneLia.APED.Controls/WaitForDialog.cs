@@ -46,17 +46,17 @@ namespace BelneLia.APED.Controls
             set { this.Text = value; }
         }
 
-        public string label11
+        public string line1
         {
             set { lblLine1.Text = value; }
         }
 
-        public string label22
+        public string line2
         {
             set { lblLine2.Text = value; }
         }
 
-        public string label33
+        public string line3
         {
             set { lblLine3.Text = value; }
         }
